@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace Braroren.KeyTouch
+{
+    [XmlRoot("States")]
+    public class StateSerializedDictionary : SerializableDictionary<string[], string[]>
+    {
+    }
+}

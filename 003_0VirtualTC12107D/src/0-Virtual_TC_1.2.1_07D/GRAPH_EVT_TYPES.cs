@@ -1,0 +1,7 @@
+namespace KnxLinking
+{
+    public enum GRAPH_EVT_TYPES : int
+    {
+        KR_DEVICE_INFO,
+    }
+}
