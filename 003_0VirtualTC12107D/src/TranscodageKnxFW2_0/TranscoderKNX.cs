@@ -48,6 +48,8 @@ namespace KnxLinking
             ApplicationError,
             ApplicationDisconnection,
             Other,
+            SOFT,
+            Normal,
         };
 
         public enum InitializationModeKNX
