@@ -723,7 +723,7 @@ namespace Braroren.KeyTouch
         {
             if (Visible && Enabled && _isAnimationEnded)
             {
-                if (KeyTouchApplication.Desktop.Footer.TabMode != TabModes.Normal)
+                if (KeyTouchApplication.Desktop.Footer.TabMode != FooterWidget.TabConfigurationMode.NOT_CONFIGURING)
                 {
                     return;
                 }

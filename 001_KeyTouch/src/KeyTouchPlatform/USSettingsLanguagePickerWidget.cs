@@ -99,7 +99,7 @@ namespace Braroren.KeyTouch
         private void LanguageBtnList_OnItemClick(object sender, DeviceListButtonEventArgs e)
         {
             KeyTouchApplication.Desktop.Paused = true;
-            new Thread(delegate
+            new Thread(delegate()
             {
                 if (KeyTouchApplication.Desktop.DevicesListWidget.Devices != null)
                 {

@@ -85,7 +85,7 @@ namespace Braroren.KeyTouch
 									currentDevice.Icon = reader.GetAttribute("icon");
 									currentDevice.Image = reader.GetAttribute("image");
 
-                                    if (KeyTouchApplication.UserSettings.CurrentResolution == ScreenResolution.QVGA_5pInch)
+                                    if (KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Five)
 									{
 										currentDevice.BkgndContracted = reader.GetAttribute("bkgndcontracted5p");
 										currentDevice.BkgndExpanded = reader.GetAttribute("bkgndexpanded5p");

@@ -9,7 +9,7 @@ using System.Threading;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using ICSharpCode.SharpZipLib.Zip;
-using Braroren.KeyTouch.Taskmgr;
+// using Braroren.KeyTouch.Taskmgr;
 
 
 
@@ -736,7 +736,7 @@ namespace Braroren.KeyTouch
         {
             if (KeyTouchApplication.UserSettings.TrivialCommand && KeyTouchApplication.UserSettings.TrivialCommandId != 0)
             {
-                if (KeyTouchApplication.ApplicationMode != ApplicationMode.Configuration && KeyTouchApplication.Desktop.Footer.TabMode == FooterWidget.TabConfigurationMode.SELECTING)
+                if (KeyTouchApplication.ApplicationMode != ApplicationMode.Configuration && KeyTouchApplication.Desktop.Footer.TabMode == FooterWidget.TabConfigurationMode.NOT_CONFIGURING)
                 {
                     if ((KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Landscape && KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Ten && e.Index == 3)//Landscape 3
                 || (KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Portrait && KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Ten && e.Index == 0)//Portrait 0

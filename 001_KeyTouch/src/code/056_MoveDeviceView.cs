@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Collections.Generic;
-using KeyTouch.hmi.hagercommon;
+// using KeyTouch.hmi.hagercommon;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -154,7 +154,7 @@ namespace Braroren.KeyTouch
         {
             if (this.Visible)
             {
-                if ((!e.IsConsumed) && (KeyTouchApplication.Desktop.Footer.TabMode == TabButtonMode.Normal))
+                if ((!e.IsConsumed) && (KeyTouchApplication.Desktop.Footer.TabMode == FooterWidget.TabConfigurationMode.NOT_CONFIGURING))
                 {
                     _devicesList.ChangePositionOfSelectedItem(KeyTouchApplication.UserSettings.DevicesPerPage * e.Index);
                 }

@@ -1,4 +1,4 @@
-using Keytouch.hises.KNX;
+// using Keytouch.hises.KNX;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;

@@ -127,11 +127,11 @@ namespace Braroren.KeyTouch
                     if (_heatModeActivated)
                     {
                         pushButton.PressCommand.Value = (_tempConsHeat + GetDeltaHeatTemp(_currentModeSelected) + INC_STEP).ToString(frenchCulture.NumberFormat);
-                        KeyTouchApplication.Com_SendAction(pushButton.PressCommand, pushButton.DeviceID);
+                        KeyTouchApplication.Com_SendAction(pushButton.PressCommand, pushButton.DeviceID, false);
                         return;
                     }
                     pushButton.PressCommand.Value = (_tempConsCool + GetDeltaACTemp(_currentModeSelected) + INC_STEP).ToString(frenchCulture.NumberFormat);
-                    KeyTouchApplication.Com_SendAction(pushButton.PressCommand, pushButton.DeviceID);
+                    KeyTouchApplication.Com_SendAction(pushButton.PressCommand, pushButton.DeviceID, false);
                 }
             }
         }
@@ -150,11 +150,11 @@ namespace Braroren.KeyTouch
                     if (_heatModeActivated)
                     {
                         pushButton.PressCommand.Value = (_tempConsHeat + GetDeltaHeatTemp(_currentModeSelected) - INC_STEP).ToString(frenchCulture.NumberFormat);
-                        KeyTouchApplication.Com_SendAction(pushButton.PressCommand, pushButton.DeviceID);
+                        KeyTouchApplication.Com_SendAction(pushButton.PressCommand, pushButton.DeviceID, false);
                         return;
                     }
                     pushButton.PressCommand.Value = (_tempConsCool + GetDeltaACTemp(_currentModeSelected) - INC_STEP).ToString(frenchCulture.NumberFormat);
-                    KeyTouchApplication.Com_SendAction(pushButton.PressCommand, pushButton.DeviceID);
+                    KeyTouchApplication.Com_SendAction(pushButton.PressCommand, pushButton.DeviceID, false);
                 }
             }
         }
@@ -176,7 +176,7 @@ namespace Braroren.KeyTouch
                     else if (Controls.Count > 0)
                     {
                         if (KeyTouchApplication.ApplicationMode == ApplicationMode.Runtime)
-                            InvalidateBuffers();
+                            InvalidateBuffers(true, false);
 
                         foreach (Widget asset in Controls)
                         {
@@ -186,12 +186,12 @@ namespace Braroren.KeyTouch
                         }
 
                         if (KeyTouchApplication.ApplicationMode == ApplicationMode.Configuration)
-                            RefreshBuffers();
+                            RefreshBuffers(false, false);
                     }
                 }
                 else
                 {
-                    InvalidateBuffers();
+                    InvalidateBuffers(true, false);
 
                     foreach (Widget asset in Controls)
                     {

@@ -6,20 +6,20 @@ using System.Threading;
 using System.Diagnostics;
 using System.Collections.Generic;
 using Braroren.KeyTouch.BU;
-using Braroren.KeyTouch.KnxLinking;
+using KnxLinking;
 using System.Reflection;
-using Disp = Braroren.KeyTouch.Display;
-using Date = Braroren.KeyTouch.Date;
-using Clim = Braroren.KeyTouch.Clim;
-using TimSw = Braroren.KeyTouch.TimSw;
-using Secu = Braroren.KeyTouch.Secu;
-using CommStd = Braroren.KeyTouch.CommStd;
-using Scene = Braroren.KeyTouch.Scene;
-using TimThermo = Braroren.KeyTouch.TimThermo;
-using Fan = Braroren.KeyTouch.Fan;
-using Meter = Braroren.KeyTouch.Meter;
-using Pvm = Braroren.KeyTouch.Pvm;
-using ElecInv = Braroren.KeyTouch.ElecInv;
+// using Disp = Braroren.KeyTouch.Display;
+// using Date = Braroren.KeyTouch.Date;
+// using Clim = Braroren.KeyTouch.Clim;
+// using TimSw = Braroren.KeyTouch.TimSw;
+// using Secu = Braroren.KeyTouch.Secu;
+// using CommStd = Braroren.KeyTouch.CommStd;
+// using Scene = Braroren.KeyTouch.Scene;
+// using TimThermo = Braroren.KeyTouch.TimThermo;
+// using Fan = Braroren.KeyTouch.Fan;
+// using Meter = Braroren.KeyTouch.Meter;
+// using Pvm = Braroren.KeyTouch.Pvm;
+// using ElecInv = Braroren.KeyTouch.ElecInv;
 using System.IO.Compression;
 using System.Threading;
 using log4net;
@@ -2268,7 +2268,7 @@ namespace Braroren.KeyTouch
             var handler = BusStatusChanged;
             if (handler != null)
             {
-                handler(null, new BusStatusChangedEventArgs(true, Braroren.KeyTouch.KnxLinking.TranscoderKNX.EDisconnectionCause.SOFT));
+                handler(null, new BusStatusChangedEventArgs(true, KnxLinking.TranscoderKNX.EDisconnectionCause.SOFT));
                 UpdateDatasProductionSoftware();
                 try
                 {
@@ -2278,7 +2278,7 @@ namespace Braroren.KeyTouch
                         foreach (string key in lst)
                         {
                             bool HasConsistentState = false;
-                            device.IndicatorsValues[key] = Braroren.KeyTouch.KnxLinking.TranscoderKNX.theUniqueInstance.AI_GetGraphObjectInfo(device.DeviceId, key, out HasConsistentState);
+                            device.IndicatorsValues[key] = KnxLinking.TranscoderKNX.theUniqueInstance.AI_GetGraphObjectInfo(device.DeviceId, key, out HasConsistentState);
                         }
 
                     }
@@ -2293,7 +2293,7 @@ namespace Braroren.KeyTouch
         {
         }
         public static uint disconnectCounter = 0;
-        public static KnxLinking.TranscoderKNX.EDisconnectionCause lastDisconnectionReason = Braroren.KeyTouch.KnxLinking.TranscoderKNX.EDisconnectionCause.SOFT;
+        public static KnxLinking.TranscoderKNX.EDisconnectionCause lastDisconnectionReason = KnxLinking.TranscoderKNX.EDisconnectionCause.SOFT;
         private static void ETSDownloadingRunning(object sender, System.EventArgs e)
         {
 			if (!Desktop.Paused)

@@ -26,7 +26,7 @@ namespace Braroren.KeyTouch
                 base.Visible = value;
                 if (value)
                 {
-                    if (KeyTouchApplication.UserSettings.CurrentOrientation.ToString() == "Landscape")
+                    if (KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Landscape)
                     {
                         _currentOrientation.Text = KeyTouchApplication.Translation.GetText("UserSettings.Orientation.Current") +
                             " : " +

@@ -332,7 +332,7 @@ namespace Braroren.KeyTouch
                                     : _device.Name;
 
             _configLabel.ExpandableDescriptor.GraphContractWidth = ExpandableDescriptor.GraphContractWidth - 5;
-			_backgroundWidget.DrawInternal(gx);
+			en.DrawInternal(gx);
 					
 			if (KeyTouchApplication.ApplicationMode == ApplicationMode.Configuration)
 			{
@@ -421,7 +421,7 @@ namespace Braroren.KeyTouch
 					using(Graphics localGraphics = Graphics.FromImage(_bufferedBitmapContracted))
 					{
 						localGraphics.Clear(_clearColor);
-						_backgroundWidget.Draw(localGraphics);
+						en.Draw(localGraphics);
 						if (KeyTouchApplication.Desktop.DevicesListWidget.IsExpanded)
 						{
 							_image.Draw(localGraphics);
@@ -484,7 +484,7 @@ namespace Braroren.KeyTouch
 					using(Graphics localGraphics = Graphics.FromImage(_bufferedBitmapContractedConfiguration))
 					{
 						localGraphics.Clear(_clearColor);
-						_backgroundWidget.Draw(localGraphics);
+						en.Draw(localGraphics);
 						if (KeyTouchApplication.Desktop.DevicesListWidget.IsExpanded)
 						{
 							_image.Draw(localGraphics);

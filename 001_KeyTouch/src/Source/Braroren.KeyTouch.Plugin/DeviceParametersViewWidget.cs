@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using Braroren.KeyTouch.Kernel;
+// using Braroren.KeyTouch.Kernel;
 using System.Collections.Generic;
 
 namespace Braroren.KeyTouch

@@ -77,6 +77,14 @@ namespace Braroren.KeyTouch
 
     private void SerializeThis()
     {
+      try
+      {
+        using (Stream output_Stream = File.Create(KeyTouchApplication.SetupFilesDirectory + _fileName))
+        {
+          new BinaryFormatter().Serialize(output_Stream, this);
+        }
+      }
+      catch (Exception) { }
     }
 
     /// <summary>

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using System.Linq;
-using Braroren.KeyTouch.Img;
+// using Braroren.KeyTouch.Img;
 using KeyboardHook;
 
 namespace Braroren.KeyTouch
@@ -1090,7 +1090,7 @@ namespace Braroren.KeyTouch
 			Rectangle rectangle = new Rectangle(this._textbox.AbsoluteBounds.X, this._textbox.AbsoluteBounds.Y - 3, this._textbox.AbsoluteBounds.Width, this._textbox.AbsoluteBounds.Height);
 			if (this._textbox.AbsoluteBounds == Rectangle.Empty)
 			{
-				switch (base.StyleSheet.Config)
+				switch (StyleSheet.Config)
 				{
 				case ConfigurationType.FivePortrait:
 					rectangle = new Rectangle(21, 73, 230, 30);
@@ -1161,7 +1161,7 @@ namespace Braroren.KeyTouch
 		public void Show(Action callback, string text, bool isLimited)
 		{
 			this._callback = callback;
-			this._widgetFont = base.StyleSheet.Fonts.Arial15R;
+			this._widgetFont = StyleSheet.Fonts.Arial15R;
 			this._textbox.Text = text;
 			this.LastError = string.Empty;
 			if (!(base.Parent is PopupWidget))

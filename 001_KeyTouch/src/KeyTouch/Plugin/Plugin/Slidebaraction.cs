@@ -1,4 +1,4 @@
-using KeyTouch.Plugin;
+using Braroren.KeyTouch.Plugin;
 using System;
 using System.Xml;
 using System.Xml.Serialization;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
 using System.Threading;
-using KeyTouch.Plugin;
+using Braroren.KeyTouch.Plugin;
 
 namespace Braroren.KeyTouch
 {
@@ -54,9 +54,9 @@ namespace Braroren.KeyTouch
                                 try
                                 {
                                     // Erase the disk cache -------------------------
-                                    KeyTouch.Plugin.ResourceManager.RemoveAlphaImage(Path.Combine(Path.Combine(KeyTouchApplication.ApplicationDirectory, directoryName), fileName));
+                                    ResourceManager.RemoveAlphaImage(Path.Combine(Path.Combine(KeyTouchApplication.ApplicationDirectory, directoryName), fileName));
                                     Thread.Sleep(50);
-                                    KeyTouch.Plugin.ResourceManager.RemoveBitmap(Path.Combine(Path.Combine(KeyTouchApplication.ApplicationDirectory, directoryName), fileName));
+                                    ResourceManager.RemoveBitmap(Path.Combine(Path.Combine(KeyTouchApplication.ApplicationDirectory, directoryName), fileName));
                                     Thread.Sleep(50);
 
                                     // Erase the directory -------------------------

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Braroren.KeyTouch.Device;
+// using Braroren.KeyTouch.Device;
 
 namespace Braroren.KeyTouch
 {

@@ -37,7 +37,7 @@ namespace Braroren.KeyTouch.Plugin.New.TebisCatalog
                         {
                             if (pTebisCatelogReader.Name == "layout")
                             {
-                                var stateIndicatorLayout = new CStateIndicatorLayout().Initialize(pTebisCatelogReader);
+                                var stateIndicatorLayout = new CLabelLayout().Initialize(pTebisCatelogReader);
                                 this.StateIndicatorLayouts.Add(stateIndicatorLayout);
                             }
                         }

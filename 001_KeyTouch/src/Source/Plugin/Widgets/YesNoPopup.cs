@@ -58,7 +58,7 @@ namespace Braroren.KeyTouch
             int noBtnX = 0;
             int noBtnY = 0;
             System.Drawing.Size btnSize = ResourceManager.GetAlphaImageSize(KeyTouchApplication.SkinsDirectory + "topLight.png");
-            if (KeyTouchApplication.UserSettings.CurrentOrientation == Orientation.Portrait)
+            if (KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Portrait)
             {
                 yesBtnX = 205;
                 yesBtnY = 0;
@@ -89,7 +89,7 @@ namespace Braroren.KeyTouch
             _questionText.TranslationKey = questionTranslationKey;
             const int QuestionWidgetOffset = 10;
             _questionText.RelativeLocation = new System.Drawing.Point(QuestionWidgetOffset, QuestionWidgetOffset);
-            if (KeyTouchApplication.UserSettings.CurrentOrientation == Orientation.Portrait)
+            if (KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Portrait)
             {
                 _questionText.Width = Width - _yesBtn.Width - QuestionWidgetOffset;
                 _questionText.Height = Height - QuestionWidgetOffset * 2;

@@ -41,4 +41,21 @@ namespace Braroren.KeyTouch.Plugin.New.TebisCatalog
             return this;
         }
     }
+
+    /// <summary>
+    /// A value of a KNX parameter list (element "parameterKNXvalue" of a "list").
+    /// </summary>
+    public class CParameterKNXValue
+    {
+        public string Value { get; set; }
+        public string Label { get; set; }
+
+        public CParameterKNXValue Initialize(XmlReader pTebisCatelogReader)
+        {
+            this.Value = pTebisCatelogReader.GetAttribute("value");
+            this.Label = pTebisCatelogReader.GetAttribute("label");
+
+            return this;
+        }
+    }
 }

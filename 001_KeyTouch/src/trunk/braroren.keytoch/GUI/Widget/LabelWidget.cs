@@ -287,14 +287,14 @@ namespace Braroren.KeyTouch
             if (_descriptor.ShowOnExpandedMode)
             {
                 _expandedFont = new Font("Arial", _descriptor.ExpandedFontSize, (_descriptor.ExpandedFontIsBold ? FontStyle.Bold : FontStyle.Regular));
-                _expandedForeColor = Color.FromArgb(_descriptor.ExpandedFontColorR, _descriptor.ExpandedFontColorG, _descriptor.ExpandedFontColorB);
+                _expandedForeColor = Color.FromArgb((int)_descriptor.ExpandedFontColorR, (int)_descriptor.ExpandedFontColorG, (int)_descriptor.ExpandedFontColorB);
 
             }
 
             if (_descriptor.ShowOnContractedMode)
             {
                 _contractedFont = new Font("Arial", _descriptor.ContractedFontSize, (_descriptor.ContractedFontIsBold ? FontStyle.Bold : FontStyle.Regular));
-                _contractedForeColor = Color.FromArgb(_descriptor.ContractedFontColorR, _descriptor.ContractedFontColorG, _descriptor.ContractedFontColorB);
+                _contractedForeColor = Color.FromArgb((int)_descriptor.ContractedFontColorR, (int)_descriptor.ContractedFontColorG, (int)_descriptor.ContractedFontColorB);
             }
         }
 
