@@ -67,6 +67,10 @@ namespace Braroren.KeyTouch
 				string hisCulture = KeyTouchApplication.CurrentCulture.ToString();
 
 				temperature = hisCulture.StartsWith("en-") ? "--.-" : "--,-";
+				if (!string.IsNullOrEmpty(_lastTemperatureStateValue))
+				{
+					temperature = double.Parse(_lastTemperatureStateValue, System.Globalization.CultureInfo.GetCultureInfo("fr-FR")).ToString("F1", KeyTouchApplication.CurrentCulture);
+				}
 			} catch {
 				temperature = "--.-";
 			}
@@ -77,6 +81,10 @@ namespace Braroren.KeyTouch
 				     ((_temperatureDevice.Descriptor.Indicators[0] as ValueIndicatorDescriptor).Unit == "Temperature.Celsius") ||
 				     _temperatureDevice == null)) {
 					temperatureUnit = "°F";
+					if (!string.IsNullOrEmpty(_lastTemperatureStateValue))
+					{
+						temperature = ConvertionHelper.CelsiusToFahrenheit(float.Parse(temperature, KeyTouchApplication.CurrentCulture), KeyTouchApplication.CurrentCulture);
+					}
 				}
 			} catch {
 				temperatureUnit = "°C";

@@ -10,6 +10,17 @@ namespace KeyTouch.Tests
     /// </summary>
     public static class Panel
     {
+        /// <summary>
+        /// Stops the panel of the previous start as the ETS plug-in stops it (KeyTouchManager), so that its widgets and threads end.
+        /// </summary>
+        public static void Stop()
+        {
+            if (KeyTouchApplication.Desktop != null)
+            {
+                KeyTouchApplication.Dispose();
+            }
+        }
+
         public static string Start()
         {
             return Start(null);
@@ -21,7 +32,7 @@ namespace KeyTouch.Tests
             string dir = Path.Combine(Path.GetTempPath(), "panel" + Guid.NewGuid().ToString("N")) + "/";
             string setupFiles = dir + "SetupFiles/";
             Directory.CreateDirectory(setupFiles);
-            foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SetupFiles")))
+            foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ShippedSetupFiles")))
             {
                 File.Copy(file, setupFiles + Path.GetFileName(file));
             }
@@ -29,6 +40,7 @@ namespace KeyTouch.Tests
             {
                 prepare(setupFiles);
             }
+            Stop();
             KeyTouchApplication.PluginInitialization(dir);
             return setupFiles;
         }

@@ -94,7 +94,7 @@ namespace Braroren.KeyTouch
         {
             if (!String.IsNullOrEmpty(e.SelectedImage))
             {
-                Bitmap bmpDisplayedDeviceImage = new Bitmap(e.SelectedImage);
+                Bitmap bmpDisplayedDeviceImage = new Bitmap(new MemoryStream(File.ReadAllBytes(e.SelectedImage)));
                 string newFilename = Path.GetFileName(e.SelectedImage);
                 Size sizeImage = new Size(180, 180);
                 if (e.ScaleImage)
@@ -119,7 +119,7 @@ namespace Braroren.KeyTouch
                     }
                     else
                     {
-                        bmpDisplayedDeviceImage.Save(KeyTouchApplication.CustomDeviceImageDirectory + newFilename, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        using (Stream stream = File.Create(KeyTouchApplication.CustomDeviceImageDirectory + newFilename)) bmpDisplayedDeviceImage.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
                         ChangeDevicesImages(newFilename, KeyTouchApplication.Desktop.DevicesListWidget.SelectedDevice.DeviceID);
                     }
                 }

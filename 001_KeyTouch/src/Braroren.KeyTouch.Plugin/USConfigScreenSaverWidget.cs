@@ -290,7 +290,7 @@ namespace Braroren.KeyTouch
         private void GenerateAllImage(string selectedImage, string imageGeneratedName)
         {
             Bitmap bmp;
-            Bitmap bmpOrigin = new Bitmap(selectedImage);
+            Bitmap bmpOrigin = new Bitmap(new MemoryStream(File.ReadAllBytes(selectedImage)));
             string filename = Path.GetFileName(selectedImage);
             if (!Directory.Exists(KeyTouchApplication.CustomScreenSaverDirectory + "5L\\Expanded\\"))
             {
@@ -306,19 +306,19 @@ namespace Braroren.KeyTouch
             }
             Size size = new Size(420, 272);
             bmp = ResourceManager.ResizeBitmapWithScale(bmpOrigin, size);
-            bmp.Save(KeyTouchApplication.CustomScreenSaverDirectory + "5L\\" + imageGeneratedName, System.Drawing.Imaging.ImageFormat.Jpeg);
+            using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "5L\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
             bmp = ResourceManager.ResizeBitmap(bmpOrigin, size);
-            bmp.Save(KeyTouchApplication.CustomScreenSaverDirectory + "5L\\Expanded\\" + imageGeneratedName, System.Drawing.Imaging.ImageFormat.Jpeg);
+            using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "5L\\Expanded\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
             size = new Size(272, 380);
             bmp = ResourceManager.ResizeBitmapWithScale(bmpOrigin, size);
-            bmp.Save(KeyTouchApplication.CustomScreenSaverDirectory + "5P\\" + imageGeneratedName, System.Drawing.Imaging.ImageFormat.Jpeg);
+            using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "5P\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
             bmp = ResourceManager.ResizeBitmap(bmpOrigin, size);
-            bmp.Save(KeyTouchApplication.CustomScreenSaverDirectory + "5P\\Expanded\\" + imageGeneratedName, System.Drawing.Imaging.ImageFormat.Jpeg);
+            using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "5P\\Expanded\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
             size = new Size(800, 388);
             bmp = ResourceManager.ResizeBitmapWithScale(bmpOrigin, size);
-            bmp.Save(KeyTouchApplication.CustomScreenSaverDirectory + "8L\\" + imageGeneratedName, System.Drawing.Imaging.ImageFormat.Jpeg);
+            using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "8L\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
             bmp = ResourceManager.ResizeBitmap(bmpOrigin, size);
-            bmp.Save(KeyTouchApplication.CustomScreenSaverDirectory + "8L\\Expanded\\" + imageGeneratedName, System.Drawing.Imaging.ImageFormat.Jpeg);
+            using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "8L\\Expanded\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
 
             bmp.Dispose();
             bmpOrigin.Dispose();

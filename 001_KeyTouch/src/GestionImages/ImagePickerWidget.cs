@@ -66,7 +66,7 @@ namespace Braroren.KeyTouch
                 {
                     try
                     {
-                        var tmpBmp = new Bitmap(value);
+                        var tmpBmp = new Bitmap(new MemoryStream(File.ReadAllBytes(value)));
                         if (ScaleImage)
                         {
                             _imageToDraw = ResourceManager.ResizeBitmapWithScale(tmpBmp, _imageSize);
@@ -131,7 +131,7 @@ namespace Braroren.KeyTouch
                     {
                         try
                         {
-                            var tmpBmp = new Bitmap(newImagePath);
+                            var tmpBmp = new Bitmap(new MemoryStream(File.ReadAllBytes(newImagePath)));
                             if (ScaleImage)
                             {
                                 _imageToDraw = ResourceManager.ResizeBitmapWithScale(tmpBmp, _imageSize);
@@ -141,7 +141,7 @@ namespace Braroren.KeyTouch
                                 //Switch to expanded image if available
                                 if (Path.GetDirectoryName(newImagePath) == Path.GetDirectoryName(KeyTouchApplication.CustomScreenSaverDirectoryForDevice))
                                 {
-                                    tmpBmp = new Bitmap(KeyTouchApplication.CustomScreenSaverDirectoryForDevice + @"Expanded\" + Path.GetFileName(newImagePath));
+                                    tmpBmp = new Bitmap(new MemoryStream(File.ReadAllBytes(KeyTouchApplication.CustomScreenSaverDirectoryForDevice + @"Expanded\" + Path.GetFileName(newImagePath))));
                                 }
 
                                 _imageToDraw = ResourceManager.ResizeBitmap(tmpBmp, _imageSize);
@@ -316,15 +316,15 @@ namespace Braroren.KeyTouch
                     Bitmap tmpBmp;
                     if (Path.GetDirectoryName(_selectedImage) == Path.GetDirectoryName(KeyTouchApplication.CustomScreenSaverDirectoryForDevice))
                     {
-                        tmpBmp = new Bitmap(KeyTouchApplication.CustomScreenSaverDirectoryForDevice + @"Expanded\" + Path.GetFileName(_selectedImage));
+                        tmpBmp = new Bitmap(new MemoryStream(File.ReadAllBytes(KeyTouchApplication.CustomScreenSaverDirectoryForDevice + @"Expanded\" + Path.GetFileName(_selectedImage))));
                     }
                     else if (Path.GetDirectoryName(_selectedImage) == Path.GetDirectoryName(KeyTouchApplication.CustomWallpaperDirectoryForDevice))
                     {
-                        tmpBmp = new Bitmap(KeyTouchApplication.CustomWallpaperDirectoryForDevice + @"Expanded\" + Path.GetFileName(_selectedImage));
+                        tmpBmp = new Bitmap(new MemoryStream(File.ReadAllBytes(KeyTouchApplication.CustomWallpaperDirectoryForDevice + @"Expanded\" + Path.GetFileName(_selectedImage))));
                     }
                     else
                     {
-                        tmpBmp = new Bitmap(_selectedImage);
+                        tmpBmp = new Bitmap(new MemoryStream(File.ReadAllBytes(_selectedImage)));
                     }
 
                     _imageToDraw = ResourceManager.ResizeBitmap(tmpBmp, _imageSize);
@@ -354,7 +354,7 @@ namespace Braroren.KeyTouch
                 }
                 else
                 {
-                    var tmpBmp = new Bitmap(_selectedImage);
+                    var tmpBmp = new Bitmap(new MemoryStream(File.ReadAllBytes(_selectedImage)));
                     _imageToDraw = ResourceManager.ResizeBitmapWithScale(tmpBmp, _imageSize);
                     tmpBmp.Dispose();
                 }

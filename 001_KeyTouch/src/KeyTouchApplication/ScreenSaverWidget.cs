@@ -336,6 +336,8 @@ namespace Braroren.KeyTouch
 
 			if (e != null && !isScreensaverQA && KeyTouchApplication.UserSettings.TrivialCommand && KeyTouchApplication.UserSettings.TrivialCommandId != 0)
 			{
+				isScreensaverQA = true;
+				Refresh();
 				return;
 			}
 			ApplicationOrientation orientation = KeyTouchApplication.UserSettings.CurrentOrientation;
@@ -743,7 +745,7 @@ namespace Braroren.KeyTouch
 		{
 			if (File.Exists(KeyTouchApplication.CustomScreenSaverDirectory + KeyTouchApplication.UserSettings.ScreenSaverImage))
 			{
-				Bitmap img = new Bitmap(KeyTouchApplication.CustomScreenSaverDirectory + KeyTouchApplication.UserSettings.ScreenSaverImage);
+				Bitmap img = new Bitmap(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(KeyTouchApplication.CustomScreenSaverDirectory + KeyTouchApplication.UserSettings.ScreenSaverImage)));
 				if (KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Eight && img.Width != 800)
 				{
 					img.Dispose();

@@ -716,7 +716,7 @@ namespace Braroren.KeyTouch
         protected void Keyboard_Closed(object sender, PopupClosedEventArgs e)
         {
             KeyTouchApplication.Desktop.Keyboard.Closed -= Keyboard_Closed;
-            if (e.Result == PopupResult.Yes)
+            if (e.Result == PopupResult.OK)
             {
                 if (SecurityService.IsUserAuthorized(KeyTouchApplication.Desktop.Keyboard.Text))
                 {
@@ -1336,7 +1336,7 @@ namespace Braroren.KeyTouch
             {
 
                 bool bIsWallpaperScale = false;
-                Bitmap bitmap = new Bitmap(KeyTouchApplication.CustomWallpaperDirectory + Path.GetFileName(KeyTouchApplication.UserSettings.Background));
+                Bitmap bitmap = new Bitmap(new MemoryStream(File.ReadAllBytes(KeyTouchApplication.CustomWallpaperDirectory + Path.GetFileName(KeyTouchApplication.UserSettings.Background))));
                 int bitmapWidth = bitmap.Width;
                 bitmap.Dispose();
                 if (KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Eight && bitmapWidth != 800)

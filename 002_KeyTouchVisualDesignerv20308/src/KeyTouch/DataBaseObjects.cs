@@ -28,6 +28,7 @@ namespace KeyTouch
         public static readonly double s9 = 90; public static readonly double s10 = 95; public static readonly double s11 = 100;
         public static readonly double e1 = 20; public static readonly double e2 = 40; public static readonly double e3 = 60; 
         public static readonly double e4 = 80; public static readonly double e5 = 90; public static readonly double e6 = 100; 
+        public static readonly double StartPercent = e1; public static readonly double EndPercent = e2;     // ReadBinCfgFileFromConfigurator, between e1 and e2
 
         // Variables de type privé
         // Constantes
@@ -313,7 +314,7 @@ namespace KeyTouch
                     if (DeviceObject.Associations != null)
                     {
                         // Suppression des anciennes associations de groupe, puis création d'un nouveau lot
-                        for (int i = 1; i <= DeviceObject.Associations.Count; i++) { ((IAssociation)DeviceObject.Associations[i]).Delete(); }
+                        for (int i = DeviceObject.Associations.Count; i >= 1; i--) { ((IAssociation)DeviceObject.Associations[i]).Delete(); }
                         for (int i = 0; i < lGroupAddresses.Count; i++)
                         {
                             string[] Components = lGroupAddresses[i].Replace(" ", "").Split(new char[] { '/' });
@@ -368,7 +369,7 @@ namespace KeyTouch
                     if (DeviceObject.Associations != null)
                     {
                         // Suppression des anciennes associations de groupe, puis création d'un nouveau lot
-                        for (int i = 1; i <= DeviceObject.Associations.Count; i++) { ((IAssociation)DeviceObject.Associations[i]).Delete(); }
+                        for (int i = DeviceObject.Associations.Count; i >= 1; i--) { ((IAssociation)DeviceObject.Associations[i]).Delete(); }
                         for (int i = 0; i < lGroupAddresses.Count; i++)
                         {
                             string[] Components = lGroupAddresses[i].Replace(" ", "").Split(new char[] { '/' });
@@ -472,6 +473,7 @@ namespace KeyTouch
                     Array.Copy(
                         aData, (i - FirstMemoryParameterNumber) * 4 - (iStartAddress - START_ADDR_FOR_MEM) % 4,
                         temp4bValues, 0, 4 - (iStartAddress - START_ADDR_FOR_MEM) % 4);
+                    if (BitConverter.IsLittleEndian) { Array.Reverse(temp4bValues); } // toutes les valeurs int32 de la memoire du device sont big endian 
                     m_deviceParametersByParameterName[MEMORY + i].Value = BitConverter.ToInt32(temp4bValues, 0);
                     return true;
                 }

@@ -6,6 +6,7 @@ using System.IO.Compression;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Runtime.InteropServices;
 using KnxLinking;
+using KeyTouch;
 using System.Windows.Forms;
 
 namespace KeyTouchPlugInETS

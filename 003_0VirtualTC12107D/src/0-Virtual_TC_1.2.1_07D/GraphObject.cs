@@ -18,7 +18,10 @@ namespace KnxLinking
         DPT_6BYTES_TYPE = 0x0B,
         DPT_8BYTES_TYPE = 0x0C,
         DPT_10BYTES_TYPE = 0x0D,
-        DPT_14BYTES_TYPE = 0x0E	
+        DPT_14BYTES_TYPE = 0x0E,
+        // names the ETS plug-in (002) uses
+        Bit1 = 0, Bit2 = 1, Bit3 = 2, Bit4 = 3, Bit5 = 4, Bit6 = 5, Bit7 = 6,
+        Byte1 = 7, Byte2 = 8, Byte3 = 9, Byte4 = 10, Byte6 = 11, Byte8 = 12, Byte10 = 13, Byte14 = 14
     }
     public class GraphObject : IDisposable
     {
@@ -136,6 +139,7 @@ namespace KnxLinking
             Value = par_Value;
 
             Error = TranscoderKNX.theUniqueInstance.KC_AddKnxObject(AddressKnx, _ObjectTypeKnxFormat, ObjetDirection);
+            KnxBus.Bus.ObjectValue += ObjectValueEvtHandler;
     }
 
 
@@ -174,6 +178,7 @@ namespace KnxLinking
         }
         public void Dispose()
         {
+            KnxBus.Bus.ObjectValue -= ObjectValueEvtHandler;
             if (TranscoderKNX.theUniqueInstance.DeleteAllGroupsAddress)
             {
                 TranscoderKNX.theUniqueInstance.KC_RemoveKnxObjectLinks(_AddressKnx);

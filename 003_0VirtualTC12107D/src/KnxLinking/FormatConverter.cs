@@ -343,6 +343,7 @@ namespace KnxLinking
 					{
 						if (par_ParamValue != null && int.Parse(par_ParamValue) == 1)
 						{
+							par_ValueKnxFormat = (byte[])par_ValueKnxFormat.Clone(); // invert the read value, not the object's KNX value
 							if (par_ValueKnxFormat[0] == 1)
 							{
 								par_ValueKnxFormat[0] = 0;

@@ -258,7 +258,10 @@ namespace KnxLinking
 
         private void ConnectedEvtHandler()
         {
-            
+            if (UART_CONNECTED_EVT != null)
+            {
+                UART_CONNECTED_EVT(this, new EventArgs());
+            }
         }
 
         
@@ -406,6 +409,13 @@ namespace KnxLinking
 
             LibraryFilePath                 = par_WorkingDirectoryPath + par_LibraryFileName;
             ReadLibrary                     = new LibraryManager();
+
+            if (UARTSystemEvtAlreadysubscribed == false)
+            {
+                KnxBus.Bus.Connected        += ConnectedEvtHandler;
+                UARTSystemEvtAlreadysubscribed = true;
+            }
+            KnxBus.Bus.Start();
 
             if (ReadLibrary.CheckCrc() == false)
             {
@@ -788,7 +798,17 @@ namespace KnxLinking
 
         public bool AI_CreateGroupAddressXmlFileForUSBExportation()
         {
-            return false;
+            // one entry per KNX object of the graph devices; the virtual transcoder keeps no group address link (KC_RemoveKnxObjectLinks)
+            List<FilesManager.KnxGrpeAddress> GrpeAddressList = new List<FilesManager.KnxGrpeAddress>();
+            for (int GraphDeviceId = 0; GraphDeviceId < MAX_NUMBER_OF_GRAPHIC_DEVICES; GraphDeviceId++)
+            {
+                for (int idx = 0; (m_GraphDevice[GraphDeviceId] != null) && (idx < m_GraphDevice[GraphDeviceId].ObjectNumber); idx++)
+                {
+                    GraphObject TrObject = m_GraphDevice[GraphDeviceId].m_TrObject[idx];
+                    GrpeAddressList.Add(new FilesManager.KnxGrpeAddress { DeviceId = GraphDeviceId, ObjectId = TrObject.AddressKnx, ObjectDir = TrObject.ObjetDirection, ObjectEisType = TrObject.eisType, ObjectSize = TrObject.ObjectTypeFormat, ListOfGrpeAddress = new List<string>() });
+                }
+            }
+            return CfgFiles.CreateKnxObjectGroupeAddressXlmCfgFile(GrpeAddressList);
         }
 
         public void AC_GetSoftwareVersion(out string INTERFKNX_SfwVer, out string TRANSCODAGE_SfwVer)
@@ -1069,13 +1089,18 @@ namespace KnxLinking
             return "0.0.0";
         }
 
+        // the addressing (programming) mode of the KNX interface, which answers each change with the mode changed event
+        private bool m_AddressingMode;
+
         public bool GetAddressingMode()
         {
-            return false;
+            return m_AddressingMode;
         }
 
         public void SetAddressingMode(bool AddressingMode)
         {
+            m_AddressingMode = AddressingMode;
+            AddressingModeChangedEvtHandler(AddressingMode);
         }
 
         #region UC_2_Prepare_to_send_function
@@ -1140,6 +1165,7 @@ namespace KnxLinking
                 return;
             }
             int KnxObjectId     = m_GraphDevice[par_GraphDeviceId].m_TrObject[par_ObjectId].AddressKnx;
+            KnxBus.Bus.Write(KnxObjectId, m_GraphDevice[par_GraphDeviceId].m_TrObject[par_ObjectId].ValueKnxFormat);
         }
 
         #endregion

@@ -1115,6 +1115,12 @@ namespace Braroren.KeyTouch
         /// <returns>the new device, null if it could not be added</returns>
         public Device AddDevice(int deviceId, string category, string type)
         {
+            // the id the screen proposes (number of devices + 1) may be in use after a removal: the next free one is taken
+            while (_devices.Exists(d => d.DeviceId == deviceId))
+            {
+                deviceId++;
+            }
+
             if (!KeyTouchApplication.Com_AddDevice(category, type, deviceId))
             {
                 return null;
@@ -1327,14 +1333,15 @@ namespace Braroren.KeyTouch
         }
 
         /// <summary>
-        /// Factory reset: the default user settings, and the marker file that makes the next start
-        /// tell the user and remove the custom images no more used.
+        /// Factory reset: no user settings file and no KNX configuration, and the marker file that makes the next start
+        /// write the shipped user settings, tell the user and remove the custom images no more used.
         /// </summary>
         public void FactoryReset()
         {
-            FactoryResetLight();
+            KnxLinking.TranscoderKNX.theUniqueInstance.AI_DeleteXmlConfigFile();
             try
             {
+                File.Delete(KeyTouchApplication.SetupFilesDirectory + UserSettingsFileName);
                 File.Create(KeyTouchApplication.SetupFilesDirectory + FactoryResetName).Close();
             }
             catch (Exception e)

@@ -641,6 +641,8 @@ namespace Braroren.KeyTouch
 			_setupFilesDirectory = pathOfWorkingFileDirectory + "SetupFiles\\";
 			_usbDirectory = pathOfWorkingFileDirectory + "PlugInCustomImages\\";
             _customImagesDirectory = pathOfWorkingFileDirectory + "CustomImages\\";
+            _queueKNX.Dispose(); _queueKNX = new QueueManager();    // Dispose() stops the KNX command queues for good, and the ETS plug-in starts the panel again
+            _queueKNXTrivial.Dispose(); _queueKNXTrivial = new QueueManager(100, true);
 
             Initialize(InitializationMode.AppStart, InitErrorCode.None);
         }
@@ -804,9 +806,18 @@ namespace Braroren.KeyTouch
 
 		public static void Com_SendAction(CommandDescriptor command, int deviceid, bool synchronous)
 		{
+            if (synchronous)
+            {
+                TranscoderKNX.theUniqueInstance.AR_GraphDeviceCmd(deviceid, command.DpName, command.Value);
+            }
+            else
+            {
+                _queueKNX.Add(new CommandDescriptor(command.DpName, command.DpType, command.Name, command.Value), deviceid);
+            }
 		}
         public static void Com_SendActionTrivial(CommandDescriptor command, int deviceid, bool synchronous)
         {
+            _queueKNXTrivial.Add(command, deviceid);
         }
 
         /// <summary>
@@ -1094,7 +1105,7 @@ namespace Braroren.KeyTouch
                         if (!File.Exists(SetupFilesDirectory + UserSettings.UserSettingsFileArchName))
                         {
                             KeyTouchApplication.Log(SetupFilesDirectory + UserSettings.UserSettingsFileArchName);
-							FileStream fs = File.Create(SetupFilesDirectory + UserSettings.UserSettingsFileBinExtractName);							
+							FileStream fs = File.Create(SetupFilesDirectory + UserSettings.UserSettingsFileArchName);							
 							BinaryWriter bwarch = new BinaryWriter(fs);
 							bwarch.Write(UserSettingsBackup.UserSettingsBin);
 							bwarch.Flush();
@@ -1533,7 +1544,7 @@ namespace Braroren.KeyTouch
 
                 if (string.IsNullOrEmpty(_usbDirectory))
                 {
-                    _usbDirectory = @"C:\USBStorage\";
+                    _usbDirectory = Path.GetFullPath(@"C:\USBStorage\");
                 }
 
                 if (initErrorCode == InitErrorCode.InitBackUpContextError || initErrorCode == InitErrorCode.InitBackUpContextFactoryError)

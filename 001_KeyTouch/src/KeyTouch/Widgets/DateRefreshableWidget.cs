@@ -70,7 +70,7 @@ namespace Braroren.KeyTouch
 
         private void PrepareDraw(Graphics gx)
         {
-            DateTime now = DateTime.Now;
+            DateTime now = KeyTouchApplication.UserSettings.BSP_CurrentSystemDateTime;
 
             using (Font font = new Font("Arial", 10, FontStyle.Bold))
             {

@@ -60,9 +60,9 @@ namespace Braroren.KeyTouch
             btCleanScreen.MouseDown += delegate(object widget, CustomMouseEventArgs args)
             {
                 KeyTouchApplication.Desktop.ActivityWidget.Visible = false;
-                KeyTouchApplication.CleanScreenInProgress = true;
                 if (KeyTouchApplication.DebugMode)
                 {
+                    KeyTouchApplication.CleanScreenInProgress = true;
                     KeyTouchApplication.Desktop.UserSettings.SelectedWidgetIndex = 2;
                 }
                 else
@@ -186,11 +186,13 @@ namespace Braroren.KeyTouch
 
         protected void btConfigMode_MouseDown(object sender, CustomMouseEventArgs e)
         {
+            if (IsPasswordAsked(MenuSecure.ADVANCED)) return;
             KeyTouchApplication.Desktop.UserSettings.SelectedWidgetIndex = 3;
         }
 
         protected void btShutdown_MouseDown(object sender, CustomMouseEventArgs e)
         {
+            if (IsPasswordAsked(MenuSecure.SHUTDOWN)) return;
             DoShutDown();
         }
 
@@ -212,7 +214,18 @@ namespace Braroren.KeyTouch
 
         protected void btSettings_MouseDown(object sender, CustomMouseEventArgs e)
         {
+            if (IsPasswordAsked(MenuSecure.DISPLAY)) return;
             KeyTouchApplication.Desktop.UserSettings.SelectedWidgetIndex = 1;
+        }
+
+        /// <summary>
+        /// Asks the password (then Keyboard_Closed opens the menu) when the menu is protected.
+        /// </summary>
+        private bool IsPasswordAsked(MenuSecure menu)
+        {
+            _menu = menu;
+            if (SecurityService.IsSecure(menu)) _pwdPopup.Show();
+            return SecurityService.IsSecure(menu);
         }
 
         protected void PasswordPopup_Closed(object sender, PopupClosedEventArgs e)
@@ -227,7 +240,7 @@ namespace Braroren.KeyTouch
         protected void Keyboard_Closed(object sender, PopupClosedEventArgs e)
         {
             KeyTouchApplication.Desktop.Keyboard.Closed -= new EventHandler<PopupClosedEventArgs>(Keyboard_Closed);
-            if (e.Result == PopupResult.Yes)
+            if (e.Result == PopupResult.OK)
             {
                 // secured or not --> check password
                 if (SecurityService.IsUserAuthorized(KeyTouchApplication.Desktop.Keyboard.Text))

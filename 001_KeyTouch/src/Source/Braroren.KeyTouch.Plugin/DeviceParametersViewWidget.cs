@@ -282,7 +282,7 @@ namespace Braroren.KeyTouch
 
                 if (type.StartsWith("I"))
                 {
-                    foreach (ExpandableWidget widget in _device.Controls)
+                    foreach (ExpandableWidget widget in _device.Controls.FindAll(w => w is ExpandableWidget))
                     {
                         if (widget == null)
                             continue;
@@ -306,7 +306,7 @@ namespace Braroren.KeyTouch
                 {
                     if (KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Eight)
                     {
-                        foreach (ExpandableWidget widget in _device.Controls)
+                        foreach (ExpandableWidget widget in _device.Controls.FindAll(w => w is ExpandableWidget))
                         {
                             if (widget == null)
                                 continue;
@@ -327,7 +327,7 @@ namespace Braroren.KeyTouch
                     else
                     {
                         type = idWidget.Substring(idWidget.IndexOf(";") + 1);
-                        foreach (ExpandableWidget widget in _device.Controls)
+                        foreach (ExpandableWidget widget in _device.Controls.FindAll(w => w is ExpandableWidget))
                         {
                             if (widget == null)
                                 continue;

@@ -20,7 +20,7 @@ namespace Braroren.KeyTouch
 				{
 					string log4netConfigFile = "";
 					KeyTouchApplication.Log4Net = log4net.LogManager.GetLogger("Plugin");
-                    log4netConfigFile = KeyTouchApplication.ApplicationDirectory + "log4net.config";
+                    log4netConfigFile = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName) + @"\log4net.config";
                     if (KnxLinking.TranscoderKNX.Log4Net == null)
                     {
                         KnxLinking.TranscoderKNX.Log4Net = log4net.LogManager.GetLogger("TranscodageKNXPlugin");

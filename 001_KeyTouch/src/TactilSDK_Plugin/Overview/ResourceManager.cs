@@ -60,11 +60,11 @@ namespace Braroren.KeyTouch
                         {
                             if (File.Exists(KeyTouchApplication.CustomWallpaperDirectory + Path.GetFileName(key)))
                             {
-                                return new Bitmap(KeyTouchApplication.CustomWallpaperDirectory + Path.GetFileName(key));
+                                return new Bitmap(new MemoryStream(File.ReadAllBytes(KeyTouchApplication.CustomWallpaperDirectory + Path.GetFileName(key))));
                             }
                             else if (File.Exists(key))
                             {
-                                return new Bitmap(key);
+                                return new Bitmap(new MemoryStream(File.ReadAllBytes(key)));
                             }
                             else
                             {
@@ -75,11 +75,11 @@ namespace Braroren.KeyTouch
                         {
                             if (File.Exists(KeyTouchApplication.CustomDeviceImageDirectory + Path.GetFileName(key)))
                             {
-                                return new Bitmap(KeyTouchApplication.CustomDeviceImageDirectory + Path.GetFileName(key));
+                                return new Bitmap(new MemoryStream(File.ReadAllBytes(KeyTouchApplication.CustomDeviceImageDirectory + Path.GetFileName(key))));
                             }
                             else if (File.Exists(key))
                             {
-                                return new Bitmap(key);
+                                return new Bitmap(new MemoryStream(File.ReadAllBytes(key)));
                             }
                             else
                             {
@@ -88,7 +88,7 @@ namespace Braroren.KeyTouch
                         }
                         else if (File.Exists(key))
                         {
-                            return new Bitmap(key);
+                            return new Bitmap(new MemoryStream(File.ReadAllBytes(key)));
                         }
                         else
                         {

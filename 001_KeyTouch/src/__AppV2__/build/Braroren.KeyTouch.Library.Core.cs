@@ -22,12 +22,13 @@ namespace Braroren.KeyTouch
     private bool _backlightMode;
     private float _tempLocal = 37.0F;
     private DateTime _currentDateTime = DateTime.Now;
+    private TimeSpan _clockOffset;
     private string _infoBootLoader = string.Empty;
     private string _infoOS = string.Empty;
     private string _sensorFirmware = string.Empty;
     private string _serialNumber = string.Empty;
     private bool _dayLightAdjust;
-    private List<TimeZone> _timeZones = new List<TimeZone>();
+    private List<TimeZone> _timeZones = BoardClock.TimeZones();
     private TimeZone _timeZone = TimeZone.CurrentTimeZone;
     private bool _whiteLedStatus = true;
     private bool _USBHost = true;
@@ -41,6 +42,7 @@ namespace Braroren.KeyTouch
 
     public BSP()
     {
+      BoardPower.Start();
       if (File.Exists(KeyTouchApplication.SetupFilesDirectory + _fileName))
       {
         try
@@ -52,6 +54,7 @@ namespace Braroren.KeyTouch
           _backlightLevel = bsp._backlightLevel;
           this._backlightMode = bsp._backlightMode;
           this._currentDateTime = bsp._currentDateTime;
+          this._clockOffset = bsp._clockOffset;
           this._infoBootLoader = bsp._infoBootLoader;
           this._infoOS = bsp._infoOS;
           this._sensorFirmware = bsp._sensorFirmware;
@@ -62,6 +65,7 @@ namespace Braroren.KeyTouch
           this._timeZones = bsp._timeZones;
           this._whiteLedMode = bsp._whiteLedMode;
           this._whiteLedStatus = bsp._whiteLedStatus;
+          this._USBHost = bsp._USBHost;
           this._language = bsp._language;
           this._onZoneBorderline = bsp._onZoneBorderline;
           this._screenSaverZoneBorderline = bsp._screenSaverZoneBorderline;
@@ -151,10 +155,11 @@ namespace Braroren.KeyTouch
 
     public DateTime BSP_CurrentSystemDateTime
     {
-      get { return _currentDateTime; }
+      get { return BoardClock.LocalTime(_clockOffset, _timeZone, _dayLightAdjust); }
       set
       {
         _currentDateTime = value;
+        _clockOffset = BoardClock.ClockOffset(value, _timeZone, _dayLightAdjust);
         SerializeThis();
       }
     }

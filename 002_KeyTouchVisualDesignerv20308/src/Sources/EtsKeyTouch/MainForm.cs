@@ -558,9 +558,9 @@ namespace KeyTouchPlugInETS
 
         private void InitPlugInRessources()
         {
-            Image imOk = Image.FromFile(this.PlugInApplicationDatas + PlugIn_Rcs_OK_FileName);
+            Image imOk = Image.FromStream(new MemoryStream(File.ReadAllBytes(this.PlugInApplicationDatas + PlugIn_Rcs_OK_FileName)));
             im.Images.Add(OK_KeyName, imOk);
-            Image imWarning = Image.FromFile(this.PlugInApplicationDatas + PlugIn_Rcs_Warning_FileName);
+            Image imWarning = Image.FromStream(new MemoryStream(File.ReadAllBytes(this.PlugInApplicationDatas + PlugIn_Rcs_Warning_FileName)));
             im.Images.Add(Warning_KeyName, imWarning);
             treeView1.ImageList = im;
         }//InitPlugInRessources
@@ -617,7 +617,7 @@ namespace KeyTouchPlugInETS
 				try
 				{
 					treeView2.Nodes.Add(path[path.Length - 1]);
-					ti = Image.FromFile(WorkingLocalData + PlugInCustomImagesFileName + treeView2.Nodes[treeView2.Nodes.Count-1].Text);
+					ti = Image.FromStream(new MemoryStream(File.ReadAllBytes(WorkingLocalData + PlugInCustomImagesFileName + treeView2.Nodes[treeView2.Nodes.Count-1].Text)));
                     bi = ResizeBitmap(new Bitmap(ti), pictureBox2.Width, pictureBox2.Height);
 					ti.Dispose();
 					ti = null;
@@ -1243,7 +1243,7 @@ namespace KeyTouchPlugInETS
                         break;
                     case Keys.Up:
                     case Keys.Down:
-                        Image selectedImage = Image.FromFile(WorkingLocalData + PlugInCustomImagesFileName + treeView2.SelectedNode.Text);
+                        Image selectedImage = Image.FromStream(new MemoryStream(File.ReadAllBytes(WorkingLocalData + PlugInCustomImagesFileName + treeView2.SelectedNode.Text)));
                         pictureBox2.Image = ResizeBitmap(new Bitmap(selectedImage), pictureBox2.Width, pictureBox2.Height);
                         pictureBox3.Image = ResizeBitmap(new Bitmap(selectedImage), pictureBox3.Width, pictureBox3.Height);
                         selectedImage.Dispose();
@@ -1285,7 +1285,7 @@ namespace KeyTouchPlugInETS
                 }
                 treeView2.ContextMenuStrip = null;
                 treeView2.SelectedNode = nextNode;
-                Image selectedImage = Image.FromFile(WorkingLocalData + PlugInCustomImagesFileName + treeView2.SelectedNode.Text);
+                Image selectedImage = Image.FromStream(new MemoryStream(File.ReadAllBytes(WorkingLocalData + PlugInCustomImagesFileName + treeView2.SelectedNode.Text)));
                 pictureBox2.Image = ResizeBitmap(new Bitmap(selectedImage), pictureBox2.Width, pictureBox2.Height);
                 pictureBox3.Image = ResizeBitmap(new Bitmap(selectedImage), pictureBox3.Width, pictureBox3.Height);
                 selectedImage.Dispose();
@@ -1315,7 +1315,7 @@ namespace KeyTouchPlugInETS
                 else
                 {
                     treeView2.ContextMenuStrip = null;
-                    Image selectedImage = Image.FromFile(WorkingLocalData + PlugInCustomImagesFileName + treeView2.SelectedNode.Text);
+                    Image selectedImage = Image.FromStream(new MemoryStream(File.ReadAllBytes(WorkingLocalData + PlugInCustomImagesFileName + treeView2.SelectedNode.Text)));
                     pictureBox2.Image = ResizeBitmap(new Bitmap(selectedImage), pictureBox2.Width, pictureBox2.Height);
                     pictureBox3.Image = ResizeBitmap(new Bitmap(selectedImage), pictureBox3.Width, pictureBox3.Height);
                     selectedImage.Dispose();
@@ -1336,7 +1336,7 @@ namespace KeyTouchPlugInETS
             }
             else
             {
-                Image selectedImage = Image.FromFile(WorkingLocalData + PlugInCustomImagesFileName + treeView2.SelectedNode.Text);
+                Image selectedImage = Image.FromStream(new MemoryStream(File.ReadAllBytes(WorkingLocalData + PlugInCustomImagesFileName + treeView2.SelectedNode.Text)));
                 pictureBox2.Image = ResizeBitmap(new Bitmap(selectedImage), pictureBox2.Width, pictureBox2.Height);
                 pictureBox3.Image = ResizeBitmap(new Bitmap(selectedImage), pictureBox3.Width, pictureBox3.Height);
                 selectedImage.Dispose();
@@ -1753,7 +1753,7 @@ namespace KeyTouchPlugInETS
                         if (!File.Exists(WorkingLocalData + PlugInCustomImagesFileName + safeFileNames[i]))
                         {
                             File.Copy(fileNames[i], WorkingLocalData + PlugInCustomImagesFileName + safeFileNames[i]);
-                            Image copiedImage = Image.FromFile(WorkingLocalData + PlugInCustomImagesFileName + safeFileNames[i]);
+                            Image copiedImage = Image.FromStream(new MemoryStream(File.ReadAllBytes(WorkingLocalData + PlugInCustomImagesFileName + safeFileNames[i])));
                             copiedImage.Dispose();
                             if (treeView2.Nodes.Count == 0)
                             {
@@ -1771,7 +1771,7 @@ namespace KeyTouchPlugInETS
                                 treeView2.Focus();
                                 treeView2.TopNode = treeView2.Nodes[treeView2.Nodes.Count - 1];
                                 treeView2.SelectedNode = treeView2.Nodes[treeView2.Nodes.Count - 1];
-                                Image selectedImage = Image.FromFile(WorkingLocalData + PlugInCustomImagesFileName + treeView2.SelectedNode.Text);
+                                Image selectedImage = Image.FromStream(new MemoryStream(File.ReadAllBytes(WorkingLocalData + PlugInCustomImagesFileName + treeView2.SelectedNode.Text)));
                                 pictureBox2.Image = ResizeBitmap(new Bitmap(selectedImage), pictureBox2.Width, pictureBox2.Height);
                                 pictureBox3.Image = ResizeBitmap(new Bitmap(selectedImage), pictureBox3.Width, pictureBox3.Height);
                                 selectedImage.Dispose();

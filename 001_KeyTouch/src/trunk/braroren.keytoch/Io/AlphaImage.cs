@@ -46,7 +46,7 @@ namespace Braroren.KeyTouch
         public static AlphaImage CreateFromFile(string imageFileName)
         {
             AlphaImage ret = new AlphaImage();
-            ret.Image = new Bitmap(imageFileName);
+            ret.Image = new Bitmap(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(imageFileName)));
             ret._fileName = imageFileName;
             return ret;
         }

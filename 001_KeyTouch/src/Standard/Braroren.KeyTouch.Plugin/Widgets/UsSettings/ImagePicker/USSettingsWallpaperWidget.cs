@@ -132,7 +132,7 @@ namespace Braroren.KeyTouch
 
     private void ImagePicker_OnImageSelected(object sender, ImageSelectedEventArgs e)
     {
-      Bitmap bitmapModified = new Bitmap(e.SelectedImage);
+      Bitmap bitmapModified = new Bitmap(new MemoryStream(File.ReadAllBytes(e.SelectedImage)));
       string imageFileName = Path.GetFileName(e.SelectedImage);
       if (Path.GetDirectoryName(e.SelectedImage) + "\\" == KeyTouchApplication.UsbDirectory)
       {
@@ -272,7 +272,7 @@ namespace Braroren.KeyTouch
     private void GenerateAllImage(string selectedImage, string imageGeneratedName)
     {
       Bitmap bitmapModified;
-      Bitmap bitmapMemory = new Bitmap(selectedImage);
+      Bitmap bitmapMemory = new Bitmap(new MemoryStream(File.ReadAllBytes(selectedImage)));
       if (!Directory.Exists(KeyTouchApplication.CustomWallpaperDirectory + "5L\\Expanded\\"))
       {
         Directory.CreateDirectory(KeyTouchApplication.CustomWallpaperDirectory + "5L\\Expanded\\");
@@ -296,14 +296,14 @@ namespace Braroren.KeyTouch
       {
         blackFilter.Draw(
             gx, new Rectangle(0, 0, 480, 272));
-        bitmapModified.Save(KeyTouchApplication.CustomWallpaperDirectory + "5L\\" + imageGeneratedName, ImageFormat.Jpeg);
+        using (Stream stream = File.Create(KeyTouchApplication.CustomWallpaperDirectory + "5L\\" + imageGeneratedName)) bitmapModified.Save(stream, ImageFormat.Jpeg);
       }
       bitmapModified = ResourceManager.ResizeBitmap(bitmapMemory, panelSize);
       using (Graphics gx = Graphics.FromImage(bitmapModified))
       {
         blackFilter.Draw(
             gx, new Rectangle(0, 0, 480, 272));
-        bitmapModified.Save(KeyTouchApplication.CustomWallpaperDirectory + "5L\\Expanded\\" + imageGeneratedName, ImageFormat.Jpeg);
+        using (Stream stream = File.Create(KeyTouchApplication.CustomWallpaperDirectory + "5L\\Expanded\\" + imageGeneratedName)) bitmapModified.Save(stream, ImageFormat.Jpeg);
       }
 
       //5Portrait
@@ -314,14 +314,14 @@ namespace Braroren.KeyTouch
       {
         blackFilter.Draw(
             gx, new Rectangle(0, 0, 272, 480));
-        bitmapModified.Save(KeyTouchApplication.CustomWallpaperDirectory + "5P\\" + imageGeneratedName, ImageFormat.Jpeg);
+        using (Stream stream = File.Create(KeyTouchApplication.CustomWallpaperDirectory + "5P\\" + imageGeneratedName)) bitmapModified.Save(stream, ImageFormat.Jpeg);
       }
       bitmapModified = ResourceManager.ResizeBitmap(bitmapMemory, panelSize);
       using (Graphics gx = Graphics.FromImage(bitmapModified))
       {
         blackFilter.Draw(
             gx, new Rectangle(0, 0, 272, 480));
-        bitmapModified.Save(KeyTouchApplication.CustomWallpaperDirectory + "5P\\Expanded\\" + imageGeneratedName, ImageFormat.Jpeg);
+        using (Stream stream = File.Create(KeyTouchApplication.CustomWallpaperDirectory + "5P\\Expanded\\" + imageGeneratedName)) bitmapModified.Save(stream, ImageFormat.Jpeg);
       }
 
       //8Landscape
@@ -333,14 +333,14 @@ namespace Braroren.KeyTouch
       {
         blackFilter.Draw(
             gx, new Rectangle(0, 0, 800, 480));
-        bitmapModified.Save(KeyTouchApplication.CustomWallpaperDirectory + "8L\\" + imageGeneratedName, ImageFormat.Jpeg);
+        using (Stream stream = File.Create(KeyTouchApplication.CustomWallpaperDirectory + "8L\\" + imageGeneratedName)) bitmapModified.Save(stream, ImageFormat.Jpeg);
       }
       bitmapModified = ResourceManager.ResizeBitmap(bitmapMemory, panelSize);
       using (Graphics gx = Graphics.FromImage(bitmapModified))
       {
         blackFilter.Draw(
             gx, new Rectangle(0, 0, 800, 480));
-        bitmapModified.Save(KeyTouchApplication.CustomWallpaperDirectory + "8L\\Expanded\\" + imageGeneratedName, ImageFormat.Jpeg);
+        using (Stream stream = File.Create(KeyTouchApplication.CustomWallpaperDirectory + "8L\\Expanded\\" + imageGeneratedName)) bitmapModified.Save(stream, ImageFormat.Jpeg);
       }
 
       bitmapModified.Dispose();

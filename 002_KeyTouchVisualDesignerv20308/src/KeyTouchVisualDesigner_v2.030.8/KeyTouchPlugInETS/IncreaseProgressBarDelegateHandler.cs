@@ -1,0 +1,5 @@
+namespace KeyTouchPlugInETS
+{
+    /// <summary>Moves a progress bar to value (LoadingWidget).</summary>
+    internal delegate void IncreaseProgressBarDelegateHandler(int value);
+}
