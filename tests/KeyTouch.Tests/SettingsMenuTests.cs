@@ -72,7 +72,7 @@ namespace KeyTouch.Tests
 
         static void LeaveMenu()
         {
-            while (Desktop.ShowUserSettings)
+            for (int i = 0; i < 20 && Desktop.ShowUserSettings; i++)
             {
                 Desktop.Header.PressBack();
             }
@@ -139,7 +139,7 @@ namespace KeyTouch.Tests
             Widget displayOff = Desktop.UserSettings.SelectedWidget.Controls[3];
             Desktop.UserSettings.RaiseOnMouseDown(new CustomMouseEventArgs(displayOff.AbsoluteBounds.X + 5, displayOff.AbsoluteBounds.Y + 5));
             PopupWidget countdown = Assert.IsType<TimerPopUp>(Desktop.Popup);
-            while (Desktop.Popup != null)
+            for (int i = 0; i < 100 && Desktop.Popup != null; i++)
             {
                 Call(countdown, "Timer_Tick", null, EventArgs.Empty);
             }
@@ -201,7 +201,7 @@ namespace KeyTouch.Tests
             Press(timers, "IncDisplayOff_MouseDown");
             Press(timers, "IncDisplayOff_MouseDown");
             Press(timers, "IncDisplayOff_MouseDown");
-            while ((int)Field(timers, "_outTrivial") != 10)
+            for (int i = 0; i < 100 && (int)Field(timers, "_outTrivial") != 10; i++)
             {
                 Press(timers, "IncOutTrivial_MouseDown");
             }
