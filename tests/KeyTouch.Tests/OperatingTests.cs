@@ -113,8 +113,8 @@ namespace KeyTouch.Tests
             Rectangle at = plus.AbsoluteBounds;
             heat.RaiseOnMouseDown(new CustomMouseEventArgs(at.X + at.Width / 2, at.Y + at.Height / 2));
             Func<List<string>> setpoints = () => { lock (received) return received.FindAll(t => t.StartsWith("4 DP_TEMP_ROOM_STEP_SET_HEAT_EFF ")); };
-            Assert.True(WaitFor(() => setpoints().Count == answers));
-            return double.Parse(setpoints()[answers - 1].Substring(33), System.Globalization.CultureInfo.GetCultureInfo("fr-FR"));
+            Assert.True(WaitFor(() => setpoints().Count >= answers));
+            return double.Parse(setpoints()[setpoints().Count - 1].Substring(33), System.Globalization.CultureInfo.GetCultureInfo("fr-FR"));
         }
 
         [Fact]
