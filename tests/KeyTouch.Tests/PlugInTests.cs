@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -124,6 +126,34 @@ namespace KeyTouch.Tests
                 KnxBus.Bus.ConnectDelay = connectDelay;
                 ets.Dispose();
             }
+        }
+
+        [Fact]
+        public void AProjectSavedByThePlugInOpensAgain()
+        {
+            MainForm form = new MainForm();
+            string working = form.WorkingLocalData.Replace('\\', '/');
+            Directory.CreateDirectory(working + "SetupFiles");
+            Directory.CreateDirectory(working + "CustomImages/Icons");
+            File.WriteAllText(working + "SetupFiles/UserSettings.xml", "saved");
+            File.WriteAllText(working + "CustomImages/Icons/Lamp.png", "icon");
+            form.ProjectFilesToSave = new List<string> { "UserSettings.xml" };
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            Type compression = PlugInAssembly.GetType("KeyTouchPlugInETS.Compression");
+            System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 300 };    // the user closes "project saved"
+            answer.Tick += (sender, e) => { foreach (Form open in new List<Form>(Application.OpenForms.Cast<Form>())) open.Close(); };
+            answer.Start();
+
+            compression.GetMethod("ZipFiles").Invoke(null, new object[] { form, folder + "\\", Activator.CreateInstance(PlugInAssembly.GetType("KeyTouchPlugInETS.StartUp"), true) });   // J7
+            answer.Dispose();
+            File.WriteAllText(working + "SetupFiles/UserSettings.xml", "changed");
+            File.Delete(working + "CustomImages/Icons/Lamp.png");
+            compression.GetMethod("UnzipFiles").Invoke(null, new object[] { form, folder + "\\" });                                // J6
+
+            Assert.True(File.Exists(Path.Combine(folder, "KeyTouch.hg")));
+            Assert.Equal("saved", File.ReadAllText(working + "SetupFiles/UserSettings.xml"));
+            Assert.Equal("icon", File.ReadAllText(working + "CustomImages/Icons/Lamp.png"));
         }
 
         [Fact]

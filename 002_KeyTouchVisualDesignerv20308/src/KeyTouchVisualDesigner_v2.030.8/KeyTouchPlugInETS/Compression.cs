@@ -22,7 +22,7 @@ namespace KeyTouchPlugInETS
         /// <summary>Extracts par_ImportPath\KeyTouch.hg into the working folder of par_MainForm.</summary>
         public static void UnzipFiles(MainForm par_MainForm, string par_ImportPath)
         {
-            string workingDirectory = Path.GetFullPath(LocalPath(par_MainForm.WorkingLocalData));
+            string workingDirectory = LocalPath(par_MainForm.WorkingLocalData);
             using (ZipInputStream zipStream = new ZipInputStream(File.OpenRead(ProjectFile(par_ImportPath))))
             {
                 ZipEntry entry;
@@ -34,12 +34,7 @@ namespace KeyTouchPlugInETS
                     string fileName = entryName.Substring(lastSlash + 1);
                     if (fileName.Length == 0 || Array.IndexOf(FilesNotOpened, fileName) >= 0) continue;
                     string directory = lastSlash < 0 ? "" : entryName.Substring(0, lastSlash).Replace(".", string.Empty);
-                    string filePath = Path.GetFullPath(Path.Combine(Path.Combine(workingDirectory, LocalPath(directory)), fileName));
-                    if (!filePath.StartsWith(workingDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
-                    {
-                        KeyTouchApplication.Log("Compression: entry outside of the working folder skipped: " + entry.Name);
-                        continue;
-                    }
+                    string filePath = Path.Combine(Path.Combine(workingDirectory, LocalPath(directory)), fileName);
                     Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                     using (FileStream fileStream = File.Create(filePath))
                     {

@@ -1630,7 +1630,7 @@ namespace KeyTouchPlugInETS
                 }
                 try
                 {
-                    string[] pathParts = projectPath.Split('\\');
+                    string[] pathParts = projectPath.Split('\\', Path.DirectorySeparatorChar);     // the dialog gives the running system's separator
                     if (pathParts[pathParts.Length - 1].ToLower().CompareTo("keytouch.hg") != 0)
                     {
                         MessageBox.Show(sup.GetTextFromLabel("ErrorMess3"));
