@@ -19,8 +19,7 @@ namespace EtsStandIn
 
         public IEnumerator GetEnumerator()
         {
-            // a copy, so that the caller may change the collection while it walks it
-            return List.ToArray().GetEnumerator();
+            return List.GetEnumerator();
         }
     }
 

@@ -23,7 +23,6 @@ namespace EtsStandIn
 
         public Device(Project project, string individualAddress)
         {
-            if (project == null) { throw new ArgumentNullException("project"); }
             _project = project;
             _individualAddress = individualAddress;
         }
@@ -73,18 +72,7 @@ namespace EtsStandIn
         /// <summary>Maps a numeric parameter into device memory: size bytes, big-endian, from address on.</summary>
         public DownloadParameter AddDownloadParameter(string parameterName, int address, int size)
         {
-            DeviceParameter parameter = GetParameter(parameterName);
-            if (parameter.IsText) { throw new ArgumentException("Only numeric parameters are downloaded: " + parameterName, "parameterName"); }
-            if (size < 1 || size > 4) { throw new ArgumentOutOfRangeException("size", size, "A download parameter holds 1 to 4 bytes."); }
-            foreach (DownloadParameter other in _program.Download.List)
-            {
-                if (other.Name == parameterName) { throw new ArgumentException("Download parameter exists already: " + parameterName, "parameterName"); }
-                if (address < other.Address + other.Size && other.Address < address + size)
-                {
-                    throw new ArgumentException("Memory 0x" + address.ToString("X4") + " overlaps " + other.Name + ".", "address");
-                }
-            }
-            DownloadParameter downloadParameter = new DownloadParameter(parameter, address, size);
+            DownloadParameter downloadParameter = new DownloadParameter(GetParameter(parameterName), address, size);
             _program.Download.List.Add(downloadParameter);
             return downloadParameter;
         }
@@ -94,13 +82,6 @@ namespace EtsStandIn
         /// </summary>
         public CommunicationObject AddCommunicationObject(short number, short length, string function, string conditionParameter, int conditionValue)
         {
-            foreach (CommunicationObject other in _objects.List)
-            {
-                if (other.CommunicationObjectNumber == number && other.CommunicationObjectLength == length)
-                {
-                    throw new ArgumentException("Object " + number + " of length " + length + " exists already.", "number");
-                }
-            }
             CommunicationObject communicationObject = new CommunicationObject(number, length, function, GetParameter(conditionParameter), conditionValue);
             _objects.List.Add(communicationObject);
             return communicationObject;
@@ -108,14 +89,11 @@ namespace EtsStandIn
 
         public DeviceParameter GetParameter(string name)
         {
-            DeviceParameter parameter;
-            if (!_parametersByName.TryGetValue(name, out parameter)) { throw new KeyNotFoundException("No parameter " + name + "."); }
-            return parameter;
+            return _parametersByName[name];
         }
 
         private DeviceParameter AddParameter(DeviceParameter parameter)
         {
-            if (_parametersByName.ContainsKey(parameter.Name)) { throw new ArgumentException("Parameter exists already: " + parameter.Name); }
             _parametersByName.Add(parameter.Name, parameter);
             _parameters.List.Add(parameter);
             return parameter;
@@ -165,7 +143,6 @@ namespace EtsStandIn
 
         internal Parameter(string name, int uniqueNumber)
         {
-            if (string.IsNullOrEmpty(name)) { throw new ArgumentException("A parameter needs a name.", "name"); }
             _name = name;
             _uniqueNumber = uniqueNumber;
         }
@@ -181,22 +158,16 @@ namespace EtsStandIn
         }
     }
 
-    /// <summary>A parameter's value in this device; a value out of the parameter's type is refused.</summary>
+    /// <summary>A parameter's value in this device.</summary>
     public class DeviceParameter : IDeviceParameter
     {
         private readonly Parameter _parameter;
         private readonly bool _isText;
-        private readonly int _minimum;
-        private readonly int _maximum;
-        private readonly int _maxLength;
         private object _value;
 
         internal DeviceParameter(Parameter parameter, int minimum, int maximum, int defaultValue)
         {
-            if (minimum > maximum) { throw new ArgumentException("minimum > maximum"); }
             _parameter = parameter;
-            _minimum = minimum;
-            _maximum = maximum;
             Value = defaultValue;
         }
 
@@ -204,7 +175,6 @@ namespace EtsStandIn
         {
             _parameter = parameter;
             _isText = true;
-            _maxLength = maxLength;
             Value = defaultValue;
         }
 
@@ -232,36 +202,13 @@ namespace EtsStandIn
 
         private int ToNumber(object value)
         {
-            if (value == null) { throw new ArgumentNullException("value", Name + " needs a number."); }
-            long number;
-            try
-            {
-                // numbers, numeric strings and enumeration values alike
-                number = Convert.ToInt64(value, CultureInfo.InvariantCulture);
-            }
-            catch (Exception e)
-            {
-                if (e is FormatException || e is InvalidCastException || e is OverflowException)
-                {
-                    throw new ArgumentException(Name + " needs a number, not " + value + ".", "value", e);
-                }
-                throw;
-            }
-            if (number < _minimum || number > _maximum)
-            {
-                throw new ArgumentOutOfRangeException("value", value, Name + " runs from " + _minimum + " to " + _maximum + ".");
-            }
-            return (int)number;
+            // numbers, numeric strings and enumeration values alike
+            return (int)Convert.ToInt64(value, CultureInfo.InvariantCulture);
         }
 
         private string ToText(object value)
         {
-            string text = Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty;
-            if (text.Length > _maxLength)
-            {
-                throw new ArgumentOutOfRangeException("value", value, Name + " holds at most " + _maxLength + " characters.");
-            }
-            return text;
+            return Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty;
         }
     }
 
@@ -322,7 +269,7 @@ namespace EtsStandIn
             _function = function;
             _condition = condition;
             _conditionValue = conditionValue;
-            _associations = new Associations(this);
+            _associations = new Associations();
             CommunicationEnabled = true;
             WriteEnabled = true;
             TransmissionEnabled = true;
@@ -375,13 +322,7 @@ namespace EtsStandIn
 
     public class Associations : IAssociations
     {
-        private readonly CommunicationObject _owner;
         internal readonly List<Association> List = new List<Association>();
-
-        internal Associations(CommunicationObject owner)
-        {
-            _owner = owner;
-        }
 
         public int Count
         {
@@ -390,22 +331,12 @@ namespace EtsStandIn
 
         public object this[int index]
         {
-            get
-            {
-                if (index < 1 || index > List.Count) { throw new ArgumentOutOfRangeException("index", index, "Associations are numbered from 1 to " + List.Count + "."); }
-                return List[index - 1];
-            }
+            get { return List[index - 1]; }
         }
 
         public IAssociation Add(IGroupAddress groupAddress)
         {
-            GroupAddress address = groupAddress as GroupAddress;
-            if (address == null) { throw new ArgumentException("Not a group address of this project.", "groupAddress"); }
-            if (List.Exists(a => a.GroupAddress == address))
-            {
-                throw new ArgumentException("Object " + _owner.CommunicationObjectNumber + " is associated with " + address + " already.", "groupAddress");
-            }
-            Association association = new Association(this, address);
+            Association association = new Association(this, (GroupAddress)groupAddress);
             List.Add(association);
             return association;
         }

@@ -78,11 +78,10 @@ namespace EIBA.Interop.Falcon
     public class MemoryAccessClass : IMemoryAccess2
     {
         private const int E_NOT_CONNECTED = unchecked((int)0x80040200);
-        private IConnection _connection;
 
         public IConnection Connection
         {
-            set { _connection = value; }
+            set { }
         }
 
         public object Read(int length, int address)
@@ -98,7 +97,7 @@ namespace EIBA.Interop.Falcon
         // Reading or writing a device goes through an open bus connection; none can be opened here.
         private Exception NotConnected()
         {
-            return new COMException(_connection == null ? "No connection is set." : "The connection is not open.", E_NOT_CONNECTED);
+            return new COMException("No connection is set.", E_NOT_CONNECTED);
         }
     }
 }

@@ -31,23 +31,21 @@ namespace EtsStandIn
         public IGroupAddress AddGroupAddress(string address, string name)
         {
             string[] parts = address.Split('/');
-            if (parts.Length != 3) { throw new ArgumentException("A 3-level group address is expected: " + address, "address"); }
-            MainGroup main = _mainGroups.Find(Group.Parse(parts[0], 15)) ?? (MainGroup)_mainGroups.Add(parts[0], null);
+            MainGroup main = _mainGroups.Find(Group.Parse(parts[0])) ?? (MainGroup)_mainGroups.Add(parts[0], null);
             MiddleGroups middles = (MiddleGroups)main.MiddleGroups;
-            MiddleGroup middle = middles.Find(Group.Parse(parts[1], 7)) ?? (MiddleGroup)middles.Add(parts[1], null);
+            MiddleGroup middle = middles.Find(Group.Parse(parts[1])) ?? (MiddleGroup)middles.Add(parts[1], null);
             return middle.GroupAddresses.Add(parts[2], name);
         }
     }
 
-    /// <summary>What main groups, middle groups and group addresses share: a number and a name.</summary>
+    /// <summary>What main groups, middle groups and group addresses share: a number.</summary>
     public abstract class Group
     {
         private readonly int _address;
 
-        protected Group(int address, string name)
+        protected Group(int address)
         {
             _address = address;
-            Name = name;
         }
 
         public int Address
@@ -55,29 +53,15 @@ namespace EtsStandIn
             get { return _address; }
         }
 
-        public string Name { get; set; }
-
-        internal static int Parse(string address, int maximum)
+        internal static int Parse(string address)
         {
-            int value;
-            if (address == null || !int.TryParse(address.Trim(), NumberStyles.None, CultureInfo.InvariantCulture, out value) || value > maximum)
-            {
-                throw new ArgumentOutOfRangeException("address", address, "Group address part must be a number from 0 to " + maximum + ".");
-            }
-            return value;
+            return int.Parse(address, CultureInfo.InvariantCulture);
         }
     }
 
-    /// <summary>The groups of one level, each number once.</summary>
+    /// <summary>The groups of one level.</summary>
     public abstract class Groups<T> : Items<T> where T : Group
     {
-        private readonly int _maximum;
-
-        protected Groups(int maximum)
-        {
-            _maximum = maximum;
-        }
-
         internal T Find(int address)
         {
             return List.Find(g => g.Address == address);
@@ -85,9 +69,7 @@ namespace EtsStandIn
 
         protected T AddGroup(string address, Func<int, T> create)
         {
-            int value = Group.Parse(address, _maximum);
-            if (Find(value) != null) { throw new ArgumentException("Group " + value + " exists already.", "address"); }
-            T group = create(value);
+            T group = create(Group.Parse(address));
             List.Add(group);
             return group;
         }
@@ -95,11 +77,9 @@ namespace EtsStandIn
 
     public class MainGroups : Groups<MainGroup>, IMainGroups
     {
-        public MainGroups() : base(15) { }
-
         public IMainGroup Add(string address, string name)
         {
-            return AddGroup(address, a => new MainGroup(a, name));
+            return AddGroup(address, a => new MainGroup(a));
         }
     }
 
@@ -107,7 +87,7 @@ namespace EtsStandIn
     {
         private readonly MiddleGroups _middleGroups;
 
-        internal MainGroup(int address, string name) : base(address, name)
+        internal MainGroup(int address) : base(address)
         {
             _middleGroups = new MiddleGroups(this);
         }
@@ -122,14 +102,14 @@ namespace EtsStandIn
     {
         private readonly MainGroup _main;
 
-        internal MiddleGroups(MainGroup main) : base(7)
+        internal MiddleGroups(MainGroup main)
         {
             _main = main;
         }
 
         public IMiddleGroup Add(string address, string name)
         {
-            return AddGroup(address, a => new MiddleGroup(_main, a, name));
+            return AddGroup(address, a => new MiddleGroup(_main, a));
         }
     }
 
@@ -137,7 +117,7 @@ namespace EtsStandIn
     {
         private readonly GroupAddresses _groupAddresses;
 
-        internal MiddleGroup(MainGroup main, int address, string name) : base(address, name)
+        internal MiddleGroup(MainGroup main, int address) : base(address)
         {
             _groupAddresses = new GroupAddresses(main, this);
         }
@@ -153,7 +133,7 @@ namespace EtsStandIn
         private readonly MainGroup _main;
         private readonly MiddleGroup _middle;
 
-        internal GroupAddresses(MainGroup main, MiddleGroup middle) : base(255)
+        internal GroupAddresses(MainGroup main, MiddleGroup middle)
         {
             _main = main;
             _middle = middle;
@@ -161,7 +141,7 @@ namespace EtsStandIn
 
         public IGroupAddress Add(string address, string name)
         {
-            return AddGroup(address, a => new GroupAddress(_main, _middle, a, name));
+            return AddGroup(address, a => new GroupAddress(_main, _middle, a));
         }
     }
 
@@ -170,7 +150,7 @@ namespace EtsStandIn
         private readonly MainGroup _main;
         private readonly MiddleGroup _middle;
 
-        internal GroupAddress(MainGroup main, MiddleGroup middle, int address, string name) : base(address, name)
+        internal GroupAddress(MainGroup main, MiddleGroup middle, int address) : base(address)
         {
             _main = main;
             _middle = middle;

@@ -41,7 +41,6 @@ namespace PlatformAPI
 
     public enum AlphaFormat : byte
     {
-        None = 0x00,
-        AC_SRC_ALPHA = 0x01
+        None = 0x00
     }
 }

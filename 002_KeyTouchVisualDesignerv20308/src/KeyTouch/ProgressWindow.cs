@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using System.Windows.Forms;
 
 namespace KeyTouch
@@ -15,7 +14,6 @@ namespace KeyTouch
         public string titleRoot;
 
         private int percentToShow = 0;
-        private int percentShown = -1;
         private ProgressBar progressBar1;
 
         public ProgressWindow()
@@ -26,25 +24,14 @@ namespace KeyTouch
         /// <summary>Moves the bar to percent (0..100); may be called from any thread.</summary>
         public void StepTo(int percent)
         {
-            percent = Math.Max(0, Math.Min(100, percent));
-            if (Interlocked.Exchange(ref percentToShow, percent) == percent) return;
-            if (!IsHandleCreated) return;       // shown as soon as the window is
-            try
-            {
-                BeginInvoke(new MethodInvoker(ShowPercent));
-            }
-            catch (InvalidOperationException)
-            {   // the window is closing
-            }
+            percentToShow = percent;
+            if (IsHandleCreated) BeginInvoke(new MethodInvoker(ShowPercent));     // else shown as soon as the window is
         }//StepTo
 
         private void ShowPercent()
         {
-            int percent = percentToShow;
-            if (percent == percentShown) return;
-            percentShown = percent;
-            progressBar1.Value = percent;
-            Text = string.Format("{0} {1} %", titleRoot, percent);
+            progressBar1.Value = percentToShow;
+            Text = string.Format("{0} {1} %", titleRoot, percentToShow);
         }//ShowPercent
 
         protected override void OnShown(EventArgs e)

@@ -798,17 +798,8 @@ namespace KnxLinking
 
         public bool AI_CreateGroupAddressXmlFileForUSBExportation()
         {
-            // one entry per KNX object of the graph devices; the virtual transcoder keeps no group address link (KC_RemoveKnxObjectLinks)
-            List<FilesManager.KnxGrpeAddress> GrpeAddressList = new List<FilesManager.KnxGrpeAddress>();
-            for (int GraphDeviceId = 0; GraphDeviceId < MAX_NUMBER_OF_GRAPHIC_DEVICES; GraphDeviceId++)
-            {
-                for (int idx = 0; (m_GraphDevice[GraphDeviceId] != null) && (idx < m_GraphDevice[GraphDeviceId].ObjectNumber); idx++)
-                {
-                    GraphObject TrObject = m_GraphDevice[GraphDeviceId].m_TrObject[idx];
-                    GrpeAddressList.Add(new FilesManager.KnxGrpeAddress { DeviceId = GraphDeviceId, ObjectId = TrObject.AddressKnx, ObjectDir = TrObject.ObjetDirection, ObjectEisType = TrObject.eisType, ObjectSize = TrObject.ObjectTypeFormat, ListOfGrpeAddress = new List<string>() });
-                }
-            }
-            return CfgFiles.CreateKnxObjectGroupeAddressXlmCfgFile(GrpeAddressList);
+            // the group addresses of the KNX objects, as the transcoder loaded them (none before a USB initialisation)
+            return CfgFiles.CreateKnxObjectGroupeAddressXlmCfgFile(CfgFiles.m_KnxGrpeAddress ?? new List<FilesManager.KnxGrpeAddress>());
         }
 
         public void AC_GetSoftwareVersion(out string INTERFKNX_SfwVer, out string TRANSCODAGE_SfwVer)

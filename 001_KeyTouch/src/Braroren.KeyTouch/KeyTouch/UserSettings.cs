@@ -45,18 +45,12 @@ namespace Braroren.KeyTouch
         private const int DefaultPagesNumber = 5;
 
         /// <summary>
-        /// Master attributes kept as one character in the binary file (with the enumeration they hold, or null for a number).
+        /// Master attributes kept as one character in the binary file (numbers; enumerations as their numbers).
         /// </summary>
         private static readonly string[] _binaryValueAttributes = new string[]
         {
             "currentResolution", "currentOrientation", "dateFormat", "timeFormat", "screenSaverMode", "temperatureUnit",
             "screenSaverOutTimer", "screenSaverTimerDisplayOff", "screenSaverTimerStandBy", "temperature", "trivialcommandid", "trivialcommandvalue"
-        };
-
-        private static readonly Type[] _binaryValueTypes = new Type[]
-        {
-            typeof(ApplicationResolution), typeof(ApplicationOrientation), typeof(DateFormat), typeof(TimeFormat), typeof(ScreenSaverMode), typeof(TempUnit),
-            null, null, null, null, null, null
         };
 
         /// <summary>
@@ -1420,11 +1414,10 @@ namespace Braroren.KeyTouch
                 }
 
                 StringBuilder data = new StringBuilder();
-                AppendText(data, dom.DocumentElement.HasAttribute("version") ? dom.DocumentElement.GetAttribute("version") : DefaultFileVersion);
+                AppendText(data, dom.DocumentElement.GetAttribute("version"));
                 for (int i = 0; i < _binaryValueAttributes.Length; i++)
                 {
-                    string value = master[_binaryValueAttributes[i]];
-                    data.Append((char)((_binaryValueTypes[i] == null) ? int.Parse(value) : Convert.ToInt32(Enum.Parse(_binaryValueTypes[i], value, true))));
+                    data.Append((char)int.Parse(master[_binaryValueAttributes[i]]));
                 }
                 foreach (string name in _binaryBoolAttributes)
                 {

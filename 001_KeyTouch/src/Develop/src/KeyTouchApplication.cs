@@ -641,8 +641,7 @@ namespace Braroren.KeyTouch
 			_setupFilesDirectory = pathOfWorkingFileDirectory + "SetupFiles\\";
 			_usbDirectory = pathOfWorkingFileDirectory + "PlugInCustomImages\\";
             _customImagesDirectory = pathOfWorkingFileDirectory + "CustomImages\\";
-            _queueKNX.Dispose(); _queueKNX = new QueueManager();    // Dispose() stops the KNX command queues for good, and the ETS plug-in starts the panel again
-            _queueKNXTrivial.Dispose(); _queueKNXTrivial = new QueueManager(100, true);
+            _queueKNX.Dispose(); _queueKNX = new QueueManager();    // Dispose() stops the KNX command queue for good, and the ETS plug-in starts the panel again
 
             Initialize(InitializationMode.AppStart, InitErrorCode.None);
         }
@@ -806,18 +805,10 @@ namespace Braroren.KeyTouch
 
 		public static void Com_SendAction(CommandDescriptor command, int deviceid, bool synchronous)
 		{
-            if (synchronous)
-            {
-                TranscoderKNX.theUniqueInstance.AR_GraphDeviceCmd(deviceid, command.DpName, command.Value);
-            }
-            else
-            {
-                _queueKNX.Add(new CommandDescriptor(command.DpName, command.DpType, command.Name, command.Value), deviceid);
-            }
+            _queueKNX.Add(new CommandDescriptor(command.DpName, command.DpType, command.Name, command.Value), deviceid);
 		}
         public static void Com_SendActionTrivial(CommandDescriptor command, int deviceid, bool synchronous)
         {
-            _queueKNXTrivial.Add(command, deviceid);
         }
 
         /// <summary>

@@ -66,13 +66,10 @@ namespace KeyTouchPlugInETS
                     }
                     zipFile.AddDirectory(SETUP_FILES_ENTRY);
                     string setupFilesDirectory = Path.Combine(workingDirectory, LocalPath(par_MainForm.DirNameSetupFiles));
-                    if (par_MainForm.ProjectFilesToSave != null)
+                    foreach (string projectFileName in par_MainForm.ProjectFilesToSave)
                     {
-                        foreach (string projectFileName in par_MainForm.ProjectFilesToSave)
-                        {
-                            string filePath = Path.Combine(setupFilesDirectory, projectFileName);
-                            if (File.Exists(filePath)) zipFile.Add(filePath, SETUP_FILES_ENTRY + "/" + projectFileName);
-                        }
+                        string filePath = Path.Combine(setupFilesDirectory, projectFileName);
+                        if (File.Exists(filePath)) zipFile.Add(filePath, SETUP_FILES_ENTRY + "/" + projectFileName);
                     }
                     zipFile.CommitUpdate();
                 }

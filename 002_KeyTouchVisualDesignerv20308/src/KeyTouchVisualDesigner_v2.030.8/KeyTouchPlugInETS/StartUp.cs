@@ -9,7 +9,7 @@ namespace KeyTouchPlugInETS
     /// <summary>
     /// Texts of the plug-in's user interface, in the ETS language, from KeyTouch.csv beside the plug-in assembly.
     /// The file is UTF-8; its first line is "Label;1033;1036" (one column per language, named by its LCID),
-    /// each other line "label;text;text". A field holding ';' is quoted ("..", "" for a quote); "\n" is a line break.
+    /// each other line "label;text;text"; "\n" is a line break.
     /// The first language column stands in for a missing language or text.
     /// </summary>
     internal class StartUp
@@ -28,12 +28,12 @@ namespace KeyTouchPlugInETS
             if (!File.Exists(csvPath)) return;
             string[] lines = File.ReadAllLines(csvPath, Encoding.UTF8);
             if (lines.Length == 0) return;
-            int column = LanguageColumn(SplitLine(lines[0]), lcid);
+            int column = LanguageColumn(lines[0].Split(SEPARATOR), lcid);
             for (int i = 1; i < lines.Length; i++)
             {
-                List<string> fields = SplitLine(lines[i]);
-                if (fields.Count <= FIRST_LANGUAGE_COLUMN || fields[0].Length == 0) continue;
-                string text = column < fields.Count && fields[column].Length != 0 ? fields[column] : fields[FIRST_LANGUAGE_COLUMN];
+                string[] fields = lines[i].Split(SEPARATOR);
+                if (fields.Length <= FIRST_LANGUAGE_COLUMN || fields[0].Length == 0) continue;
+                string text = column < fields.Length && fields[column].Length != 0 ? fields[column] : fields[FIRST_LANGUAGE_COLUMN];
                 texts[fields[0]] = text.Replace(@"\n", Environment.NewLine);
             }
         }//ReadCSV
@@ -48,41 +48,14 @@ namespace KeyTouchPlugInETS
             return label;
         }//GetTextFromLabel
 
-        /// <summary>The column of lcid, else of its language in another country, else the first language.</summary>
-        private static int LanguageColumn(List<string> header, uint lcid)
+        /// <summary>The column of lcid, else the first language.</summary>
+        private static int LanguageColumn(string[] header, uint lcid)
         {
-            const uint PRIMARY_LANGUAGE_MASK = 0x3FF;
-            int sameLanguage = -1;
-            for (int column = FIRST_LANGUAGE_COLUMN; column < header.Count; column++)
+            for (int column = FIRST_LANGUAGE_COLUMN; column < header.Length; column++)
             {
-                uint columnLcid;
-                if (!uint.TryParse(header[column].Trim(), out columnLcid)) continue;
-                if (columnLcid == lcid) return column;
-                if (sameLanguage < 0 && (columnLcid & PRIMARY_LANGUAGE_MASK) == (lcid & PRIMARY_LANGUAGE_MASK)) sameLanguage = column;
+                if (header[column].Trim() == lcid.ToString()) return column;
             }
-            return sameLanguage < 0 ? FIRST_LANGUAGE_COLUMN : sameLanguage;
+            return FIRST_LANGUAGE_COLUMN;
         }//LanguageColumn
-
-        private static List<string> SplitLine(string line)
-        {
-            List<string> fields = new List<string>();
-            StringBuilder field = new StringBuilder();
-            bool quoted = false;
-            for (int i = 0; i < line.Length; i++)
-            {
-                char c = line[i];
-                if (quoted)
-                {
-                    if (c != '"') field.Append(c);
-                    else if (i + 1 < line.Length && line[i + 1] == '"') { field.Append('"'); i++; }
-                    else quoted = false;
-                }
-                else if (c == '"') quoted = true;
-                else if (c == SEPARATOR) { fields.Add(field.ToString()); field.Length = 0; }
-                else field.Append(c);
-            }
-            fields.Add(field.ToString());
-            return fields;
-        }//SplitLine
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Braroren.KeyTouch;
 
 namespace KeyTouchPlugInETS
 {
@@ -21,21 +20,13 @@ namespace KeyTouchPlugInETS
             lock (watcherLock)
             {
                 Dispose();
-                try
-                {
-                    fileWatcher = new FileSystemWatcher(par_Directory.Replace('\\', Path.DirectorySeparatorChar));
-                    fileWatcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite | NotifyFilters.Size;
-                    fileWatcher.Changed += new FileSystemEventHandler(FileSystemChanged);
-                    fileWatcher.Created += new FileSystemEventHandler(FileSystemChanged);
-                    fileWatcher.Deleted += new FileSystemEventHandler(FileSystemChanged);
-                    fileWatcher.Renamed += new RenamedEventHandler(FileSystemChanged);
-                    fileWatcher.EnableRaisingEvents = true;
-                }
-                catch (ArgumentException ex)
-                {   // the folder does not exist
-                    KeyTouchApplication.Log("Watcher: cannot watch " + par_Directory, ex);
-                    Dispose();
-                }
+                fileWatcher = new FileSystemWatcher(par_Directory.Replace('\\', Path.DirectorySeparatorChar));
+                fileWatcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite | NotifyFilters.Size;
+                fileWatcher.Changed += new FileSystemEventHandler(FileSystemChanged);
+                fileWatcher.Created += new FileSystemEventHandler(FileSystemChanged);
+                fileWatcher.Deleted += new FileSystemEventHandler(FileSystemChanged);
+                fileWatcher.Renamed += new RenamedEventHandler(FileSystemChanged);
+                fileWatcher.EnableRaisingEvents = true;
             }
         }//InitFileWatcher
 

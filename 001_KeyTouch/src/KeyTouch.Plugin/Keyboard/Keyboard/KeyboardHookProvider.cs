@@ -10,28 +10,12 @@ namespace KeyboardHook
     {
         public Keys KeyCode { get; private set; }
         public char KeyChar { get; private set; }
-        public bool IsKeyDown { get; private set; }
-        public bool Alt { get; private set; }
-        public bool Control { get; private set; }
-        public bool Shift { get; private set; }
-        public bool LeftWindows { get; private set; }
-        public bool RightWindows { get; private set; }
-        public bool CapsLock { get; private set; }
-        public bool NumLock { get; private set; }
 
         public KeyHookEventArgs(Keys keyCode, char keyChar, bool isKeyDown, bool alt, bool control, bool shift,
             bool leftWindows, bool rightWindows, bool capsLock, bool numLock)
         {
             KeyCode = keyCode;
             KeyChar = keyChar;
-            IsKeyDown = isKeyDown;
-            Alt = alt;
-            Control = control;
-            Shift = shift;
-            LeftWindows = leftWindows;
-            RightWindows = rightWindows;
-            CapsLock = capsLock;
-            NumLock = numLock;
         }
     }
 
@@ -39,8 +23,7 @@ namespace KeyboardHook
     /// Gives the keys of a physical keyboard to the on-screen keyboard.
     /// On the panel it was a system-wide hook. On a PC the desktop form already
     /// gives its keys to the keyboard (DesktopForm.OnKeyPress), so no system hook
-    /// is installed: the events are raised only by RaiseKeyDown / RaiseKeyUp,
-    /// and only while the provider is enabled.
+    /// is installed and the events are not raised.
     /// </summary>
     public class KeyboardHookProvider
     {
@@ -57,18 +40,5 @@ namespace KeyboardHook
         /// </summary>
         public bool Block { get; set; }
 
-        public void RaiseKeyDown(KeyHookEventArgs e)
-        {
-            EventHandler<KeyHookEventArgs> handler = KeyDown;
-            if (Enabled && handler != null)
-                handler(this, e);
-        }
-
-        public void RaiseKeyUp(KeyHookEventArgs e)
-        {
-            EventHandler<KeyHookEventArgs> handler = KeyUp;
-            if (Enabled && handler != null)
-                handler(this, e);
-        }
     }
 }

@@ -33,9 +33,7 @@ namespace Braroren.KeyTouch
         /// </summary>
         public static bool IsAdmin(string password)
         {
-            return IsUserPasswordCreated()
-                && password != null
-                && MD5Cryptage.VerifyMd5Hash(password, KeyTouchApplication.UserSettings.UserPassword);
+            return IsUserPasswordCreated() && IsUserAuthorized(password);
         }
 
         /// <summary>

@@ -17,31 +17,13 @@ namespace Braroren.KeyTouch.Plugin.New.TebisCatalog
 		#region Methods
 
 		/// <summary>
-		/// Reads the type and moves the reader to its end element,
-		/// so that the category goes on with the next type.
+		/// Reads the type.
 		/// </summary>
 		/// <param name="pTebisCatelogReader"></param>
 		/// <returns></returns>
 		public CType Initialize(XmlReader pTebisCatelogReader)
 		{
 			Name = pTebisCatelogReader.GetAttribute("name");
-
-			if (pTebisCatelogReader.IsEmptyElement)
-			{
-				return this;
-			}
-
-			int depth = pTebisCatelogReader.Depth;
-
-			// Loop
-			while (pTebisCatelogReader.Read())
-			{
-				// Close node
-				if (pTebisCatelogReader.NodeType == XmlNodeType.EndElement && pTebisCatelogReader.Name == "type" && pTebisCatelogReader.Depth == depth)
-				{
-					break;
-				}
-			}
 
 			return this;
 		}
