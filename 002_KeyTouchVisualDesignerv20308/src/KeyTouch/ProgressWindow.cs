@@ -24,6 +24,7 @@ namespace KeyTouch
         /// <summary>Moves the bar to percent (0..100); may be called from any thread.</summary>
         public void StepTo(int percent)
         {
+            if (percent == percentToShow) return;      // the steps report far more often than the bar moves (once a memory byte)
             percentToShow = percent;
             if (IsHandleCreated) BeginInvoke(new MethodInvoker(ShowPercent));     // else shown as soon as the window is
         }//StepTo
