@@ -4,7 +4,8 @@
 // status object; the panel's state indicator is linked to it by the catalog (same dpName = same object and
 // group address), so the answer comes back to the same object number with the value the actuator now has
 // (switch, dimmer brightness, heating mode and setpoint: the commanded value). Start() is the UART link
-// coming up: it raises Connected once the link is up (after the time a KNX UART takes to connect).
+// coming up: it raises Connected once the link is up (after the time a KNX UART takes to connect), unless
+// the link was started again meanwhile.
 using System;
 using System.Threading;
 
@@ -21,13 +22,16 @@ namespace KnxBus
         /// <summary>the UART link to the bus is up</summary>
         public static event Action Connected;
 
+        private static int _starts;
+
         public static void Start()
         {
+            int start = Interlocked.Increment(ref _starts);
             new Thread(delegate()
             {
                 Thread.Sleep(ConnectDelay);
                 Action handler = Connected;
-                if (handler != null)
+                if (handler != null && start == _starts)     // a later Start restarted the link: its own connect follows
                 {
                     handler();
                 }

@@ -20,6 +20,7 @@ namespace KeyTouch.Tests
             var shipped = Directory.GetFiles(app + "SetupFiles").ToDictionary(f => f, File.ReadAllBytes);
             try
             {
+                Panel.Stop();
                 KeyTouchApplication.PluginInitialization(app);
                 Directory.CreateDirectory(KeyTouchApplication.UsbDirectory);
                 File.Delete(KeyTouchApplication.UsbDirectory + "KeyTouch.hg");
@@ -29,6 +30,7 @@ namespace KeyTouch.Tests
                 for (int i = 0; i < 100 && KeyTouchApplication.Desktop.Paused; i++)
                 {
                     Thread.Sleep(100);
+                    System.Windows.Forms.Application.DoEvents();
                 }
                 Assert.True(KeyTouchApplication.Desktop.IsKeyTouchHgValid());
 
@@ -86,6 +88,7 @@ namespace KeyTouch.Tests
 
             // what FactoryResetPopup_Closed calls, then the next start
             settings.FactoryReset();
+            Panel.Stop();
             KeyTouchApplication.PluginInitialization(Path.GetDirectoryName(Path.GetDirectoryName(setupFiles)) + "/");
 
             Assert.Equal(shipped, Describe());

@@ -256,6 +256,15 @@ namespace Braroren.KeyTouch
 
         #endregion
 
+        /// <summary>
+        /// As WinForms answers on Windows: no invoke while the form has no window (Mono answers true once it had one),
+        /// so a thread of a stopped panel runs its action on the disposed desktop instead of throwing.
+        /// </summary>
+        public new bool InvokeRequired
+        {
+            get { return IsHandleCreated && base.InvokeRequired; }
+        }
+
         #region _paused
 
         /// <summary>
@@ -390,6 +399,9 @@ namespace Braroren.KeyTouch
             TopMost = false;
             Width = KeyTouchApplication.UserSettings.CurrentWidth;
             Height = KeyTouchApplication.UserSettings.CurrentHeight;
+            // the window belongs to the thread that builds the desktop: a panel thread drawing on it first (CreateGraphics)
+            // would make it its own, and every Invoke would then wait for that thread
+            CreateHandle();
             KeyTouchApplication.ApplicationModeChanged += new EventHandler(KeyTouchApplication_ApplicationModeChanged);
             KeyTouchApplication_BusStatusChangedHandler = new EventHandler<BusStatusChangedEventArgs>(KeyTouchApplication_BusStatusChanged);
             KeyTouchApplication.BusStatusChanged += KeyTouchApplication_BusStatusChangedHandler;
@@ -1933,6 +1945,7 @@ namespace Braroren.KeyTouch
         public void doDispose()
         {
             ResetEvents();
+            StopWaitAnimation();
 
             if (_devicesListWidget != null)
             {
