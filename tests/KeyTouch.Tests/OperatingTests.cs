@@ -96,25 +96,54 @@ namespace KeyTouch.Tests
             Assert.True(Answered("3 DP_STOP_STEP_UP_DOWN 1"));
         }
 
-        [Fact]
-        public void HeatingSetpointPlusIsNotLockedAfterTheFirstPress()
+        /// <summary>The heating tile once the actuator has answered its comfort mode, and its + button.</summary>
+        DeviceWidget HeatingInComfort(out DeviceButtonWidget plus)
         {
             Press(4, "B1");
             Assert.True(Answered("4 DP_HVAC_MODE_EFF 1"));
             DeviceWidget heat = KeyTouchApplication.Desktop.DevicesListWidget.Devices.Find(w => w.DeviceID == 4);
-            DeviceButtonWidget plus = (DeviceButtonWidget)heat.Controls.Find(c => c is DeviceButtonWidget && ((DeviceButtonWidget)c).Descriptor.ActionId == "B5");
+            plus = (DeviceButtonWidget)heat.Controls.Find(c => c is DeviceButtonWidget && ((DeviceButtonWidget)c).Descriptor.ActionId == "B5");
+            return heat;
+        }
+
+        static void Tap(DeviceWidget tile, DeviceButtonWidget button)
+        {
+            Rectangle at = button.AbsoluteBounds;
+            tile.RaiseOnMouseDown(new CustomMouseEventArgs(at.X + at.Width / 2, at.Y + at.Height / 2));
+        }
+
+        List<string> Setpoints()
+        {
+            lock (received) return received.FindAll(t => t.StartsWith("4 DP_TEMP_ROOM_STEP_SET_HEAT_EFF "));
+        }
+
+        [Fact]
+        public void HeatingSetpointPlusIsNotLockedAfterTheFirstPress()
+        {
+            DeviceButtonWidget plus;
+            DeviceWidget heat = HeatingInComfort(out plus);
             KeyTouchApplication.Desktop.DevicesListWidget.ShowExpandedDevice(heat);
             double first = PressAndReadSetpoint(heat, plus, 1);
             Assert.Equal(first + 0.5, PressAndReadSetpoint(heat, plus, 2));
         }
 
+        [Fact]
+        public void ATapOnTheHeatingTilesPlusSendsOneSetpointTheNewOne()
+        {
+            DeviceButtonWidget plus;
+            DeviceWidget heat = HeatingInComfort(out plus);
+
+            Tap(heat, plus);     // the tile is not expanded
+
+            Assert.True(Answered("4 DP_TEMP_ROOM_STEP_SET_HEAT_EFF 20,5"));
+            Assert.Equal(new[] { "4 DP_TEMP_ROOM_STEP_SET_HEAT_EFF 20,5" }, Setpoints());
+        }
+
         double PressAndReadSetpoint(DeviceWidget heat, DeviceButtonWidget plus, int answers)
         {
-            Rectangle at = plus.AbsoluteBounds;
-            heat.RaiseOnMouseDown(new CustomMouseEventArgs(at.X + at.Width / 2, at.Y + at.Height / 2));
-            Func<List<string>> setpoints = () => { lock (received) return received.FindAll(t => t.StartsWith("4 DP_TEMP_ROOM_STEP_SET_HEAT_EFF ")); };
-            Assert.True(WaitFor(() => setpoints().Count >= answers));
-            return double.Parse(setpoints()[setpoints().Count - 1].Substring(33), System.Globalization.CultureInfo.GetCultureInfo("fr-FR"));
+            Tap(heat, plus);
+            Assert.True(WaitFor(() => Setpoints().Count >= answers));
+            return double.Parse(Setpoints()[Setpoints().Count - 1].Substring(33), System.Globalization.CultureInfo.GetCultureInfo("fr-FR"));
         }
 
         [Fact]

@@ -84,11 +84,13 @@ namespace KeyTouch.Tests
             return new UserSettings(false);
         }
 
+        /// <summary>Waits as the panel's UI thread does: serving the invokes of the panel's threads.</summary>
         static void WaitFor(Func<bool> condition)
         {
             for (int i = 0; i < 100 && !condition(); i++)
             {
                 Thread.Sleep(50);
+                System.Windows.Forms.Application.DoEvents();
             }
             Assert.True(condition());
         }
@@ -98,7 +100,7 @@ namespace KeyTouch.Tests
         {
             StartAndOpenMenu(false);
             Item(Open(1, 1), "LanguageBtnList_OnItemClick", "FR");
-            WaitFor(() => KeyTouchApplication.Translation.Language == "FR");
+            WaitFor(() => KeyTouchApplication.Translation.Language == "FR" && !Desktop.Paused);
             Assert.NotEqual("Settings", KeyTouchApplication.Translation.GetText("Settings.Menu"));
             Assert.Equal("FR", Reload().Language);
         }
@@ -116,6 +118,26 @@ namespace KeyTouch.Tests
             Call(Open(1, 2), "ImagePicker_OnImageSelected", null, new ImageSelectedEventArgs(true, KeyTouchApplication.CustomWallpaperDirectory + "b001.png"));
             WaitFor(() => KeyTouchApplication.UserSettings.Background == "b001.png" && !Desktop.Paused);
             Assert.Equal("b001.png", Reload().Background);
+        }
+
+        [Fact]
+        public void AWallpaperFromTheUsbStickIsCopiedIntoTheCustomImagesAndKept()
+        {
+            StartAndOpenMenu(false);
+            Directory.CreateDirectory(KeyTouchApplication.UsbDirectory);
+            MemoryStream jpg = new MemoryStream();
+            new System.Drawing.Bitmap(1024, 600).Save(jpg, System.Drawing.Imaging.ImageFormat.Jpeg);
+            File.WriteAllBytes(KeyTouchApplication.UsbDirectory + "red.jpg", jpg.ToArray());
+            string picked = new DirectoryInfo(KeyTouchApplication.UsbDirectory).GetFiles("red.jpg")[0].FullName;     // as the picker lists the stick
+
+            Call(Open(1, 2), "ImagePicker_OnImageSelected", null, new ImageSelectedEventArgs(true, picked));
+            WaitFor(() => KeyTouchApplication.UserSettings.Background != "D000.png" && !Desktop.Paused);
+
+            string background = KeyTouchApplication.UserSettings.Background;
+            Assert.NotEqual("red.jpg", background);
+            Assert.True(File.Exists(KeyTouchApplication.CustomWallpaperDirectory + background));
+            Assert.True(File.Exists(KeyTouchApplication.CustomWallpaperDirectoryForDevice + background));
+            Assert.Equal(background, Reload().Background);
         }
 
         [Fact]

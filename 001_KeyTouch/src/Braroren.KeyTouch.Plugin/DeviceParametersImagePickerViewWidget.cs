@@ -106,7 +106,7 @@ namespace Braroren.KeyTouch
                     bmpDisplayedDeviceImage = ResourceManager.ResizeBitmap(bmpDisplayedDeviceImage, sizeImage);
                 }
 
-                if (Path.GetDirectoryName(e.SelectedImage) + "\\" == KeyTouchApplication.UsbDirectory)
+                if (Path.GetDirectoryName(e.SelectedImage) == Path.GetDirectoryName(KeyTouchApplication.UsbDirectory))
                 {
                     newFilename = GetNewDeviceImageUniqName();
                     if (String.IsNullOrEmpty(newFilename))

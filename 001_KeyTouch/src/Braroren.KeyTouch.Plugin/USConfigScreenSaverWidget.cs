@@ -175,7 +175,7 @@ namespace Braroren.KeyTouch
                             KeyTouchApplication.UserSettings.ScreenSaverMode = ScreenSaverMode.DateTime;
                             KeyTouchApplication.UserSettings.ScreenSaverImage = String.Empty;
                         }
-                        else if (String.Equals(Path.GetDirectoryName(e.SelectedImage) + "\\", KeyTouchApplication.ScreenSaverDirectory, StringComparison.InvariantCultureIgnoreCase))
+                        else if (String.Equals(Path.GetDirectoryName(e.SelectedImage), Path.GetDirectoryName(KeyTouchApplication.ScreenSaverDirectory), StringComparison.InvariantCultureIgnoreCase))
                         {
                             string filename = Path.GetFileName(e.SelectedImage);
                             KeyTouchApplication.UserSettings.ScreenSaverImage = filename;
@@ -184,7 +184,7 @@ namespace Braroren.KeyTouch
                         else
                         {
                             string newFilename = Path.GetFileName(e.SelectedImage);
-                            if (Path.GetDirectoryName(e.SelectedImage) + "\\" == KeyTouchApplication.UsbDirectory)
+                            if (Path.GetDirectoryName(e.SelectedImage) == Path.GetDirectoryName(KeyTouchApplication.UsbDirectory))
                             {
                                 newFilename = GetNewBackgroundUniqName();
                                 if (String.IsNullOrEmpty(newFilename))

@@ -128,7 +128,6 @@ namespace Braroren.KeyTouch
 
         private void RestoreBtn_MouseDown(object sender, CustomMouseEventArgs e)
         {
-            KeyTouchApplication.RestorationInProgress = true;
             KeyTouchApplication.Log("Debut de la restauration");
 
             if (Directory.Exists(KeyTouchApplication.UsbDirectory))
@@ -244,6 +243,7 @@ namespace Braroren.KeyTouch
         {
             if (e.Result == PopupResult.Yes)
             {
+                KeyTouchApplication.RestorationInProgress = true;
                 KeyTouchApplication.Desktop.Paused = true;
                 new Thread(() => { KeyTouchApplication.RestoreUsb(); }).Start();
             }

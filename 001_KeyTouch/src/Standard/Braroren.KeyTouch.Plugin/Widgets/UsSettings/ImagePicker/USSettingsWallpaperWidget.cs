@@ -134,7 +134,7 @@ namespace Braroren.KeyTouch
     {
       Bitmap bitmapModified = new Bitmap(new MemoryStream(File.ReadAllBytes(e.SelectedImage)));
       string imageFileName = Path.GetFileName(e.SelectedImage);
-      if (Path.GetDirectoryName(e.SelectedImage) + "\\" == KeyTouchApplication.UsbDirectory)
+      if (Path.GetDirectoryName(e.SelectedImage) == Path.GetDirectoryName(KeyTouchApplication.UsbDirectory))
       {
         using (Graphics gx = Graphics.FromImage(bitmapModified))
         {
