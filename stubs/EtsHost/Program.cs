@@ -1,9 +1,13 @@
 // Stand-in for ETS, the host program of the KeyTouch Visual Designer plug-in (ETS is not part of this repository).
 // It does ETS's part and no more: it builds a project with one KeyTouch device, whose application program is laid
 // out as the plug-in reads it (002 KeyTouch/DataBaseObjects.cs), and calls the plug-in's entry with that device.
+// ETS keeps its project between sessions: when the plug-in has closed, the device's parameter values and object
+// associations are written to EtsProject.txt beside the host, and read back at its next start when the file is there.
 // Usage: EtsHost [culture]   e.g. "EtsHost fr-FR" runs ETS, and so the plug-in, in French.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Threading;
 using EIBA.Interop.EtecDOM;
 using EtsStandIn;
@@ -21,6 +25,7 @@ namespace EtsHost
         private const int MEMORY_SIZE = 0x6400;
         private const string INDIVIDUAL_ADDRESS = "1.1.10";
         // object lengths by length code (IDeviceCommunicationObject.CommunicationObjectLength); Objet_n holds code + 1, 0 hides the object
+        private static readonly string ProjectFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EtsProject.txt");
         private static readonly string[] LengthNames =
         {
             "1 bit", "2 bits", "3 bits", "4 bits", "5 bits", "6 bits", "7 bits",
@@ -34,10 +39,16 @@ namespace EtsHost
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(args[0]);
             }
-            Device device = BuildKeyTouchDevice(BuildProject());
+            Project project = BuildProject();
+            Device device = BuildKeyTouchDevice(project);
+            if (File.Exists(ProjectFile))
+            {
+                LoadProject(device, project);
+            }
             // ETS runs on a PC, where the panel's KNX UART is not: the link of the panel program never comes up (stubs/KnxBus)
             KnxBus.Bus.ConnectDelay = Timeout.Infinite;
             new PlugIn().Start(device);
+            SaveProject(device);
             Report(device);
             // the panel program may leave foreground threads behind; ETS would go on running, this host ends here
             Environment.Exit(0);
@@ -76,6 +87,45 @@ namespace EtsHost
                 }
             }
             return device;
+        }
+
+        /// <summary>Lines "parameter, name, value" and "association, object number, object length, group address".</summary>
+        private static void SaveProject(Device device)
+        {
+            List<string> lines = new List<string>();
+            foreach (IDeviceParameter parameter in device.DeviceParameters)
+            {
+                lines.Add("parameter\t" + parameter.Name + "\t" + Convert.ToString(parameter.Value, CultureInfo.InvariantCulture));
+            }
+            foreach (IDeviceCommunicationObject communicationObject in device.DeviceCommunicationObjects)
+            {
+                for (int i = 1; i <= communicationObject.Associations.Count; i++)
+                {
+                    lines.Add("association\t" + communicationObject.CommunicationObjectNumber + "\t" + communicationObject.CommunicationObjectLength
+                        + "\t" + ((Association)communicationObject.Associations[i]).GroupAddress);
+                }
+            }
+            File.WriteAllLines(ProjectFile, lines.ToArray());
+        }
+
+        private static void LoadProject(Device device, Project project)
+        {
+            foreach (string line in File.ReadAllLines(ProjectFile))
+            {
+                string[] fields = line.Split('\t');
+                if (fields[0] == "parameter")
+                {
+                    device.GetParameter(fields[1]).Value = fields[2];
+                    continue;
+                }
+                foreach (IDeviceCommunicationObject communicationObject in device.DeviceCommunicationObjects)
+                {
+                    if (communicationObject.CommunicationObjectNumber.ToString() == fields[1] && communicationObject.CommunicationObjectLength.ToString() == fields[2])
+                    {
+                        communicationObject.Associations.Add(project.AddGroupAddress(fields[3], null));
+                    }
+                }
+            }
         }
 
         /// <summary>What the plug-in left in the device.</summary>

@@ -27,14 +27,15 @@ namespace EtsStandIn
             get { return _style; }
         }
 
-        /// <summary>Adds "main/middle/sub" and the groups above it that are still missing.</summary>
+        /// <summary>The group address "main/middle/sub"; it and the groups above it are added when missing.</summary>
         public IGroupAddress AddGroupAddress(string address, string name)
         {
             string[] parts = address.Split('/');
             MainGroup main = _mainGroups.Find(Group.Parse(parts[0])) ?? (MainGroup)_mainGroups.Add(parts[0], null);
             MiddleGroups middles = (MiddleGroups)main.MiddleGroups;
             MiddleGroup middle = middles.Find(Group.Parse(parts[1])) ?? (MiddleGroup)middles.Add(parts[1], null);
-            return middle.GroupAddresses.Add(parts[2], name);
+            GroupAddresses addresses = (GroupAddresses)middle.GroupAddresses;
+            return addresses.Find(Group.Parse(parts[2])) ?? addresses.Add(parts[2], name);
         }
     }
 

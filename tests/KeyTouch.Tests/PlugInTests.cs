@@ -90,19 +90,42 @@ namespace KeyTouch.Tests
             Assert.Equal("1/0/1", written.AssociationsText);     // the earlier associations are all gone
         }
 
-        [Fact]
-        public void LoadEditAndCloseWriteTheConfigurationIntoTheDevice()
+        /// <summary>
+        /// Opens the plug-in on a blank device (J1) and runs job as in ETS: no panel UART on the PC,
+        /// and ETS's window stays open when the stopped panel quits the application.
+        /// </summary>
+        private static void InEts(Action<Device, MainForm> job)
         {
             int connectDelay = KnxBus.Bus.ConnectDelay;
-            KnxBus.Bus.ConnectDelay = Timeout.Infinite;     // as in ETS: no panel UART on the PC
-            Form ets = new Form();                          // ETS's window: it stays open when the stopped panel quits the application
+            KnxBus.Bus.ConnectDelay = Timeout.Infinite;
+            Form ets = new Form();
             ets.FormClosing += (sender, e) => e.Cancel = e.CloseReason == CloseReason.ApplicationExitCall;
             ets.Show();
             try
             {
                 Device device = NewDevice();
                 MainForm form = new MainForm();
-                form.StartForThisDevice(device);                                              // J1
+                form.StartForThisDevice(device);
+                job(device, form);
+            }
+            finally
+            {
+                KnxBus.Bus.ConnectDelay = connectDelay;
+                ets.Dispose();
+            }
+        }
+
+        /// <summary>The descriptions of the device's objects the plug-in made visible.</summary>
+        private static List<string> WrittenObjects(Device device)
+        {
+            return device.DeviceCommunicationObjects.Cast<IDeviceCommunicationObject>().Where(o => o.Visible).Select(o => o.Description).ToList();
+        }
+
+        [Fact]
+        public void LoadEditAndCloseWriteTheConfigurationIntoTheDevice()
+        {
+            InEts((device, form) =>
+            {
                 PictureBox host = (PictureBox)typeof(MainForm).GetField("pictureBox1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
                 Assert.Same(host, KeyTouchApplication.Desktop.Parent);                         // J2: the panel runs inside the designer
                 ComboBox size = (ComboBox)typeof(MainForm).GetField("comboBox1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
@@ -115,17 +138,43 @@ namespace KeyTouch.Tests
 
                 Call(form, "MainForm_Closing");                                               // J10
                 IDeviceCommunicationObject written = null;
-                foreach (IDeviceCommunicationObject o in device.DeviceCommunicationObjects) if (o.Visible) written = o;
+                foreach (IDeviceCommunicationObject o in device.DeviceCommunicationObjects) if (o.Visible && o.CommunicationObjectNumber == 0) written = o;
                 Assert.Equal("1 Hall: 0 DP_ON_OFF", written.Description);
                 Assert.Matches("^[0-9]{14}$", (string)device.GetParameter("UniqueName").Value);
                 Assert.NotEqual("00000000000000", device.GetParameter("UniqueName").Value);
                 Assert.NotEqual(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF }, device.ReadMemory(0x4900, 4));
-            }
-            finally
+            });
+        }
+
+        [Fact]
+        public void ADeviceAddedInThePlugInsPanelIsWrittenToTheDeviceOnClose()
+        {
+            InEts((device, form) =>
             {
-                KnxBus.Bus.ConnectDelay = connectDelay;
-                ets.Dispose();
-            }
+                Assert.Equal(ApplicationMode.Configuration, KeyTouchApplication.ApplicationMode);     // the designer's panel edits its devices
+
+                // what the footer's Add view does with Command Group -> Scene
+                Braroren.KeyTouch.Device scene = KeyTouchApplication.UserSettings.AddDevice(KeyTouchApplication.UserSettings.Devices.Count + 1, "Command Group", "Scene");
+                KeyTouchApplication.Desktop.DevicesListWidget.AddNewDevice(scene);
+                Call(form, "updatePlugInControlsView");
+                Call(form, "MainForm_Closing");
+
+                Assert.Contains(WrittenObjects(device), description => description.StartsWith(scene.DeviceId + " " + scene.Name + ": "));
+            });
+        }
+
+        [Fact]
+        public void AClosingWithoutChangesWritesThePanelsObjectsIntoABlankDevice()
+        {
+            InEts((device, form) =>
+            {
+                string[] devices = KeyTouchApplication.UserSettings.Devices.Select(d => d.DeviceId + " " + d.Name + ": ").ToArray();
+
+                Call(form, "MainForm_Closing");
+
+                List<string> written = WrittenObjects(device);
+                Assert.All(devices, prefix => Assert.Contains(written, description => description.StartsWith(prefix)));
+            });
         }
 
         [Fact]

@@ -43,6 +43,7 @@ namespace KeyTouchPlugInETS
                     desktop.Location = new Point(0, 0);
                     par_Host.Controls.Add(desktop);
                     desktop.Show();
+                    KeyTouchApplication.ApplicationMode = ApplicationMode.Configuration;    // the designer edits the panel's devices: it never leaves configuration mode
                 }
             }
             catch (Exception ex)

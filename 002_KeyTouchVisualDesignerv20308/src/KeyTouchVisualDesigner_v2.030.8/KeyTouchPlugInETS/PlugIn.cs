@@ -1,3 +1,4 @@
+using Braroren.KeyTouch;
 using EIBA.Interop.EtecDOM;
 
 namespace KeyTouchPlugInETS
@@ -12,6 +13,8 @@ namespace KeyTouchPlugInETS
         {
             MainForm mainForm = new MainForm();
             mainForm.StartForThisDevice(device);
+            // Mono's ShowDialog disables every other open form, the panel's embedded desktop too: it takes clicks from the start
+            mainForm.Shown += (sender, e) => KeyTouchApplication.Desktop.Enabled = true;
             mainForm.ShowDialog();
         }//Start
     }

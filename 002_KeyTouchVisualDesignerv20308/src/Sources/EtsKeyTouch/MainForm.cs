@@ -523,6 +523,7 @@ namespace KeyTouchPlugInETS
 			if (cfgFileReadFromVDEnvironement)		//display error message if device can't found device and origin of prb is not corrupted device
 			{
 				Boolean displayerrorMessage = false;
+				AllKnxObjectIsUpToDate = false;		// the device holds no configuration: none of the panel's objects is in it
 
 				for (int i=0 ; i<BinConfigFileDatas.Length; i++)
 				{
