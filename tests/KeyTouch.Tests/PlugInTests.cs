@@ -96,6 +96,7 @@ namespace KeyTouch.Tests
         /// </summary>
         private static void InEts(Action<Device, MainForm> job)
         {
+            Panel.Stop();       // ETS runs no panel of its own: the plug-in starts the only one
             int connectDelay = KnxBus.Bus.ConnectDelay;
             KnxBus.Bus.ConnectDelay = Timeout.Infinite;
             Form ets = new Form();
