@@ -22,6 +22,14 @@ namespace Braroren.KeyTouch
             this.AbsoluteBounds = StyleSheet.UserSettings.ChildrenBounds;
             this.InitializeWidgets();
         }
+        public override void Dispose()
+        {
+            foreach (Widget view in base.Controls)
+            {
+                view.Dispose();
+            }
+            base.Dispose();
+        }
         public override void InitializeWidgets()
         {
             base.InitializeWidgets();

@@ -1952,6 +1952,11 @@ namespace Braroren.KeyTouch
                 _devicesListWidget.Dispose();
             }
 
+            if (_userSettingsWidget != null)
+            {
+                _userSettingsWidget.Dispose();
+            }
+
             this.Dispose();
         }
         public void AddHock()

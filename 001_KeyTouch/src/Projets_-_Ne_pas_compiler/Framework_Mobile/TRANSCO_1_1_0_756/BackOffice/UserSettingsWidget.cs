@@ -92,6 +92,15 @@ namespace Braroren.KeyTouch
 
         #region Methods
 
+        public override void Dispose()
+        {
+            foreach (Widget view in base.Controls)
+            {
+                view.Dispose();
+            }
+            base.Dispose();
+        }
+
         public override void InitializeWidgets()
         {
             base.InitializeWidgets();
