@@ -11,8 +11,21 @@ namespace KeyTouch.Tests
     /// The settings menu: each screen is opened from the menu as the header's menu button does, its buttons' handlers
     /// are pressed, its result is committed as the screen does it, then read back from the files (UserSettings.xml, bsp.bin).
     /// </summary>
-    public class SettingsMenuTests
+    public class SettingsMenuTests : IDisposable
     {
+        private readonly int connectDelay = KnxBus.Bus.ConnectDelay;
+
+        /// <summary>No bus link comes up during these tests: its connect also clears Desktop.Paused, which they wait for.</summary>
+        public SettingsMenuTests()
+        {
+            KnxBus.Bus.ConnectDelay = Timeout.Infinite;
+        }
+
+        public void Dispose()
+        {
+            KnxBus.Bus.ConnectDelay = connectDelay;
+        }
+
         static DesktopForm Desktop
         {
             get { return KeyTouchApplication.Desktop; }
