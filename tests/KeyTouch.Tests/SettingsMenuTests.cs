@@ -19,6 +19,7 @@ namespace KeyTouch.Tests
         public SettingsMenuTests()
         {
             KnxBus.Bus.ConnectDelay = Timeout.Infinite;
+            KnxBus.Bus.Start();     // the connect of a link started before is dropped, as at a restart of the link
         }
 
         public void Dispose()
