@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Braroren.KeyTouch;
+using ICSharpCode.SharpZipLib.Zip;
 using KnxLinking;
 using Xunit;
 
@@ -14,26 +15,9 @@ namespace KeyTouch.Tests
         [Fact]
         public void BackupThenRestoreIntoAChangedPanelGivesBackTheSavedPanel()
         {
-            // the restore unzips KeyTouch.hg into the folders of KeyTouch.exe, so this panel works there (as on the panel);
-            // the shipped SetupFiles the other tests copy are put back at the end
-            string app = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
-            var shipped = Directory.GetFiles(app + "SetupFiles").ToDictionary(f => f, File.ReadAllBytes);
-            try
+            AfterABackup(app =>
             {
-                Panel.Stop();
-                KeyTouchApplication.PluginInitialization(app);
-                Directory.CreateDirectory(KeyTouchApplication.UsbDirectory);
-                File.Delete(KeyTouchApplication.UsbDirectory + "KeyTouch.hg");
                 string saved = Describe();
-
-                Handler("BackupPopup_Closed", new PopupClosedEventArgs(PopupResult.Yes));
-                for (int i = 0; i < 100 && KeyTouchApplication.Desktop.Paused; i++)
-                {
-                    Thread.Sleep(100);
-                    System.Windows.Forms.Application.DoEvents();
-                }
-                Assert.True(KeyTouchApplication.Desktop.IsKeyTouchHgValid());
-
                 UserSettings settings = KeyTouchApplication.UserSettings;
                 Assert.True(settings.RemoveDevice(1));
                 settings.Pages[0].PageTitle = "Changed";
@@ -43,6 +27,57 @@ namespace KeyTouch.Tests
                 // what RestorePopup_Closed runs on its thread after "Yes"
                 KeyTouchApplication.RestoreUsb();
                 Assert.Equal(saved, Describe());
+            });
+        }
+
+        [Fact]
+        public void ARestoreWhoseSettingsFileCannotBeReadKeepsThePanelsConfiguration()
+        {
+            AfterABackup(app =>
+            {
+                string current = Describe();
+                // all its entries are there, its settings file is not XML
+                string damaged = Path.GetTempFileName();
+                File.WriteAllText(damaged, "not XML");
+                ZipFile zip = new ZipFile(KeyTouchApplication.UsbDirectory + "KeyTouch.hg");
+                zip.BeginUpdate();
+                zip.Add(damaged, "Setup.Files/UserSettings.xml");
+                zip.CommitUpdate();
+                zip.Close();
+                Assert.True(KeyTouchApplication.Desktop.IsKeyTouchHgValid());
+
+                KeyTouchApplication.RestoreUsb();
+                Assert.Equal(current, Describe());
+
+                Panel.Stop();
+                KeyTouchApplication.PluginInitialization(app);
+                Assert.Equal(current, Describe());
+            });
+        }
+
+        /// <summary>
+        /// Starts the panel in the folders of KeyTouch.exe, where the restore unzips KeyTouch.hg (as on the panel),
+        /// saves its backup and runs the test; the shipped SetupFiles the other tests copy are put back at the end.
+        /// </summary>
+        private static void AfterABackup(Action<string> test)
+        {
+            string app = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+            var shipped = Directory.GetFiles(app + "SetupFiles").ToDictionary(f => f, File.ReadAllBytes);
+            try
+            {
+                Panel.Stop();
+                KeyTouchApplication.PluginInitialization(app);
+                Directory.CreateDirectory(KeyTouchApplication.UsbDirectory);
+                File.Delete(KeyTouchApplication.UsbDirectory + "KeyTouch.hg");
+
+                Handler("BackupPopup_Closed", new PopupClosedEventArgs(PopupResult.Yes));
+                for (int i = 0; i < 100 && KeyTouchApplication.Desktop.Paused; i++)
+                {
+                    Thread.Sleep(100);
+                    System.Windows.Forms.Application.DoEvents();
+                }
+                Assert.True(KeyTouchApplication.Desktop.IsKeyTouchHgValid());
+                test(app);
             }
             finally
             {

@@ -21,7 +21,8 @@ namespace KeyTouch.Tests
         {
             Panel.Start(dir => File.WriteAllText(dir + "UserSettings.xml", File.ReadAllText(dir + "UserSettings.xml").Replace("  </DisplayConfiguration>",
                 "    <device deviceposition=\"5\" deviceid=\"5\" name=\"Scene\" description=\"\" category=\"Command Group\" type=\"Scene\" image=\"scene.png\" wakeup=\"False\" />\n" +
-                "    <device deviceposition=\"6\" deviceid=\"6\" name=\"Forcing\" description=\"\" category=\"Lighting\" type=\"Forcing\" image=\"forcing.png\" wakeup=\"False\" />\n  </DisplayConfiguration>")));
+                "    <device deviceposition=\"6\" deviceid=\"6\" name=\"Forcing\" description=\"\" category=\"Lighting\" type=\"Forcing\" image=\"forcing.png\" wakeup=\"False\" />\n" +
+                "    <device deviceposition=\"7\" deviceid=\"7\" name=\"Heating and cooling\" description=\"\" category=\"Heating\" type=\"HeatAndAC\" image=\"heatac.png\" wakeup=\"False\" />\n  </DisplayConfiguration>")));
             TranscoderKNX.theUniqueInstance.RUNTIME_GRAPH_EVT += Received;
         }
 
@@ -102,8 +103,13 @@ namespace KeyTouch.Tests
             Press(4, "B1");
             Assert.True(Answered("4 DP_HVAC_MODE_EFF 1"));
             DeviceWidget heat = KeyTouchApplication.Desktop.DevicesListWidget.Devices.Find(w => w.DeviceID == 4);
-            plus = (DeviceButtonWidget)heat.Controls.Find(c => c is DeviceButtonWidget && ((DeviceButtonWidget)c).Descriptor.ActionId == "B5");
+            plus = Button(heat, "B5");
             return heat;
+        }
+
+        static DeviceButtonWidget Button(DeviceWidget tile, string actionId)
+        {
+            return (DeviceButtonWidget)tile.Controls.Find(c => c is DeviceButtonWidget && ((DeviceButtonWidget)c).Descriptor.ActionId == actionId);
         }
 
         static void Tap(DeviceWidget tile, DeviceButtonWidget button)
@@ -112,9 +118,9 @@ namespace KeyTouch.Tests
             tile.RaiseOnMouseDown(new CustomMouseEventArgs(at.X + at.Width / 2, at.Y + at.Height / 2));
         }
 
-        List<string> Setpoints()
+        List<string> Setpoints(int id = 4)
         {
-            lock (received) return received.FindAll(t => t.StartsWith("4 DP_TEMP_ROOM_STEP_SET_HEAT_EFF "));
+            lock (received) return received.FindAll(t => t.StartsWith(id + " DP_TEMP_ROOM_STEP_SET_HEAT_EFF "));
         }
 
         [Fact]
@@ -137,6 +143,23 @@ namespace KeyTouch.Tests
 
             Assert.True(Answered("4 DP_TEMP_ROOM_STEP_SET_HEAT_EFF 20,5"));
             Assert.Equal(new[] { "4 DP_TEMP_ROOM_STEP_SET_HEAT_EFF 20,5" }, Setpoints());
+        }
+
+        [Fact]
+        public void ATapOnTheHeatingAndCoolingTilesPlusSendsOneSetpointTheNewOne()
+        {
+            DevicesListWidget list = KeyTouchApplication.Desktop.DevicesListWidget;
+            DeviceWidget tile = list.Devices.Find(w => w.DeviceID == 7);
+            list.ShowExpandedDevice(tile);
+            Tap(tile, Button(tile, "B7"));   // Heat
+            Tap(tile, Button(tile, "B1"));   // Comfort
+            Assert.True(Answered("7 DP_HVAC_MODE_EFF 1"));
+            list.ShowContracted();
+
+            Tap(tile, Button(tile, "B5"));
+
+            Assert.True(Answered("7 DP_TEMP_ROOM_STEP_SET_HEAT_EFF 20,5"));
+            Assert.Equal(new[] { "7 DP_TEMP_ROOM_STEP_SET_HEAT_EFF 20,5" }, Setpoints(7));
         }
 
         double PressAndReadSetpoint(DeviceWidget heat, DeviceButtonWidget plus, int answers)

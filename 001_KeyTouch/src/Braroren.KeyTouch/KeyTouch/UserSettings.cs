@@ -767,7 +767,7 @@ namespace Braroren.KeyTouch
             catch (Exception e)
             {
                 KeyTouchApplication.Log("Exception in UserSettings.LoadDisplayConfiguration", e);
-                return 1;
+                return (initMode == InitializationMode.FromUSB) ? 3 : 1;
             }
 
             if (!KeyTouchApplication.Com_InitTranscodageKnx())

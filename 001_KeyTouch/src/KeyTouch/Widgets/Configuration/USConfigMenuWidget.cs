@@ -180,11 +180,21 @@ namespace Braroren.KeyTouch
             }
 
             USButtonWidget btFacReset = new USButtonWidget("Settings.FactoryReset");
-            btFacReset.ForeColor = Color.Gray;
-            btFacReset.MouseDown += (object sender, CustomMouseEventArgs e) =>
+            if (KeyTouchApplication.DebugMode)
             {
-                new AlertPopup().Show("Popup.OnlyPanel");
-            };
+                btFacReset.MouseDown += (object sender, CustomMouseEventArgs e) =>
+                {
+                    _factoryResetPopUp.Show();
+                };
+            }
+            else
+            {
+                btFacReset.ForeColor = Color.Gray;
+                btFacReset.MouseDown += (object sender, CustomMouseEventArgs e) =>
+                {
+                    new AlertPopup().Show("Popup.OnlyPanel");
+                };
+            }
             USButtonWidget btBacklight = new USButtonWidget("Settings.BackLight");
             if (KeyTouchApplication.DebugMode)
             {
