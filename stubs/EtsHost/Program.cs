@@ -1,8 +1,8 @@
 // Stand-in for ETS, the host program of the KeyTouch Visual Designer plug-in (ETS is not part of this repository).
 // It does ETS's part and no more: it builds a project with one KeyTouch device, whose application program is laid
 // out as the plug-in reads it (002 KeyTouch/DataBaseObjects.cs), and calls the plug-in's entry with that device.
-// ETS keeps its project between sessions: when the plug-in has closed, the device's parameter values and object
-// associations are written to EtsProject.txt beside the host, and read back at its next start when the file is there.
+// ETS keeps its project between sessions: when the plug-in has closed, the device's parameter values, object names and
+// object associations are written to EtsProject.txt beside the host, and read back at its next start when the file is there.
 // Usage: EtsHost [culture]   e.g. "EtsHost fr-FR" runs ETS, and so the plug-in, in French.
 using System;
 using System.Collections.Generic;
@@ -89,7 +89,7 @@ namespace EtsHost
             return device;
         }
 
-        /// <summary>Lines "parameter, name, value" and "association, object number, object length, group address".</summary>
+        /// <summary>Lines "parameter, name, value", "name, object number, object length, name" and "association, object number, object length, group address".</summary>
         private static void SaveProject(Device device)
         {
             List<string> lines = new List<string>();
@@ -99,6 +99,10 @@ namespace EtsHost
             }
             foreach (IDeviceCommunicationObject communicationObject in device.DeviceCommunicationObjects)
             {
+                if (communicationObject.Name.Length > 0)
+                {
+                    lines.Add("name\t" + communicationObject.CommunicationObjectNumber + "\t" + communicationObject.CommunicationObjectLength + "\t" + communicationObject.Name);
+                }
                 for (int i = 1; i <= communicationObject.Associations.Count; i++)
                 {
                     lines.Add("association\t" + communicationObject.CommunicationObjectNumber + "\t" + communicationObject.CommunicationObjectLength
@@ -122,7 +126,14 @@ namespace EtsHost
                 {
                     if (communicationObject.CommunicationObjectNumber.ToString() == fields[1] && communicationObject.CommunicationObjectLength.ToString() == fields[2])
                     {
-                        communicationObject.Associations.Add(project.AddGroupAddress(fields[3], null));
+                        if (fields[0] == "name")
+                        {
+                            communicationObject.Name = fields[3];
+                        }
+                        else
+                        {
+                            communicationObject.Associations.Add(project.AddGroupAddress(fields[3], null));
+                        }
                     }
                 }
             }
