@@ -180,20 +180,7 @@ namespace Braroren.KeyTouch
 
                         foreach (Widget asset in Controls)
                         {
-                            DeviceButtonWidget button = asset as DeviceButtonWidget;
-                            string actionId = button != null && button.Visible && button.Enabled && KeyTouchApplication.ApplicationMode != ApplicationMode.Configuration && button.HitTest(e.X, e.Y) ? button.Descriptor.ActionId : null;
-                            switch (actionId)
-                            {
-                                case "B5":
-                                    ButtonPlus_MouseDown(button, e);
-                                    break;
-                                case "B6":
-                                    ButtonMinus_MouseDown(button, e);
-                                    break;
-                                default:
-                                    asset.RaiseOnMouseDown(e);
-                                    break;
-                            }
+                            asset.RaiseOnMouseDown(e);
                             if (e.IsUsed)
                                 break;
                         }

@@ -184,20 +184,7 @@ namespace Braroren.KeyTouch
 						}
 						foreach (Widget w in Controls)
 						{
-							DeviceButtonWidget button = w as DeviceButtonWidget;
-							string actionId = button != null && button.Visible && button.Enabled && KeyTouchApplication.ApplicationMode != ApplicationMode.Configuration && button.HitTest(e.X, e.Y) ? button.Descriptor.ActionId : null;
-							switch (actionId)
-							{
-								case "B5":
-									ButtonPlus_MouseDown(button, e);
-									break;
-								case "B6":
-									ButtonMinus_MouseDown(button, e);
-									break;
-								default:
-									w.RaiseOnMouseDown(e);
-									break;
-							}
+							w.RaiseOnMouseDown(e);
 							if(e.IsUsed==true)
 							{
 								break;

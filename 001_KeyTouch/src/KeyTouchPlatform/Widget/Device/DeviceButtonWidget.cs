@@ -133,6 +133,8 @@ namespace Braroren.KeyTouch
         {
             this._buttonActionDescriptor = buttonActionDescriptor;
             base.Name = string.Format("DeviceButtonWidget : {0}", buttonActionDescriptor.Label);
+            base.MouseDown += new System.EventHandler<CustomMouseEventArgs>(this.DeviceButtonWidget_MouseDown);
+            base.MouseUp += new System.EventHandler<CustomMouseEventArgs>(this.DeviceButtonWidget_MouseUp);
             this.AddCommands(this._buttonActionDescriptor.Commands);
             AlphaImage icon = ResourceManager.GetAlphaImage(KeyTouchApplication.IconsContractedDirectory + this._buttonActionDescriptor.Icon);
             AlphaImage background = null;
@@ -187,7 +189,6 @@ namespace Braroren.KeyTouch
             if (!e.IsUsed && this.Visible && this.Enabled && KeyTouchApplication.ApplicationMode != ApplicationMode.Configuration && this.HitTest(e.X, e.Y))
             {
                 KeyTouchApplication.Desktop.RegisterConsumer(this);
-                this.DeviceButtonWidget_MouseDown(this, e);
                 this.Refresh();
                 base.OnMouseDown(sender, e);
             }
@@ -197,7 +198,6 @@ namespace Braroren.KeyTouch
             if (!e.IsUsed && this.Visible && this.Enabled && KeyTouchApplication.ApplicationMode != ApplicationMode.Configuration)
             {
                 KeyTouchApplication.Desktop.UnregisterConsumer();
-                this.DeviceButtonWidget_MouseUp(this, e);
                 base.OnMouseUp(sender, e);
             }
         }
