@@ -110,7 +110,9 @@ namespace Braroren.KeyTouch
             {
                 base.SelectedIndex = value;
 
-                _items[value].IsSelected = true;
+                DeselectAll();
+                if (value >= 0)
+                    _items[value].IsSelected = true;
             }
         }
 
