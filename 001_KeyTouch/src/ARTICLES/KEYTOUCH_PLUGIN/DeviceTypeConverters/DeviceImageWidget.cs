@@ -84,7 +84,7 @@ namespace Braroren.KeyTouch
                 if (IsExpanded)
                 {
                     _Width = _descriptor.GraphExpandWidth;
-                    _Height = _descriptor.GraphContractHeight;
+                    _Height = _descriptor.GraphExpandHeight;
                 }
                 else
                 {
