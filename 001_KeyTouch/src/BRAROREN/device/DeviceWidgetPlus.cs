@@ -129,7 +129,7 @@ namespace Braroren.KeyTouch
                 _bufferedBitmapContracted = new Bitmap(Width, Height);
                 using (Graphics gxBuffer = Graphics.FromImage(_bufferedBitmapContracted))
                 {
-                    _background.Draw(gx, AbsoluteBounds);
+                    _background.Draw(gxBuffer, new Rectangle(0, 0, Width, Height));
 
                     List<Widget> tmpControls = new List<Widget>();
 
@@ -140,7 +140,7 @@ namespace Braroren.KeyTouch
                     foreach (Widget child in tmpControls)
                     {
                         child.Parent = null;
-                        child.DrawInternal(gx);
+                        child.DrawInternal(gxBuffer);
                         child.Parent = this;
                     }
 
