@@ -197,7 +197,16 @@ namespace Braroren.KeyTouch
                                 }
                                 else
                                 {
-                                    GenerateAllImage(e.SelectedImage, newFilename);
+                                    try
+                                    {
+                                        GenerateAllImage(e.SelectedImage, newFilename);
+                                    }
+                                    catch (Exception exception)
+                                    {
+                                        KeyTouchApplication.Log("USConfigScreenSaverWidget : GenerateAllImage " + exception.ToString());
+                                        KeyTouchApplication.Desktop.Paused = false;
+                                        return;
+                                    }
 
                                     KeyTouchApplication.UserSettings.ScreenSaverImage = newFilename;
                                     KeyTouchApplication.UserSettings.ScreenSaverMode = ScreenSaverMode.Image;
@@ -291,6 +300,8 @@ namespace Braroren.KeyTouch
         {
             Bitmap bmp;
             Bitmap bmpOrigin = new Bitmap(new MemoryStream(File.ReadAllBytes(selectedImage)));
+            try
+            {
             string filename = Path.GetFileName(selectedImage);
             if (!Directory.Exists(KeyTouchApplication.CustomScreenSaverDirectory + "5L\\Expanded\\"))
             {
@@ -305,23 +316,27 @@ namespace Braroren.KeyTouch
                 Directory.CreateDirectory(KeyTouchApplication.CustomScreenSaverDirectory + "8L\\Expanded\\");
             }
             Size size = new Size(420, 272);
-            bmp = ResourceManager.ResizeBitmapWithScale(bmpOrigin, size);
+            using (bmp = ResourceManager.ResizeBitmapWithScale(bmpOrigin, size))
             using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "5L\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
-            bmp = ResourceManager.ResizeBitmap(bmpOrigin, size);
+            using (bmp = ResourceManager.ResizeBitmap(bmpOrigin, size))
             using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "5L\\Expanded\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
             size = new Size(272, 380);
-            bmp = ResourceManager.ResizeBitmapWithScale(bmpOrigin, size);
+            using (bmp = ResourceManager.ResizeBitmapWithScale(bmpOrigin, size))
             using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "5P\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
-            bmp = ResourceManager.ResizeBitmap(bmpOrigin, size);
+            using (bmp = ResourceManager.ResizeBitmap(bmpOrigin, size))
             using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "5P\\Expanded\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
             size = new Size(800, 388);
-            bmp = ResourceManager.ResizeBitmapWithScale(bmpOrigin, size);
+            using (bmp = ResourceManager.ResizeBitmapWithScale(bmpOrigin, size))
             using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "8L\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
-            bmp = ResourceManager.ResizeBitmap(bmpOrigin, size);
+            using (bmp = ResourceManager.ResizeBitmap(bmpOrigin, size))
             using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "8L\\Expanded\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
 
             bmp.Dispose();
-            bmpOrigin.Dispose();
+            }
+            finally
+            {
+                bmpOrigin.Dispose();
+            }
         }
 
         private string GetNewBackgroundUniqName()
