@@ -1367,6 +1367,7 @@ namespace Braroren.KeyTouch
         {
             foreach (DeviceWidget dw in Devices)
             {
+                Controls.Remove(dw);
                 dw.Dispose();
             }
 
