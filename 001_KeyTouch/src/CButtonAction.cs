@@ -56,6 +56,10 @@ namespace Braroren.KeyTouch.Plugin.New.TebisCatalog
 
             Commands = new List<CCommand>();
             Layouts = new List<CLayout>();
+            if (pTebisCatelogReader.IsEmptyElement)
+            {
+                return this;
+            }
             while (pTebisCatelogReader.Read())
             {
                 if ( // start first child = commands
