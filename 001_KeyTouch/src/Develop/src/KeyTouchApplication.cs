@@ -2239,6 +2239,7 @@ namespace Braroren.KeyTouch
 					AlertPopup alert = new AlertPopup();
 					Desktop.Popup = alert;
 					alert.Show(Translation.GetText("Integrity.HG"));
+					return InitErrorCode.InitBackUpContextError;
                    
                 }
                 return ErrorDuringInstallation;
