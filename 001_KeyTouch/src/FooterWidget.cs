@@ -356,6 +356,7 @@ namespace Braroren.KeyTouch
 
 					if (tabWidget == null) {
 						InitializeWidgets();
+						_allTabs.TryGetValue(i.ToString(), out tabWidget);
 					}
 
 					if (index == 0 && tabTrivialCommand != null) {
@@ -585,7 +586,7 @@ namespace Braroren.KeyTouch
 					_tabs.RemoveAt(index);
 					_tabs.Insert(index, addDeviceTab);
 				} else {
-					_tabs.Add(addDeviceTab);
+					_tabs[index] = addDeviceTab;
 				}
 			}
 
