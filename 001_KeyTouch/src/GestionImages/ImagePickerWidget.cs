@@ -139,7 +139,8 @@ namespace Braroren.KeyTouch
                             else
                             {
                                 //Switch to expanded image if available
-                                if (Path.GetDirectoryName(newImagePath) == Path.GetDirectoryName(KeyTouchApplication.CustomScreenSaverDirectoryForDevice))
+                                if (Path.GetDirectoryName(newImagePath) == Path.GetDirectoryName(KeyTouchApplication.CustomScreenSaverDirectoryForDevice)
+                                    && File.Exists(KeyTouchApplication.CustomScreenSaverDirectoryForDevice + @"Expanded\" + Path.GetFileName(newImagePath)))
                                 {
                                     tmpBmp = new Bitmap(new MemoryStream(File.ReadAllBytes(KeyTouchApplication.CustomScreenSaverDirectoryForDevice + @"Expanded\" + Path.GetFileName(newImagePath))));
                                 }
@@ -312,6 +313,8 @@ namespace Braroren.KeyTouch
                 }
                 else
                 {
+                    try
+                    {
                     //Switch to expanded image if available
                     Bitmap tmpBmp;
                     if (Path.GetDirectoryName(_selectedImage) == Path.GetDirectoryName(KeyTouchApplication.CustomScreenSaverDirectoryForDevice))
@@ -329,6 +332,12 @@ namespace Braroren.KeyTouch
 
                     _imageToDraw = ResourceManager.ResizeBitmap(tmpBmp, _imageSize);
                     tmpBmp.Dispose();
+                    }
+                    catch (Exception ex)
+                    {
+                        _imageToDraw = ResourceManager.GetBitmap(_defaultImage);
+                        KeyTouchApplication.Log(ex.ToString());
+                    }
                 }
 
                 Refresh();
@@ -354,9 +363,17 @@ namespace Braroren.KeyTouch
                 }
                 else
                 {
+                    try
+                    {
                     var tmpBmp = new Bitmap(new MemoryStream(File.ReadAllBytes(_selectedImage)));
                     _imageToDraw = ResourceManager.ResizeBitmapWithScale(tmpBmp, _imageSize);
                     tmpBmp.Dispose();
+                    }
+                    catch (Exception ex)
+                    {
+                        _imageToDraw = ResourceManager.GetBitmap(_defaultImage);
+                        KeyTouchApplication.Log(ex.ToString());
+                    }
                 }
 
                 Refresh();
