@@ -264,7 +264,7 @@ namespace Braroren.KeyTouch
 			{
 				new KeyValuePair<char, char>('a', 'ã'),
 				new KeyValuePair<char, char>('n', 'ñ'),
-				new KeyValuePair<char, char>('o', 'ð'),
+				new KeyValuePair<char, char>('o', 'õ'),
 				new KeyValuePair<char, char>('A', 'Ã'),
 				new KeyValuePair<char, char>('N', 'Ñ'),
 				new KeyValuePair<char, char>('O', 'Õ')
@@ -1237,7 +1237,7 @@ namespace Braroren.KeyTouch
 			case 62:
 				break;
 			default:
-				if (this._textbox.Text.Length < this.MaxLength)
+				if (this._textbox.Text.Length < this.MaxLength || e.KeyChar == '\r' || e.KeyChar == '\x1b')
 				{
 					var keyChar = e.KeyChar;
 					switch (keyChar)
@@ -1252,7 +1252,7 @@ namespace Braroren.KeyTouch
 						this.CancelBtn_MouseDown(null, null);
 						break;
 					default:
-						this._textbox.Text += e.KeyChar;
+						this.SetText(e.KeyChar);
 						break;
 					}
 				}
