@@ -107,7 +107,7 @@ namespace Braroren.KeyTouch
          labeDes.ExpandedFontSize = 10;
 
          _list.Add(new LabelWidget() { LabelLayout = LabelLayout.Clip, Width = _list.Width, TranslationKey = "System.ApplicationInformation", Font = new Font("Arial", 13, FontStyle.Bold) });
-         _list.Add(new LabelWidget(labeDes) { TranslationKey = Text = KeyTouchApplication.Translation.GetText("System.Application") + ": " + KeyTouchApplication.ApplicationVersion });
+         _list.Add(new LabelWidget(labeDes) { Text = KeyTouchApplication.Translation.GetText("System.Application") + ": " + KeyTouchApplication.ApplicationVersion });
          _list.Add(new LabelWidget(labeDes) { Text = KeyTouchApplication.Translation.GetText("System.Catalog") + ": " + KeyTouchApplication.DeviceCatalog.DeviceCatalogFileVersion});
          _list.Add(new LabelWidget(labeDes) { Text = KeyTouchApplication.Translation.GetText("System.UserSettings") + ": " + KeyTouchApplication.UserSettings.UserSettingsFileVersion });
          _list.Add(new LabelWidget(labeDes) { Text = KeyTouchApplication.Translation.GetText("System.Translation") + ": " + KeyTouchApplication.Translation.TranslationFileVersion });
