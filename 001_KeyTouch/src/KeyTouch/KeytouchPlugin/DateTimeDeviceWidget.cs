@@ -520,6 +520,11 @@ namespace Braroren.KeyTouch
 
         private void RefreshDateTimeDisplay(DateTime? obj = null)
         {
+            if (KeyTouchApplication.Desktop.InvokeRequired)
+            {
+                KeyTouchApplication.Desktop.BeginInvoke(new Action(() => RefreshDateTimeDisplay(obj)));
+                return;
+            }
             if (Visible == false) return;
             
             DateTime currentDateTime = _currentDateTime;
