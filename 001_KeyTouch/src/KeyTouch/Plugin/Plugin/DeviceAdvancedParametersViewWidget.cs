@@ -66,6 +66,11 @@ namespace Braroren.KeyTouch
         /// </summary>
         private int _lineLength;
 
+        /// <summary>
+        /// Horizontal line under the tabs.
+        /// </summary>
+        private HorizontalLineWidget _line;
+
         #endregion Fields
 
         #region Properties/Indexers/Events
@@ -330,8 +335,11 @@ namespace Braroren.KeyTouch
                 }
 
                 // Create a line under general and lighting tabs
-                HorizontalLineWidget line = new HorizontalLineWidget(_lineStartX, _lineStartY, _lineLength, Color.FromArgb(128, 128, 128));
-                Controls.Add(line);
+                if (_line == null)
+                {
+                    _line = new HorizontalLineWidget(_lineStartX, _lineStartY, _lineLength, Color.FromArgb(128, 128, 128));
+                    Controls.Add(_line);
+                }
             }
             else
             {
