@@ -128,7 +128,7 @@ namespace Braroren.KeyTouch
                     Directory.CreateDirectory(Path.Combine(KeyTouchApplication.ApplicationDirectory, directoryName));
                     if (fileName != string.Empty)
                     {
-                        using (FileStream streamWriter = File.Create(Path.Combine(KeyTouchApplication.ApplicationDirectory, theEntry.Name)))
+                        using (FileStream streamWriter = File.Create(Path.Combine(Path.Combine(KeyTouchApplication.ApplicationDirectory, directoryName), fileName)))
                         {
                             int size;
                             byte[] data = new byte[2048];
