@@ -32,12 +32,17 @@ namespace Braroren.KeyTouch
                     //Take the Queue
                     lock (this)
                     {
-                        initialCount = _queue.Count;
+                        initialCount = _queue == null ? 0 : _queue.Count;
                     }
                     if (initialCount > 0)
                     {
                         //Get the command & send it on the bus
-                        var action = _queue.Dequeue();
+                        QueueAction action;
+                        lock (this)
+                        {
+                            if (_queue == null) break;
+                            action = _queue.Dequeue();
+                        }
                         KeyTouchApplication.Log(string.Format("Send Action {0} : {1} {2}", action.DeviceId, action.Command.DpName,
                                                            action.Command.Value));
                         KnxLinking.TranscoderKNX.theUniqueInstance.AR_GraphDeviceCmd(action.DeviceId, action.Command.DpName,
@@ -63,7 +68,7 @@ namespace Braroren.KeyTouch
                     //Take the Queue
                     lock (this)
                     {
-                        initialCount = _queue.Count;
+                        initialCount = _queue == null ? 0 : _queue.Count;
                     }
                     if (initialCount > 0)
                     {
@@ -72,7 +77,12 @@ namespace Braroren.KeyTouch
                         for (; initialCount > 0; initialCount--)
                         {
                             //Get the command & send it on the bus
-                            var action = _queue.Dequeue();
+                            QueueAction action;
+                            lock (this)
+                            {
+                                if (_queue == null) break;
+                                action = _queue.Dequeue();
+                            }
                             KeyTouchApplication.Log(string.Format("Send Action {0} : {1} {2}", action.DeviceId, action.Command.DpName,
                                                                   action.Command.Value));
                             KnxLinking.TranscoderKNX.theUniqueInstance.AR_GraphDeviceCmd(action.DeviceId, action.Command.DpName,
@@ -127,10 +137,13 @@ namespace Braroren.KeyTouch
         {
             Stop();
             _thread = null;
-            if (_queue != null)
+            lock (this)
             {
-                _queue.Clear();
-                _queue = null;
+                if (_queue != null)
+                {
+                    _queue.Clear();
+                    _queue = null;
+                }
             }
         }
 
