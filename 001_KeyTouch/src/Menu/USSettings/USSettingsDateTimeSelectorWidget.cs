@@ -644,12 +644,22 @@ namespace Braroren.KeyTouch
 		private void DecMinute_MouseDown(object sender, CustomMouseEventArgs e)
 		{
 			_selectedDate = _selectedDate.AddMinutes(-1);
+			if (_timeFormat == TimeFormat.H12)
+			{
+				_amWidget.Visible = _selectedDate.Hour < 12;
+				_pmWidget.Visible = _selectedDate.Hour >= 12;
+			}
 			RefreshDate();
 		}
 		
 		private void IncMinute_MouseDown(object sender, CustomMouseEventArgs e)
 		{
 			_selectedDate = _selectedDate.AddMinutes(1);
+			if (_timeFormat == TimeFormat.H12)
+			{
+				_amWidget.Visible = _selectedDate.Hour < 12;
+				_pmWidget.Visible = _selectedDate.Hour >= 12;
+			}
 			RefreshDate();
 		}
 		
