@@ -892,6 +892,7 @@ namespace Braroren.KeyTouch
                         G1.DrawImage(desktopBackground, new Rectangle(0, 0, _contractedAbsoluteBound.Width, _contractedAbsoluteBound.Height),
                             new Rectangle(AbsoluteBounds.X, AbsoluteBounds.Y, _contractedAbsoluteBound.Width, _contractedAbsoluteBound.Height), GraphicsUnit.Pixel);
 
+                    _bufferedBitmapContracted.Dispose();
                     _bufferedBitmapContracted = (Bitmap)xx.Clone();
                 }
 
@@ -1041,6 +1042,7 @@ namespace Braroren.KeyTouch
                             G1.DrawImage(xx, new Rectangle(0, 0, _bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height),
                                 new Rectangle(AbsoluteBounds.X, AbsoluteBounds.Y, _bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height),
                                 GraphicsUnit.Pixel);
+                            _bufferedBitmapContractedConfiguration.Dispose();
                             _bufferedBitmapContractedConfiguration = (Bitmap)yy.Clone();
                         }
                     }
@@ -1153,6 +1155,7 @@ namespace Braroren.KeyTouch
                         G1.DrawImage(xx, new Rectangle(0, 0, _bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height),
                                 new Rectangle(AbsoluteBounds.X, AbsoluteBounds.Y, _bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height),
                                 GraphicsUnit.Pixel);
+                        _bufferedBitmapContractedConfiguration.Dispose();
                         _bufferedBitmapContractedConfiguration = (Bitmap)yy.Clone();
                     }
                 }
