@@ -259,7 +259,7 @@ namespace Braroren.KeyTouch
 
             if (fpd != null)
             {
-                string translation = _device.DeviceParametersValue[fpd.Index];
+                string translation = _device.DeviceParametersValue.ContainsKey(fpd.Index) ? _device.DeviceParametersValue[fpd.Index] : string.Empty;
                 Widget label = null;
                 int width = -1;
 
@@ -383,7 +383,7 @@ namespace Braroren.KeyTouch
                     _device.DeviceParametersValue[fpd.Index] = KeyTouchApplication.Desktop.Keyboard.Text;
 
                     InitializeParameters();
-                }, KeyTouchApplication.Translation.GetText(translation), 20, width - 1, label.Font);
+                }, KeyTouchApplication.Translation.GetText(translation), 20, width == -1 ? -1 : width - 1, (label ?? this).Font);
             }
         }
 
