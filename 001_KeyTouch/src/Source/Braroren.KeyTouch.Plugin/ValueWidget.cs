@@ -314,7 +314,7 @@ namespace Braroren.KeyTouch
                  
                     try
                    {
-                       double txt = System.Convert.ToDouble(value, myNumberFormat);
+                       double txt = System.Convert.ToDouble(value, otherNumberFormat);
                        switch (_indicatorDescriptor.Nbdec)
                        {
                            case 0:
@@ -380,7 +380,7 @@ namespace Braroren.KeyTouch
                 {
                     try
                     {
-                        float txt = float.Parse(value, myNumberFormat);
+                        float txt = float.Parse(value, otherNumberFormat);
                         _currentValue = ConvertionHelper.CelsiusToFahrenheit(txt);
                     }
                     catch (Exception)
@@ -403,7 +403,7 @@ namespace Braroren.KeyTouch
                 {
                     try
                    {
-                       double txt = System.Convert.ToDouble(value, myNumberFormat);
+                       double txt = System.Convert.ToDouble(value, otherNumberFormat);
                        _currentValue = (txt * 3.6).ToString();
                    }
                    catch (Exception)
@@ -415,6 +415,21 @@ namespace Braroren.KeyTouch
                             _currentValue = value.Replace(".", myNumberFormat.NumberDecimalSeparator);
                    }
 
+                }
+                else if (_indicatorDescriptor.Unit == "Windspeed.Mph")
+                {
+                    try
+                    {
+                        double txt = System.Convert.ToDouble(value, otherNumberFormat);
+                        _currentValue = (txt * 2.24).ToString();
+                    }
+                    catch (Exception)
+                    {
+                        if (myNumberFormat.NumberDecimalSeparator == ".")
+                            _currentValue = value.Replace(",", myNumberFormat.NumberDecimalSeparator);
+                        else
+                            _currentValue = value.Replace(".", myNumberFormat.NumberDecimalSeparator);
+                    }
                 }
                 else
                     _currentValue = value;
