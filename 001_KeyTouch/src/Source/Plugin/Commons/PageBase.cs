@@ -86,7 +86,7 @@ namespace Braroren.KeyTouch
             }
             get
             {
-                if (_pageTitleShort.Length <= KeyTouchApplication.MaxLengthPageShortName)
+                if (_pageTitleShort == null || _pageTitleShort.Length <= KeyTouchApplication.MaxLengthPageShortName)
                 {
                     return _pageTitleShort;
                 }
