@@ -98,6 +98,7 @@ namespace Braroren.KeyTouch
 
 		public override void Dispose()
 		{
+			_isRunning = false;
 			if (_blackFilter != null)
 			{
 				_blackFilter.Dispose();
@@ -141,7 +142,12 @@ namespace Braroren.KeyTouch
 				Visible = true;
 				if (_thread != null)
 				{
+					Thread oldThread = _thread;
 					StopAnimation();
+					if (oldThread != Thread.CurrentThread)
+					{
+						oldThread.Join();
+					}
 				}
 				_currentOffset = 0;
 				_isRunning = true;
