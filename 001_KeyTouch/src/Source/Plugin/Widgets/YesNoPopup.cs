@@ -149,6 +149,10 @@ namespace Braroren.KeyTouch
                 _yesBtn.DrawInternal(gx);
                 _noBtn.DrawInternal(gx);
                 _questionText.DrawInternal(gx);
+                if (_precisionText != null)
+                {
+                    _precisionText.DrawInternal(gx);
+                }
             }
         }
     }
