@@ -49,10 +49,10 @@ namespace Braroren.KeyTouch
 		/// </summary>
 		public AlphaImage Background
 		{
-			get { return _backgroundFull.Image; }
+			get { return _backgroundFull != null ? _backgroundFull.Image : null; }
 			set
 			{
-				if (_backgroundFull.Image != value)
+				if (_backgroundFull == null || _backgroundFull.Image != value)
 				{
 					InitializeBackground(value);
 				}
@@ -86,7 +86,7 @@ namespace Braroren.KeyTouch
 		/// </summary>
 		public AlphaImage DisabledBackground
 		{
-			get { return _disableBackgroundFull.Image; }
+			get { return _disableBackgroundFull != null ? _disableBackgroundFull.Image : null; }
 			set
 			{
 				if (_disableBackgroundFull == null || _disableBackgroundFull.Image != value)
@@ -247,7 +247,7 @@ namespace Braroren.KeyTouch
 							{
 								_disableBackgroundFull.Enabled = false;
 								_disableBackgroundReducted.Enabled = false;
-								ChangeVisibility(false);
+								ChangeVisibility(true);
 							}
 						}
 						else
@@ -963,8 +963,8 @@ namespace Braroren.KeyTouch
 			{
 				if (visible)
 				{
-					_textFull.Visible = _backgroundFull.Visible;
-					_textReducted.Visible = _backgroundReducted.Visible;
+					_textFull.Visible = _backgroundFull != null ? _backgroundFull.Visible : Visible;
+					_textReducted.Visible = _backgroundReducted != null && _backgroundReducted.Visible;
 				}
 				else
 				{
