@@ -28,6 +28,9 @@ namespace Braroren.KeyTouch.Plugin.New.TebisCatalog
 
             this.ParameterKNXValues = new List<CParameterKNXValue>();
 
+            if (pTebisCatelogReader.IsEmptyElement)
+                return this;
+
             while (pTebisCatelogReader.Read())
             {
                 if (pTebisCatelogReader.NodeType == XmlNodeType.Element)
