@@ -306,7 +306,7 @@ namespace Braroren.KeyTouch
                         backup = KeyTouchApplication.CustomImagesBackupDirectory + currentFile;
                         if (File.Exists(path))
                         {
-                            File.Copy(path, backup);
+                            File.Copy(path, backup, true);
                         }
                     }
                 }
@@ -319,7 +319,7 @@ namespace Braroren.KeyTouch
                     backup = KeyTouchApplication.CustomImagesBackupDirectory + currentFile;
                     if (File.Exists(path))
                     {
-                        File.Copy(path, backup);
+                        File.Copy(path, backup, true);
                     }
                 }
                 string[] listFiles = Directory.GetFiles(KeyTouchApplication.CustomDeviceImageDirectory);
