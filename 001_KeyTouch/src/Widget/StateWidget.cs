@@ -216,7 +216,7 @@ namespace Braroren.KeyTouch
             foreach (var kv in _indicatorDescriptor.States)
             {
                 if (string.IsNullOrEmpty(kv.Value[0]) || _iconContractedBounds != Rectangle.Empty)
-                    break;
+                    continue;
 
                 _iconContractedBounds = new Rectangle();
                 var imageSize = ResourceManager.GetAlphaImageSize(KeyTouchApplication.IconsContractedDirectory + kv.Value[0]);
@@ -273,7 +273,7 @@ namespace Braroren.KeyTouch
                         {
                             _currentIconExpanded.Draw(gx, new Rectangle(AbsoluteBounds.X + IconExpandedBounds.X, AbsoluteBounds.Y + IconExpandedBounds.Y, _currentIconExpanded.Size.Width, _currentIconExpanded.Size.Height));
                         }
-                        else
+                        else if (_currentIconExpanded != null)
                         {
                             _currentIconExpanded.Draw(gx, new Rectangle(AbsoluteBounds.X + IconExpandedBounds.X, AbsoluteBounds.Y + IconExpandedBounds.Y, IconExpandedBounds.Width, IconExpandedBounds.Height));
                         }
@@ -291,7 +291,7 @@ namespace Braroren.KeyTouch
                         {
                             _currentIconContracted.Draw(gx, new Rectangle(AbsoluteBounds.X + IconContractedBounds.X, AbsoluteBounds.Y + IconContractedBounds.Y, _currentIconContracted.Size.Width, _currentIconContracted.Size.Height));
                         }
-                        else
+                        else if (_currentIconContracted != null)
                         {
                             _currentIconContracted.Draw(gx, new Rectangle(AbsoluteBounds.X + IconContractedBounds.X, AbsoluteBounds.Y + IconContractedBounds.Y, IconContractedBounds.Width, IconContractedBounds.Height));
                         }
