@@ -441,8 +441,8 @@ namespace Braroren.KeyTouch
     {
       try
       {
-        if (_isStatic || (!e.IsUsed && !_isDisposed && Visible && Enabled && this.HitTest(e.X, e.Y)))
-          this.OnMouseMove(sender, e);
+        if (!(_isStatic || (!e.IsUsed && !_isDisposed && Visible && Enabled && this.HitTest(e.X, e.Y))))
+          return;
       }
       catch (ObjectDisposedException)
       {
