@@ -58,7 +58,10 @@ namespace Braroren.KeyTouch
                         KeyTouchApplication.Desktop.DevicesListWidget.ChangeTitleFromCurrentTab();
                     }
                 }
-                KeyTouchApplication.Desktop.DevicesListWidget.ManagePosition();
+                if (KeyTouchApplication.Desktop.DevicesListWidget != null)
+                {
+                    KeyTouchApplication.Desktop.DevicesListWidget.ManagePosition();
+                }
                 KeyTouchApplication.Desktop.DesktopInvalidate();
             }
         }
