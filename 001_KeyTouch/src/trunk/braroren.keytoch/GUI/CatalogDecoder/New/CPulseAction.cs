@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace Braroren.KeyTouch.Plugin.New.TebisCatalog
@@ -37,7 +38,9 @@ namespace Braroren.KeyTouch.Plugin.New.TebisCatalog
 
             Label = pTebisCatelogReader.GetAttribute("label");
             Icon = pTebisCatelogReader.GetAttribute("icon");
-            Period = decimal.Parse(pTebisCatelogReader.GetAttribute("period"));
+            string period = pTebisCatelogReader.GetAttribute("period");
+            if (period != null)
+                Period = decimal.Parse(period, CultureInfo.InvariantCulture);
 
             return this;
         }
