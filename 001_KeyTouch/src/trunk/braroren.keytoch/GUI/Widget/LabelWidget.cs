@@ -324,7 +324,7 @@ namespace Braroren.KeyTouch
                     try
                     {
                         sizeContract = gx.MeasureString(Text, _contractedFont).ToSize();
-                        sizeExpanded = gx.MeasureString(Text, _expandedFont).ToSize();
+                        sizeExpanded = (_expandedFont != null) ? gx.MeasureString(Text, _expandedFont).ToSize() : Size.Empty;
                     }
                     catch (ObjectDisposedException ex)
                     {
