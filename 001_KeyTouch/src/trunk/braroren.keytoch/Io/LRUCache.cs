@@ -44,8 +44,8 @@ namespace Braroren.KeyTouch
         {
             try
             {
-                _keys.Add(key);
                 _items.Add(key, _loadItem(key));
+                _keys.Add(key);
             }
             catch (Exception ex)
             {
