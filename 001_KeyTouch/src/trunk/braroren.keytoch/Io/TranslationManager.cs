@@ -137,7 +137,8 @@ namespace Braroren.KeyTouch
             {
 
 
-                _language = KeyTouchApplication.UserSettings.Language;
+                _translations = _translations ?? new Dictionary<string, string>();
+                _language = _language ?? KeyTouchApplication.UserSettings.Language;
                 _langIndex = 0;
                 _translations.Clear();
 
