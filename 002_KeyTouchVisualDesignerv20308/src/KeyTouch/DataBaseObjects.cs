@@ -231,6 +231,14 @@ namespace KeyTouch
             return tParamObjectLength.t_ERROR_CORRESPONDING_PARAMETER_NOT_FOUND;
         }
 
+        private static bool IsValidGroupAddress(string sGroupAddress)
+        {
+            string[] Components = sGroupAddress.Replace(" ", "").Split(new char[] { '/' });
+            byte add0, add1, add2;
+            return Components.Length == 3 && !Ets3Helper.UsesTwoLevelGroupaddresses
+                && byte.TryParse(Components[0], out add0) && add0 <= 15 && byte.TryParse(Components[1], out add1) && add1 <= 7 && byte.TryParse(Components[2], out add2);
+        }
+
         // Propriétés
         /*
          * La fonction ne spécifie pas la longueur souhaitée des objets, si la longueur est changée par programme, alors le masque de saisie il faut le recréer
@@ -313,6 +321,7 @@ namespace KeyTouch
                     DeviceObject.Name = sName;
                     if (DeviceObject.Associations != null)
                     {
+                        foreach (string sGroupAddress in lGroupAddresses) { if (!IsValidGroupAddress(sGroupAddress)) { return false; } }
                         // Suppression des anciennes associations de groupe, puis création d'un nouveau lot
                         for (int i = DeviceObject.Associations.Count; i >= 1; i--) { ((IAssociation)DeviceObject.Associations[i]).Delete(); }
                         for (int i = 0; i < lGroupAddresses.Count; i++)
@@ -368,6 +377,7 @@ namespace KeyTouch
                 {
                     if (DeviceObject.Associations != null)
                     {
+                        foreach (string sGroupAddress in lGroupAddresses) { if (!IsValidGroupAddress(sGroupAddress)) { return false; } }
                         // Suppression des anciennes associations de groupe, puis création d'un nouveau lot
                         for (int i = DeviceObject.Associations.Count; i >= 1; i--) { ((IAssociation)DeviceObject.Associations[i]).Delete(); }
                         for (int i = 0; i < lGroupAddresses.Count; i++)
@@ -453,12 +463,12 @@ namespace KeyTouch
                     if (BitConverter.IsLittleEndian) { Array.Reverse(temp4bValues); }
                     Array.Copy(
                         aData, 0,
-                        temp4bValues, (iStartAddress - START_ADDR_FOR_MEM) % 4, 4 - (iStartAddress - START_ADDR_FOR_MEM) % 4);
+                        temp4bValues, (iStartAddress - START_ADDR_FOR_MEM) % 4, Math.Min(4 - (iStartAddress - START_ADDR_FOR_MEM) % 4, aData.Length));
                     if (BitConverter.IsLittleEndian) { Array.Reverse(temp4bValues); }       // toutes les valeurs int32 de la memoire du device sont big endian
                     m_deviceParametersByParameterName[MEMORY + FirstMemoryParameterNumber].Value = BitConverter.ToInt32(temp4bValues, 0);
                     ushort i;
                     // Middle parameter(s)
-                    for (i = (ushort)(FirstMemoryParameterNumber + 1); i < aData.Length / 4; i++)
+                    for (i = (ushort)(FirstMemoryParameterNumber + 1); (i - FirstMemoryParameterNumber + 1) * 4 - (iStartAddress - START_ADDR_FOR_MEM) % 4 < aData.Length; i++)
                     {
                         Array.Copy(
                             aData, (i - FirstMemoryParameterNumber) * 4 - (iStartAddress - START_ADDR_FOR_MEM) % 4,
@@ -472,7 +482,7 @@ namespace KeyTouch
                     if (BitConverter.IsLittleEndian) { Array.Reverse(temp4bValues); } // toutes les valeurs int32 de la memoire du device sont big endian 
                     Array.Copy(
                         aData, (i - FirstMemoryParameterNumber) * 4 - (iStartAddress - START_ADDR_FOR_MEM) % 4,
-                        temp4bValues, 0, 4 - (iStartAddress - START_ADDR_FOR_MEM) % 4);
+                        temp4bValues, 0, Math.Max(0, aData.Length - ((i - FirstMemoryParameterNumber) * 4 - (iStartAddress - START_ADDR_FOR_MEM) % 4)));
                     if (BitConverter.IsLittleEndian) { Array.Reverse(temp4bValues); } // toutes les valeurs int32 de la memoire du device sont big endian 
                     m_deviceParametersByParameterName[MEMORY + i].Value = BitConverter.ToInt32(temp4bValues, 0);
                     return true;
@@ -499,10 +509,10 @@ namespace KeyTouch
                     Array.Copy(
                         temp4bValues, (iStartAddress - START_ADDR_FOR_MEM) % 4,
                         aData, 0,
-                        4 - (iStartAddress - START_ADDR_FOR_MEM) % 4);
+                        Math.Min(4 - (iStartAddress - START_ADDR_FOR_MEM) % 4, iLength));
                     ushort i;
                     // Middle parameter(s)
-                    for (i = (ushort)(FirstMemoryParameterNumber + 1); i < iLength / 4; i++)
+                    for (i = (ushort)(FirstMemoryParameterNumber + 1); (i - FirstMemoryParameterNumber + 1) * 4 - (iStartAddress - START_ADDR_FOR_MEM) % 4 < iLength; i++)
                     {
                         if (m_deviceParametersByParameterName[MEMORY + i].Value == null) { return false; }
                         temp4bValues = BitConverter.GetBytes(int.Parse(m_deviceParametersByParameterName[MEMORY + i].Value.ToString()));
@@ -516,7 +526,7 @@ namespace KeyTouch
                     Array.Copy(
                         temp4bValues, 0,
                         aData, (i - FirstMemoryParameterNumber) * 4 - (iStartAddress - START_ADDR_FOR_MEM) % 4,
-                        4 - (iStartAddress - START_ADDR_FOR_MEM) % 4);
+                        Math.Max(0, iLength - ((i - FirstMemoryParameterNumber) * 4 - (iStartAddress - START_ADDR_FOR_MEM) % 4)));
                     return true;
                 }
             }
