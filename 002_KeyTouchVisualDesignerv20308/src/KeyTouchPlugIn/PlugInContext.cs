@@ -172,6 +172,7 @@ namespace KeyTouchPlugInETS
                 {
                     for (int i = 0; i < KeyTouchApplication.UserSettings.Devices.Count; i++)
                     {
+                        context = new DeviceContext { KnxObject = new KnxObjectType[0] };
                         try
                         { 
                                 context.DeviceCategory = KeyTouchApplication.UserSettings.Devices[i].Descriptor.CategoryName;
@@ -227,6 +228,7 @@ namespace KeyTouchPlugInETS
 
                     for (int i = 0; i < KeyTouchApplication.UserSettings.Devices.Count; i++)
                     {
+                         context = new DeviceContext { KnxObject = new KnxObjectType[0] };
                          try
                          {
                                 context.DeviceCategory = KeyTouchApplication.UserSettings.Devices[i].Descriptor.CategoryName;
