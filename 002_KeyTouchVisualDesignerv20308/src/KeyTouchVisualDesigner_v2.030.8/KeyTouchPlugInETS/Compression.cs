@@ -33,7 +33,7 @@ namespace KeyTouchPlugInETS
                     int lastSlash = entryName.LastIndexOf('/');
                     string fileName = entryName.Substring(lastSlash + 1);
                     if (fileName.Length == 0 || Array.IndexOf(FilesNotOpened, fileName) >= 0) continue;
-                    string directory = lastSlash < 0 ? "" : entryName.Substring(0, lastSlash).Replace(".", string.Empty);
+                    string directory = lastSlash < 0 ? "" : entryName.Substring(0, lastSlash).Replace(".", string.Empty).Replace(":", string.Empty).TrimStart('/');
                     string filePath = Path.Combine(Path.Combine(workingDirectory, LocalPath(directory)), fileName);
                     Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                     using (FileStream fileStream = File.Create(filePath))
