@@ -1862,7 +1862,12 @@ namespace KeyTouchPlugInETS
             processInfo.CreateNoWindow = true;
             processInfo.UseShellExecute = false;
             System.Diagnostics.Process process = System.Diagnostics.Process.Start(processInfo);
-            process.WaitForExit(Timeout);
+            if (!process.WaitForExit(Timeout))
+            {
+                process.Kill();
+                process.Close();
+                return false;
+            }
             int exitCode = process.ExitCode;
             process.Close();
             return exitCode == 0;
