@@ -135,6 +135,7 @@ namespace KnxLinking
                             theDeviceDescr.KnxParameters[paramIndex].ObjectLinked = XmlReader.GetAttribute("ObjectLinked");
                             theDeviceDescr.KnxParameters[paramIndex].DefaultValue = XmlReader.GetAttribute("DefaultValue");
                             theDeviceDescr.KnxParameters[paramIndex].ParametersList = new List<string>();
+                            if (!XmlReader.IsEmptyElement)
                             do
                             {
                                 if ((XmlReader.NodeType == XmlNodeType.Element) && (XmlReader.Name == "parameterKNXvalue"))
