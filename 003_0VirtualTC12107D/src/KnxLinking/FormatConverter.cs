@@ -307,7 +307,7 @@ namespace KnxLinking
 
 				case "EIS14": // 8-BIT UNSIGNED VALUE
 					res = new byte[1];
-					res[0] = KnxConverters.BinaryCounterToEIS14(par_Value[0]);
+					res[0] = KnxConverters.BinaryCounterToEIS14((char)int.Parse(par_Value));
 					break;
 
 				case "EIS15":
@@ -417,7 +417,7 @@ namespace KnxLinking
 					break;
 
 				case "EIS11": // 32-BIT SIGNED VALUE
-					res = KnxConverters.EIS11ToValueUnsigned(par_ValueKnxFormat).ToString();
+					res = unchecked((int)KnxConverters.EIS11ToValueUnsigned(par_ValueKnxFormat)).ToString();
 					break;
 
 				case "EIS12": // ACCESS CONTROL
