@@ -526,6 +526,11 @@ namespace KnxLinking
                                 }
                             }
 
+                            if (CfgDeviceInfoIndex == CfgFiles.CfgDeviceInfo.Count)
+                            {
+                                return false;
+                            }
+
                             NbrOfParams = ReadLibrary.GetParametersNumbers(par_LibDeviceCategory, par_LibDeviceType);
                             TableOfParams = new GraphDevice.KnxParameter[NbrOfParams];
                             for (int i = 0; i < NbrOfParams; i++)
@@ -551,7 +556,8 @@ namespace KnxLinking
                                 AssociatedKnxObjectId                                   = LockFreeObjectKnxAddress(CfgFiles.CfgDeviceInfo[CfgDeviceInfoIndex].ObjectAddress[idx]);
                                 if (AssociatedKnxObjectId != CfgFiles.CfgDeviceInfo[CfgDeviceInfoIndex].ObjectAddress[idx])
                                 {
-                                    return false;
+                                    ErrorFound = true;
+                                    break;
                                 }
 
                                 ObjectKnxSize                                           = ReadLibrary.GetInKnxObjectSizeLibrary(par_LibDeviceCategory, par_LibDeviceType, idx);
@@ -783,6 +789,7 @@ namespace KnxLinking
             {
                 KnxObjectId               = m_GraphDevice[par_GraphDeviceId].m_TrObject[par_ObjectId].AddressKnx;
                 HasConsistentState           = true;
+                ObjectInformation         = "OK";
             }
             catch (Exception ex)
             {
