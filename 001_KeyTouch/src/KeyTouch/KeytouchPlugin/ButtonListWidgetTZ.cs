@@ -23,7 +23,9 @@ namespace Braroren.KeyTouch
             set
             {
                 base.SelectedIndex = value;
-                _items[value].IsSelected = true;
+                DeselectAll();
+                if (value >= 0)
+                    _items[value].IsSelected = true;
             }
         }
 
