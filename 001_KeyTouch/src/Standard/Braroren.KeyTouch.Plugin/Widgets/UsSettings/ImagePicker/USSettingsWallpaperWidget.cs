@@ -163,7 +163,16 @@ namespace Braroren.KeyTouch
           new Thread(
               () =>
               {
-                this.GenerateAllImage(e.SelectedImage, imageFileName);
+                try
+                {
+                  this.GenerateAllImage(e.SelectedImage, imageFileName);
+                }
+                catch (Exception ex)
+                {
+                  KeyTouchApplication.Log(ex.ToString());
+                  KeyTouchApplication.Desktop.Paused = false;
+                  return;
+                }
 
                 if (e.ScaleImage)
                 {
@@ -298,6 +307,7 @@ namespace Braroren.KeyTouch
             gx, new Rectangle(0, 0, 480, 272));
         using (Stream stream = File.Create(KeyTouchApplication.CustomWallpaperDirectory + "5L\\" + imageGeneratedName)) bitmapModified.Save(stream, ImageFormat.Jpeg);
       }
+      bitmapModified.Dispose();
       bitmapModified = ResourceManager.ResizeBitmap(bitmapMemory, panelSize);
       using (Graphics gx = Graphics.FromImage(bitmapModified))
       {
@@ -309,6 +319,7 @@ namespace Braroren.KeyTouch
       //5Portrait
       panelSize = new Size(272, 420);
       blackFilter = ResourceManager.GetAlphaImage(KeyTouchApplication.ApplicationDirectory + "Skins5P\\BlackFilter.png");
+      bitmapModified.Dispose();
       bitmapModified = ResourceManager.ResizeBitmapWithScale(bitmapMemory, panelSize);
       using (Graphics gx = Graphics.FromImage(bitmapModified))
       {
@@ -316,6 +327,7 @@ namespace Braroren.KeyTouch
             gx, new Rectangle(0, 0, 272, 480));
         using (Stream stream = File.Create(KeyTouchApplication.CustomWallpaperDirectory + "5P\\" + imageGeneratedName)) bitmapModified.Save(stream, ImageFormat.Jpeg);
       }
+      bitmapModified.Dispose();
       bitmapModified = ResourceManager.ResizeBitmap(bitmapMemory, panelSize);
       using (Graphics gx = Graphics.FromImage(bitmapModified))
       {
@@ -328,6 +340,7 @@ namespace Braroren.KeyTouch
 
       panelSize = new Size(800, 430);
       blackFilter = ResourceManager.GetAlphaImage(KeyTouchApplication.ApplicationDirectory + "Skins8L\\BlackFilter.png");
+      bitmapModified.Dispose();
       bitmapModified = ResourceManager.ResizeBitmapWithScale(bitmapMemory, panelSize);
       using (Graphics gx = Graphics.FromImage(bitmapModified))
       {
@@ -335,6 +348,7 @@ namespace Braroren.KeyTouch
             gx, new Rectangle(0, 0, 800, 480));
         using (Stream stream = File.Create(KeyTouchApplication.CustomWallpaperDirectory + "8L\\" + imageGeneratedName)) bitmapModified.Save(stream, ImageFormat.Jpeg);
       }
+      bitmapModified.Dispose();
       bitmapModified = ResourceManager.ResizeBitmap(bitmapMemory, panelSize);
       using (Graphics gx = Graphics.FromImage(bitmapModified))
       {
