@@ -133,7 +133,8 @@ namespace Braroren.KeyTouch
 									pulseDescriptor.Label = reader.GetAttribute("label");
 									pulseDescriptor.ActionId = reader.GetAttribute("id");
 									String period = reader.GetAttribute("period");
-									pulseDescriptor.Period = ConvertionHelper.StringToFloat(period);
+									if (period != null)
+										pulseDescriptor.Period = ConvertionHelper.StringToFloat(period);
 									break;
 
 								case "command":
@@ -238,6 +239,11 @@ namespace Braroren.KeyTouch
 									listKNXDescriptor.ObjectLinked = reader.GetAttribute("ObjectLinked");
 									listKNXDescriptor.DefaultValue = reader.GetAttribute("DefaultValue");
 									listKNXDescriptor.Attribute = reader.GetAttribute("attribute");
+									if (reader.IsEmptyElement)
+									{
+										currentDevice.Parameters.Add(listKNXDescriptor);
+										listKNXDescriptor = new ListParameterKNXDescriptor();
+									}
 									break;
 
 								case "parametervalue":
