@@ -71,6 +71,8 @@ namespace KeyTouch.Tests
         [InlineData("EIS6", "DPT_SCALING", "50", "80", "50")]
         [InlineData("EIS6", "DPT_HVAC_MODE", "3", "03", "3")]
         [InlineData("EIS8", "DPT_PRIORITY", "3", "03", "3")]
+        [InlineData("EIS11", "DPT_VALUE_4_COUNT", "-5", "FFFFFFFB", "-5")]
+        [InlineData("EIS14", "DPT_VALUE_1_UCOUNT", "200", "C8", "200")]
         public void FormatConverterTranscodesBothWays(string eis, string dpType, string value, string knxHex, string back)
         {
             FormatConverter converter = tc.ConvertFormat;

@@ -120,6 +120,17 @@ namespace KeyTouch.Tests
         }
 
         [Fact]
+        public void AStoredLanguageWithoutTranslationsFallsBackToEnglish()
+        {
+            Panel.Start();
+            KeyTouchApplication.UserSettings.Language = "DE";
+            TranslationManager translation = new TranslationManager(false);
+            translation.GetText("Settings.Menu");
+            Assert.Equal("EN", translation.Language);
+            Assert.Equal("Settings", translation.GetText("Settings.Menu"));
+        }
+
+        [Fact]
         public void WallpaperIsShownAndKept()
         {
             StartAndOpenMenu(false);
@@ -344,6 +355,16 @@ namespace KeyTouch.Tests
             Call(menu, "PasswordPopup_Closed", null, new PopupClosedEventArgs(PopupResult.Yes));
             Type("12345");
             Assert.Equal(3, Desktop.UserSettings.SelectedWidgetIndex);
+        }
+
+        [Fact]
+        public void ConfigurationModeShowsTheAddTabOnce()
+        {
+            StartAndOpenMenu(false);
+            Call(Open(3, 0), "ConfigModePopup_Closed", null, new PopupClosedEventArgs(PopupResult.Yes));
+            LeaveMenu();
+            WaitFor(() => KeyTouchApplication.ApplicationMode == ApplicationMode.Configuration && !Desktop.Paused);
+            Assert.Equal(Desktop.Footer._tabs.Count, new System.Collections.Generic.HashSet<TabWidget>(Desktop.Footer._tabs).Count);
         }
 
         [Fact]
