@@ -186,7 +186,7 @@ namespace KnxLinking
 				}
 			}
 
-			return 3;
+			return TranscoderKNX.MAX_NUMBER_OF_OBJECT_PARAMETERS;
 		}
 
 		/// <summary>
