@@ -1,6 +1,6 @@
 // Stand-in for ETS's interop assembly EIBA.Interop.EtecDOM (ETS's project model: device, objects, parameters, group addresses).
 // ETS is the host program of the KeyTouch Visual Designer plug-in and is not part of this repository.
-// Written from the calls the plug-in makes (002 KeyTouch/DataBaseObjects.cs, Sources/EtsKeyTouch/MainForm.cs):
+// Written from the calls the plug-in makes (002 KeyTouch/DataBaseObjects.cs, MainForm.cs):
 // only the members it calls are declared. The in-memory implementation is in the EtsStandIn namespace.
 using System;
 using System.Collections;

@@ -1,6 +1,6 @@
 // Stand-in for ETS's interop assembly EIBA.Interop.EtecFwk (COM class creation).
 // ETS is the host program of the KeyTouch Visual Designer plug-in and is not part of this repository.
-// Which ETS assembly holds the class creator is not visible from the plug-in's code: placing it here is a guess.
+// Which ETS assembly holds the class creator is not visible from the plug-in's code.
 // Only the members the plug-in calls (002 KeyTouch/DataBaseObjects.cs) are declared.
 using System.Runtime.InteropServices;
 

@@ -91,7 +91,7 @@ namespace KeyTouch.Tests
         }
 
         /// <summary>
-        /// Opens the plug-in on a blank device (J1) and runs job as in ETS: no panel UART on the PC,
+        /// Opens the plug-in on a blank device and runs job as in ETS: no panel UART on the PC,
         /// and ETS's window stays open when the stopped panel quits the application.
         /// </summary>
         private static void InEts(Action<Device, MainForm> job)
@@ -128,16 +128,16 @@ namespace KeyTouch.Tests
             InEts((device, form) =>
             {
                 PictureBox host = (PictureBox)typeof(MainForm).GetField("pictureBox1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-                Assert.Same(host, KeyTouchApplication.Desktop.Parent);                         // J2: the panel runs inside the designer
+                Assert.Same(host, KeyTouchApplication.Desktop.Parent);                         // the panel runs inside the designer
                 ComboBox size = (ComboBox)typeof(MainForm).GetField("comboBox1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
                 ApplicationResolution other = KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Eight ? ApplicationResolution.Five : ApplicationResolution.Eight;
-                size.SelectedIndex = other == ApplicationResolution.Eight ? 1 : 0;            // J4
+                size.SelectedIndex = other == ApplicationResolution.Eight ? 1 : 0;            // Display size
                 Assert.Equal(other, KeyTouchApplication.UserSettings.CurrentResolution);
 
-                KeyTouchApplication.UserSettings.Devices[0].Name = "Hall";                    // J2: an edit in the panel,
+                KeyTouchApplication.UserSettings.Devices[0].Name = "Hall";                    // an edit in the panel,
                 Call(form, "updatePlugInControlsView");                                       // seen when its files change
 
-                Call(form, "MainForm_Closing");                                               // J10
+                Call(form, "MainForm_Closing");                                               // ETS closes the plug-in
                 IDeviceCommunicationObject written = null;
                 foreach (IDeviceCommunicationObject o in device.DeviceCommunicationObjects) if (o.Visible && o.CommunicationObjectNumber == 0) written = o;
                 Assert.Equal("1 Hall: 0 DP_ON_OFF", written.Description);
@@ -195,11 +195,11 @@ namespace KeyTouch.Tests
             answer.Tick += (sender, e) => { foreach (Form open in new List<Form>(Application.OpenForms.Cast<Form>())) open.Close(); };
             answer.Start();
 
-            compression.GetMethod("ZipFiles").Invoke(null, new object[] { form, folder + "\\", Activator.CreateInstance(PlugInAssembly.GetType("KeyTouchPlugInETS.StartUp"), true) });   // J7
+            compression.GetMethod("ZipFiles").Invoke(null, new object[] { form, folder + "\\", Activator.CreateInstance(PlugInAssembly.GetType("KeyTouchPlugInETS.StartUp"), true) });   // Files -> Save project
             answer.Dispose();
             File.WriteAllText(working + "SetupFiles/UserSettings.xml", "changed");
             File.Delete(working + "CustomImages/Icons/Lamp.png");
-            compression.GetMethod("UnzipFiles").Invoke(null, new object[] { form, folder + "\\" });                                // J6
+            compression.GetMethod("UnzipFiles").Invoke(null, new object[] { form, folder + "\\" });                                // Files -> Open project
 
             Assert.True(File.Exists(Path.Combine(folder, "KeyTouch.hg")));
             Assert.Equal("saved", File.ReadAllText(working + "SetupFiles/UserSettings.xml"));
