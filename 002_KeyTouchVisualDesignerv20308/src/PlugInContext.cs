@@ -502,7 +502,7 @@ namespace KeyTouchPlugInETS
         /// <returns></returns>
         public static byte[] ExportCfgFileToKnx()
         {
-            byte[] RxBufferKnx = new byte[25600];
+            byte[] RxBufferKnx = new byte[MainForm.MAX_MEMORY_DATA];
 
             int ExpNbrDelDatas = 0;
 
@@ -529,7 +529,7 @@ namespace KeyTouchPlugInETS
             }
 
 
-            for (int j = 0; j < 25600 - ExpNbrDelDatas; j++)
+            for (int j = 0; j < MainForm.MAX_MEMORY_DATA - ExpNbrDelDatas; j++)
             {
                 RxBufferKnx[ExpNbrDelDatas + j] = 0xFF;
             }

@@ -211,7 +211,7 @@ namespace KnxLinking
 				}
 			}
 
-			return 0xFF;
+			return TranscoderKNX.MAX_NUMBER_OF_KNX_OBJECTS;
 		}
 
 		/// <summary>

@@ -203,7 +203,7 @@ namespace KnxLinking
                     return ReadDeviceDescriptor[l_Index].KnxObjectNumber;
                 }
             }
-            return 255; // ERROR
+            return TranscoderKNX.MAX_NUMBER_OF_KNX_OBJECTS; // ERROR
         }
         public string GetNameInLibrary(string LibDeviceCategory, string LibDeviceType, int ObjectIndex)
         {
@@ -300,7 +300,7 @@ namespace KnxLinking
                     return ReadDeviceDescriptor[l_Index].KnxParameters.Length;
                 }
             }
-            return 3;
+            return TranscoderKNX.MAX_NUMBER_OF_OBJECT_PARAMETERS;
         }
 
         public string GetParamObjectLinked(string par_LibDeviceCategory, string par_LibDeviceType, int par_ParamIndex)
