@@ -72,7 +72,7 @@ namespace Braroren.KeyTouch
                     }
                     if (initialCount > 0)
                     {
-                        Thread.Sleep((int)((KeyTouchApplication.UserSettings.ScreenSaverOutTimer) * 1000));
+                        Thread.Sleep(KeyTouchApplication.UserSettings.ScreenSaverOutTimer * 1000);
 
                         for (; initialCount > 0; initialCount--)
                         {
