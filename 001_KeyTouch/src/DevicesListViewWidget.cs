@@ -777,8 +777,8 @@ namespace Braroren.KeyTouch
                     && (e.Index >= 0)
                     && ((e.Index * KeyTouchApplication.UserSettings.DevicesPerPage) < Devices.Count))
                 {
-                    KeyTouchApplication.Desktop.Header.TitleText = e.Page;
-                    this.Text = e.Page;
+                    KeyTouchApplication.Desktop.Header.TitleText = e.Title;
+                    this.Text = e.Title;
                     _firstDeviceIndex = (e.Index) * KeyTouchApplication.UserSettings.DevicesPerPage;
                     CheckNavigationArrows();
                     OrganizeWidgets();
@@ -936,8 +936,8 @@ namespace Braroren.KeyTouch
             if ((_firstDeviceIndex != ((e.Index) * KeyTouchApplication.UserSettings.DevicesPerPage))
                 && (e.Index >= 0) && ((e.Index * KeyTouchApplication.UserSettings.DevicesPerPage) < Devices.Count))
             {
-                KeyTouchApplication.Desktop.Header.TitleText = e.Page;
-                this.Text = e.Page;
+                KeyTouchApplication.Desktop.Header.TitleText = e.Title;
+                this.Text = e.Title;
                 _firstDeviceIndex = (e.Index) * KeyTouchApplication.UserSettings.DevicesPerPage;
                 CheckNavigationArrows();
             }

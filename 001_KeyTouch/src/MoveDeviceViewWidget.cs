@@ -123,10 +123,10 @@ namespace Braroren.KeyTouch
                             List<DeviceWidget> pDeviceWidgetsConcerned =  KeyTouchApplication.Desktop.DevicesListWidget.Devices.FindAll(pDeviceWidget =>
                                     pDeviceWidget.DevicePosition >= iMinPosition && pDeviceWidget.DevicePosition <= iMaxPosition);
 
-                            foreach (DeviceWidget _DeviceWidgetTmp in pDeviceWidgetsConcerned)
+                            foreach (DeviceWidget deviceWidget in pDeviceWidgetsConcerned)
                             {
                                 //Buffer with icon shouldn't be invalided in this case
-                                _DeviceWidgetTmp.InvalidateBuffers(true, true, false);
+                                deviceWidget.InvalidateBuffers(true, true, false);
                             }
 
                             if (KeyTouchApplication.Desktop.Paused)

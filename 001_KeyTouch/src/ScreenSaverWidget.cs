@@ -445,7 +445,7 @@ namespace Braroren.KeyTouch
 						else
 						{	// Portrait
 							centerY = (int)(Height * 0.5);
-							int yy = 20;
+							int top = 20;
 							string timeText = KeyTouchApplication.UserSettings.TimeFormat != TimeFormat.H12 ? KeyTouchApplication.UserSettings.BSP_CurrentSystemDateTime.ToString("HH:mm") : KeyTouchApplication.UserSettings.BSP_CurrentSystemDateTime.ToString("hh:mm");
 							string amPmText = string.Empty;
 
@@ -461,22 +461,22 @@ namespace Braroren.KeyTouch
 
 							using (Brush brush = new SolidBrush(Color.White))
 							{
-								gx.DrawString(hourString, _tCfontTime, brush, (centerX - timeSize.Width - amPmSize.Width) / 2, yy);
-								gx.DrawString(s, _fontAmPm, brush, (centerX - timeSize.Width - amPmSize.Width) / 2 + timeSize.Width, yy + timeSize.Height - amPmSize.Height - 8);
+								gx.DrawString(hourString, _tCfontTime, brush, (centerX - timeSize.Width - amPmSize.Width) / 2, top);
+								gx.DrawString(s, _fontAmPm, brush, (centerX - timeSize.Width - amPmSize.Width) / 2 + timeSize.Width, top + timeSize.Height - amPmSize.Height - 8);
 							}
 
 							string date = KeyTouchApplication.UserSettings.BSP_CurrentSystemDateTime.ToString("ddd d MMM yyyy", KeyTouchApplication.CurrentCulture).ToLower();
 							Size sizeDateText = gx.MeasureString(date, _fontDate).ToSize();
 							using (Brush brush = new SolidBrush(Color.White))
 							{
-								gx.DrawString(date, _fontDate, brush, (centerX - sizeDateText.Width) / 2, yy + timeSize.Height);
+								gx.DrawString(date, _fontDate, brush, (centerX - sizeDateText.Width) / 2, top + timeSize.Height);
 							}
 
 							string temperatureText = GetTemperature();
 							Size sizeTemperatureText = gx.MeasureString(temperatureText, _fontTemperature).ToSize();
 							using (Brush brush = new SolidBrush(_colorTemperature))
 							{
-								gx.DrawString(temperatureText, _fontTemperature, brush, (centerX - sizeTemperatureText.Width) / 2, yy + timeSize.Height + sizeDateText.Height + 10);
+								gx.DrawString(temperatureText, _fontTemperature, brush, (centerX - sizeTemperatureText.Width) / 2, top + timeSize.Height + sizeDateText.Height + 10);
 							}
 
 							_imgTrivialCommand.Draw(gx, (Width - _imgTrivialCommandSize.Width) / 2, centerY + ((centerY - _imgTrivialCommandSize.Height) / 2), _imgTrivialCommandSize.Width, _imgTrivialCommandSize.Height);

@@ -12,7 +12,7 @@ namespace Braroren.KeyTouch
 
         #region Properties
 
-        public string Page
+        public string Title
         {
             get
             {

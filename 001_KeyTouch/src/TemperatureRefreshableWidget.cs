@@ -12,7 +12,7 @@ namespace Braroren.KeyTouch
 		#endregion
 
 		#region Properties
-		public Device TemperatureWidget
+		public Device TemperatureDevice
 		{
 			get
 			{
@@ -123,14 +123,14 @@ namespace Braroren.KeyTouch
 				{
 					if (device.DeviceId == KeyTouchApplication.UserSettings.Temperature)
 					{
-						TemperatureWidget = device;
+						TemperatureDevice = device;
 						break;
 					}
 				}
 			}
 			else
 			{
-				TemperatureWidget = null;
+				TemperatureDevice = null;
 			}
 			
 		}

@@ -279,11 +279,11 @@ namespace Braroren.KeyTouch
             xDoc.Load(KeyTouchApplication.SetupFilesDirectory + TranslationFileName);
             XmlNode root = xDoc.DocumentElement;
 
-            foreach (XmlNode reader in root.ChildNodes)
+            foreach (XmlNode languageNode in root.ChildNodes)
             {
                 if (i == languageIndex)
                 {
-                    lang = reader.Attributes["Lang"].Value;
+                    lang = languageNode.Attributes["Lang"].Value;
                     break;
                 }
                 else

@@ -22,7 +22,7 @@ namespace Braroren.KeyTouch
 
         private Point _backupPoint;
 
-        private AlertPopup p;
+        private AlertPopup _alertPopup;
 
         private YesNoPopup _overwriteBackupPopup;
 
@@ -80,7 +80,7 @@ namespace Braroren.KeyTouch
             _restoreBtn.MouseDown += RestoreBtn_MouseDown;
             _restoreBtn.RelativeLocation = _restorePoint;
 
-            p = new AlertPopup();
+            _alertPopup = new AlertPopup();
 
 
             this._overwriteBackupPopup = new YesNoPopup(KeyTouchApplication.Translation.GetText("UserSettings.BackupConfig.PopupTitle"), KeyTouchApplication.Translation.GetText("UserSettings.OverwriteRestoreBackupFile"));
@@ -112,12 +112,12 @@ namespace Braroren.KeyTouch
                 }
                 else
                 {
-                    p.Show(KeyTouchApplication.Translation.GetText("USB.Export.Error.BusDisconnected"));
+                    _alertPopup.Show(KeyTouchApplication.Translation.GetText("USB.Export.Error.BusDisconnected"));
                 }
             }
             else
             {
-                p.Show(KeyTouchApplication.Translation.GetText("UserSettings.RestoreBackupNoUSB"));
+                _alertPopup.Show(KeyTouchApplication.Translation.GetText("UserSettings.RestoreBackupNoUSB"));
             }
         }
 
@@ -145,23 +145,23 @@ namespace Braroren.KeyTouch
                         }
                         else
                         {
-                            p.Show(KeyTouchApplication.Translation.GetText("Integrity.HG"));
+                            _alertPopup.Show(KeyTouchApplication.Translation.GetText("Integrity.HG"));
                         }
                     }
                     else
                     {
-                        p.Show(KeyTouchApplication.Translation.GetText("UserSettings.RestoreBackupNoBackup"));
+                        _alertPopup.Show(KeyTouchApplication.Translation.GetText("UserSettings.RestoreBackupNoBackup"));
                     }
                 }
                 else
                 {
-                    p.Show(KeyTouchApplication.Translation.GetText("USB.Export.Error.BusDisconnected"));
+                    _alertPopup.Show(KeyTouchApplication.Translation.GetText("USB.Export.Error.BusDisconnected"));
                 }
 
             }
             else
             {
-                p.Show(KeyTouchApplication.Translation.GetText("UserSettings.RestoreBackupNoUSB"));
+                _alertPopup.Show(KeyTouchApplication.Translation.GetText("UserSettings.RestoreBackupNoUSB"));
             }
         }
 

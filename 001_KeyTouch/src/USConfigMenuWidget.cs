@@ -70,18 +70,18 @@ namespace Braroren.KeyTouch
             _btnList.Spacing = 17;
             Controls.Add(_btnList);
 
-            USButtonWidget btSettimeDateTime = new USButtonWidget("Settings.SleepTimer");
+            USButtonWidget btSleepTimer = new USButtonWidget("Settings.SleepTimer");
             if (KeyTouchApplication.DebugMode)
             {
-                btSettimeDateTime.MouseDown += (object sender, CustomMouseEventArgs e) =>
+                btSleepTimer.MouseDown += (object sender, CustomMouseEventArgs e) =>
                 {
                     (Parent as ViewContainerWidget).SelectedWidgetIndex = 1;
                 };
             }
             else
             {
-                btSettimeDateTime.ForeColor = Color.Gray;
-                btSettimeDateTime.MouseDown += (object sender, CustomMouseEventArgs e) =>
+                btSleepTimer.ForeColor = Color.Gray;
+                btSleepTimer.MouseDown += (object sender, CustomMouseEventArgs e) =>
                 {
                     new AlertPopup().Show("Popup.OnlyPanel");
                 };
@@ -139,18 +139,18 @@ namespace Braroren.KeyTouch
                 };
             }
 
-            USButtonWidget btDateTime = new USButtonWidget("Settings.TimeZone");
+            USButtonWidget btTimeZone = new USButtonWidget("Settings.TimeZone");
             if (KeyTouchApplication.DebugMode)
             {
-                btDateTime.MouseDown += (object sender, CustomMouseEventArgs e) =>
+                btTimeZone.MouseDown += (object sender, CustomMouseEventArgs e) =>
                 {
                     (Parent as ViewContainerWidget).SelectedWidgetIndex = 3;
                 };
             }
             else
             {
-                btDateTime.ForeColor = Color.Gray;
-                btDateTime.MouseDown += (object sender, CustomMouseEventArgs e) =>
+                btTimeZone.ForeColor = Color.Gray;
+                btTimeZone.MouseDown += (object sender, CustomMouseEventArgs e) =>
                 {
                     new AlertPopup().Show("Popup.OnlyPanel");
                 };
@@ -258,7 +258,7 @@ namespace Braroren.KeyTouch
             // Buttons configuring
             if (KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Seven && KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Landscape)
             {
-                _btnList.Add(btSettimeDateTime);
+                _btnList.Add(btSleepTimer);
                 _btnList.Add(btUltrason);
                 _btnList.Add(btReconfiguration);
                 _btnList.Add(btBacklight);
@@ -266,7 +266,7 @@ namespace Braroren.KeyTouch
                 _btnList.Add(btCustDel);
                 _btnList.Add(btBackupRestore);
                 _btnList.Add(btTempSet);
-                _btnList.Add(btDateTime);
+                _btnList.Add(btTimeZone);
                 _btnList.Add(btCalibration);
                 _btnList.Add(btOrientation);
                 _btnList.Add(btPhysAdress);
@@ -277,7 +277,7 @@ namespace Braroren.KeyTouch
             else
                 if (KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Seven && KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Portrait)
                 {
-                    _btnList.Add(btSettimeDateTime);
+                    _btnList.Add(btSleepTimer);
                     _btnList.Add(btUltrason);
                     _btnList.Add(btReconfiguration);
                     _btnList.Add(btBacklight);
@@ -285,7 +285,7 @@ namespace Braroren.KeyTouch
                     _btnList.Add(btCustDel);
                     _btnList.Add(btBackupRestore);
                     _btnList.Add(btTempSet);
-                    _btnList.Add(btDateTime);
+                    _btnList.Add(btTimeZone);
                     _btnList.Add(btCalibration);
                     _btnList.Add(btOrientation);
                     _btnList.Add(btPhysAdress);
@@ -296,7 +296,7 @@ namespace Braroren.KeyTouch
                 else
                     if (KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Eight && KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Landscape)
                     {
-                        _btnList.Add(btSettimeDateTime);
+                        _btnList.Add(btSleepTimer);
                         _btnList.Add(btUltrason);
                         _btnList.Add(btReconfiguration);
                         _btnList.Add(btBacklight);
@@ -304,7 +304,7 @@ namespace Braroren.KeyTouch
                         _btnList.Add(btCustDel);
                         _btnList.Add(btBackupRestore);
                         _btnList.Add(btTempSet);
-                        _btnList.Add(btDateTime);
+                        _btnList.Add(btTimeZone);
                         _btnList.Add(btCalibration);
                         _btnList.Add(btPhysAdress);
                         _btnList.Add(btFacReset);

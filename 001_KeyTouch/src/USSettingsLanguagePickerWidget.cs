@@ -19,37 +19,37 @@ namespace Braroren.KeyTouch
                 base.Visible = value;
                 if (value)
                 {
-                    int num;
+                    int index;
                     if (KeyTouchApplication.Languages != null)
                     {
                         this._currentLanguageWidget.Text = KeyTouchApplication.Translation.GetText("Current.Language") + KeyTouchApplication.Translation.GetText(KeyTouchApplication.Languages[KeyTouchApplication.UserSettings.Language]);
-                        num = 0;
-                        foreach (ButtonListWidget.BLButton current in this._languageBtnList.Items)
+                        index = 0;
+                        foreach (ButtonListWidget.BLButton button in this._languageBtnList.Items)
                         {
-                            if (current.Name == KeyTouchApplication.UserSettings.Language)
+                            if (button.Name == KeyTouchApplication.UserSettings.Language)
                             {
-                                this._languageBtnList.SelectedIndex = num;
+                                this._languageBtnList.SelectedIndex = index;
                             }
                             else
                             {
-                                current.IsSelected = false;
-                                num++;
+                                button.IsSelected = false;
+                                index++;
                             }
                         }
                         return;
                     }
                     this._currentLanguageWidget.Text = KeyTouchApplication.Translation.GetText("Current.Language") + KeyTouchApplication.UserSettings.Language;
-                    num = 0;
-                    foreach (ButtonListWidget.BLButton current2 in this._languageBtnList.Items)
+                    index = 0;
+                    foreach (ButtonListWidget.BLButton button in this._languageBtnList.Items)
                     {
-                        if (current2.Name == KeyTouchApplication.UserSettings.Language)
+                        if (button.Name == KeyTouchApplication.UserSettings.Language)
                         {
-                            this._languageBtnList.SelectedIndex = num;
+                            this._languageBtnList.SelectedIndex = index;
                         }
                         else
                         {
-                            current2.IsSelected = false;
-                            num++;
+                            button.IsSelected = false;
+                            index++;
                         }
                     }
                 }
@@ -70,16 +70,16 @@ namespace Braroren.KeyTouch
             };
             if (KeyTouchApplication.Languages != null)
             {
-                foreach (KeyValuePair<string, string> current in KeyTouchApplication.Languages)
+                foreach (KeyValuePair<string, string> language in KeyTouchApplication.Languages)
                 {
-                    this._languageBtnList.Add(current.Value, current.Key, current.Key == KeyTouchApplication.UserSettings.Language);
+                    this._languageBtnList.Add(language.Value, language.Key, language.Key == KeyTouchApplication.UserSettings.Language);
                 }
             }
             this._languageBtnList.OnItemClick += new System.EventHandler<DeviceListButtonEventArgs>(this.LanguageBtnList_OnItemClick);
-            LabelDescriptor default2 = LabelDescriptor.Default;
-            default2.ContractedLabelAlign = LabelAlign.center;
-            default2.ExpandedLabelAlign = LabelAlign.center;
-            this._currentLanguageWidget = new LabelWidget(default2)
+            LabelDescriptor labelDescriptor = LabelDescriptor.Default;
+            labelDescriptor.ContractedLabelAlign = LabelAlign.center;
+            labelDescriptor.ExpandedLabelAlign = LabelAlign.center;
+            this._currentLanguageWidget = new LabelWidget(labelDescriptor)
             {
                 Font = StyleSheet.Fonts.Arial13B
             };

@@ -10,7 +10,7 @@ namespace Braroren.KeyTouch
       ButtonWidget _disableBtn = null;
       ButtonWidget _okButton = null;
       LabelWidget _statusLabel = null;
-      LabelWidget _modeconfigLabel = null;
+      LabelWidget _physicalAddressLabel = null;
       bool _modeconfigactivated = false;
       bool _applyChanges = false;
 
@@ -25,11 +25,11 @@ namespace Braroren.KeyTouch
             base.Visible = value;
             _modeconfigactivated = KnxLinking.TranscoderKNX.theUniqueInstance.GetAddressingMode();
 
-            _modeconfigLabel.Height = 60;
-            _modeconfigLabel.Width = Width - 5;
-            _modeconfigLabel.LabelLayout = LabelLayout.Wrap;
+            _physicalAddressLabel.Height = 60;
+            _physicalAddressLabel.Width = Width - 5;
+            _physicalAddressLabel.LabelLayout = LabelLayout.Wrap;
 
-            _modeconfigLabel.Text = KeyTouchApplication.Translation.GetText("UserSettings.PhysicalAdress.PhysicalAddress") + " : " + KnxLinking.TranscoderKNX.theUniqueInstance.GetPhysicalAddress();
+            _physicalAddressLabel.Text = KeyTouchApplication.Translation.GetText("UserSettings.PhysicalAdress.PhysicalAddress") + " : " + KnxLinking.TranscoderKNX.theUniqueInstance.GetPhysicalAddress();
 
             if (value)
             {
@@ -87,13 +87,13 @@ namespace Braroren.KeyTouch
          _disableBtn = new ButtonWidget(ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + "config_BtSquare.png"), 0, 0, ResourceManager.GetAlphaImage(KeyTouchApplication.IconsDirectory + "config_unselect.png"));
          _disableBtn.MouseDown += new EventHandler<CustomMouseEventArgs>(DisableBtn_MouseDown);
 
-         _modeconfigLabel = new LabelWidget();
-         _modeconfigLabel.Font = new System.Drawing.Font("Arial", 13, FontStyle.Bold);
+         _physicalAddressLabel = new LabelWidget();
+         _physicalAddressLabel.Font = new System.Drawing.Font("Arial", 13, FontStyle.Bold);
 
          Controls.Add(_statusLabel);
          Controls.Add(_enableBtn);
          Controls.Add(_disableBtn);
-         Controls.Add(_modeconfigLabel);
+         Controls.Add(_physicalAddressLabel);
 
          _okButton = new ButtonWidget(ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + "config_BtSquare.png"), 300, 280, ResourceManager.GetAlphaImage(KeyTouchApplication.IconsDirectory + "config_OK.png"));
          Controls.Add(_okButton);
@@ -103,33 +103,33 @@ namespace Braroren.KeyTouch
          if (KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Seven && KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Landscape)
          {
             _statusLabel.RelativeLocation = new Point(15, 35);
-            _modeconfigLabel.RelativeLocation = new Point(15, 70);
+            _physicalAddressLabel.RelativeLocation = new Point(15, 70);
 
             _disableBtn.RelativeLocation = new Point(Width - 50, 30);
             _enableBtn.RelativeLocation = new Point(Width - 110, 30);
 
-            _modeconfigLabel.Text = KeyTouchApplication.Translation.GetText("UserSettings.PhysicalAdress.PhysicalAddress") + " : " + KnxLinking.TranscoderKNX.theUniqueInstance.GetPhysicalAddress();
+            _physicalAddressLabel.Text = KeyTouchApplication.Translation.GetText("UserSettings.PhysicalAdress.PhysicalAddress") + " : " + KnxLinking.TranscoderKNX.theUniqueInstance.GetPhysicalAddress();
 
          }
          else if (KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Seven && KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Portrait)
          {
             _statusLabel.RelativeLocation = new Point(15, 70);
-            _modeconfigLabel.RelativeLocation = new Point(15, 145);
+            _physicalAddressLabel.RelativeLocation = new Point(15, 145);
 
             _disableBtn.RelativeLocation = new Point(65, 100);
             _enableBtn.RelativeLocation = new Point(15, 100);
 
-            _modeconfigLabel.Text = KeyTouchApplication.Translation.GetText("UserSettings.PhysicalAdress.PhysicalAddress") + " : " + "\n" + KnxLinking.TranscoderKNX.theUniqueInstance.GetPhysicalAddress();
+            _physicalAddressLabel.Text = KeyTouchApplication.Translation.GetText("UserSettings.PhysicalAdress.PhysicalAddress") + " : " + "\n" + KnxLinking.TranscoderKNX.theUniqueInstance.GetPhysicalAddress();
          }
          else if (KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Eight && KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Landscape)
          {
             _statusLabel.RelativeLocation = new Point(15, 35);
-            _modeconfigLabel.RelativeLocation = new Point(15, 70);
+            _physicalAddressLabel.RelativeLocation = new Point(15, 70);
 
             _disableBtn.RelativeLocation = new Point(Width - 50, 30);
             _enableBtn.RelativeLocation = new Point(Width - 110, 30);
 
-            _modeconfigLabel.Text = KeyTouchApplication.Translation.GetText("UserSettings.PhysicalAdress.PhysicalAddress") + " : " + KnxLinking.TranscoderKNX.theUniqueInstance.GetPhysicalAddress();
+            _physicalAddressLabel.Text = KeyTouchApplication.Translation.GetText("UserSettings.PhysicalAdress.PhysicalAddress") + " : " + KnxLinking.TranscoderKNX.theUniqueInstance.GetPhysicalAddress();
          }
 
       }
@@ -192,11 +192,11 @@ namespace Braroren.KeyTouch
 
          _statusLabel.Text = string.Format("{0} : {1}", KeyTouchApplication.Translation.GetText("UserSettings.PhysicalAdress.AddressingType"), state);
 
-         _modeconfigLabel.Text = KeyTouchApplication.Translation.GetText("UserSettings.PhysicalAdress.PhysicalAddress") + " : " + KnxLinking.TranscoderKNX.theUniqueInstance.GetPhysicalAddress();
+         _physicalAddressLabel.Text = KeyTouchApplication.Translation.GetText("UserSettings.PhysicalAdress.PhysicalAddress") + " : " + KnxLinking.TranscoderKNX.theUniqueInstance.GetPhysicalAddress();
 
-         _modeconfigLabel.Height = 60;
-         _modeconfigLabel.Width = Width - 5;
-         _modeconfigLabel.LabelLayout = LabelLayout.Wrap;
+         _physicalAddressLabel.Height = 60;
+         _physicalAddressLabel.Width = Width - 5;
+         _physicalAddressLabel.LabelLayout = LabelLayout.Wrap;
 
          Refresh();
 

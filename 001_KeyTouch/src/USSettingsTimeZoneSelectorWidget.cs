@@ -88,11 +88,11 @@ namespace Braroren.KeyTouch
                                 _timeZone = timeZone;
                             }
                         }
-                        DateTime timespan1 = System.DateTime.UtcNow;
+                        DateTime before = System.DateTime.UtcNow;
                         KeyTouchApplication.UserSettings.BSP_CurrentTimeZone = _timeZone;
                         KeyTouchApplication.UserSettings.BSP_DayLightAdjust = _autoAdjust;
-                        DateTime timespan2 = System.DateTime.UtcNow;
-                        TimeSpan total = timespan1.Subtract(timespan2);
+                        DateTime after = System.DateTime.UtcNow;
+                        TimeSpan total = before.Subtract(after);
                         KeyTouchApplication.UserSettings.BSP_CurrentSystemDateTime = KeyTouchApplication.UserSettings.BSP_CurrentSystemDateTime.Add(total);
                     }
 

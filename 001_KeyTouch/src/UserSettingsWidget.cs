@@ -106,9 +106,9 @@ namespace Braroren.KeyTouch
             base.InitializeWidgets();
 
             // 1rst view : Ecran découpes des menus
-            USMenuWidget header = new USMenuWidget();
-            header.TranslationKey = "Title.Menu";
-            AddView(header);
+            USMenuWidget menu = new USMenuWidget();
+            menu.TranslationKey = "Title.Menu";
+            AddView(menu);
 
             // 2eme view : Ecran Paramètres
             USSettingsWidget settings = new USSettingsWidget();
@@ -126,9 +126,9 @@ namespace Braroren.KeyTouch
             AddView(configWidget);
 
             // 5eme view : Ecran informations système
-            USSettingsSystemWidget devicesList = new USSettingsSystemWidget();
-            devicesList.TranslationKey = "Settings.About";
-            AddView(devicesList);
+            USSettingsSystemWidget systemInfo = new USSettingsSystemWidget();
+            systemInfo.TranslationKey = "Settings.About";
+            AddView(systemInfo);
 
             // 6eme view
             USSettingsBrarorenSysWidget settingsBrarorenSys = new USSettingsBrarorenSysWidget();

@@ -211,26 +211,26 @@ namespace Braroren.KeyTouch
                 {
                     try
                     {
-                        float txt = float.Parse(value, otherNumberFormat);
+                        float celsius = float.Parse(value, otherNumberFormat);
                         switch (_indicatorDescriptor.Nbdec)
                         {
                             case 0:
                                 _currentValue =
-                                    double.Parse(ConvertionHelper.CelsiusToFahrenheit(txt))
+                                    double.Parse(ConvertionHelper.CelsiusToFahrenheit(celsius))
                                          .ToString("F0", myNumberFormat);
                                 break;
                             case 1:
                                 _currentValue =
-                                    double.Parse(ConvertionHelper.CelsiusToFahrenheit(txt))
+                                    double.Parse(ConvertionHelper.CelsiusToFahrenheit(celsius))
                                          .ToString("F1", myNumberFormat);
                                 break;
                             case 2:
                                 _currentValue =
-                                    double.Parse(ConvertionHelper.CelsiusToFahrenheit(txt))
+                                    double.Parse(ConvertionHelper.CelsiusToFahrenheit(celsius))
                                          .ToString("F2", myNumberFormat);
                                 break;
                             default:
-                                _currentValue = ConvertionHelper.CelsiusToFahrenheit(txt).ToString();
+                                _currentValue = ConvertionHelper.CelsiusToFahrenheit(celsius).ToString();
                                 break;
                         }
                     }
@@ -283,20 +283,20 @@ namespace Braroren.KeyTouch
                 {
                     try
                     {
-                        double txt = System.Convert.ToDouble(value, otherNumberFormat);
+                        double metresPerSecond = System.Convert.ToDouble(value, otherNumberFormat);
                         switch (_indicatorDescriptor.Nbdec)
                         {
                             case 0:
-                                _currentValue = (txt * 3.6).ToString("F0");
+                                _currentValue = (metresPerSecond * 3.6).ToString("F0");
                                 break;
                             case 1:
-                                _currentValue = (txt * 3.6).ToString("F1", myNumberFormat);
+                                _currentValue = (metresPerSecond * 3.6).ToString("F1", myNumberFormat);
                                 break;
                             case 2:
-                                _currentValue = (txt * 3.6).ToString("F2", myNumberFormat);
+                                _currentValue = (metresPerSecond * 3.6).ToString("F2", myNumberFormat);
                                 break;
                             default:
-                                _currentValue = (txt * 3.6).ToString();
+                                _currentValue = (metresPerSecond * 3.6).ToString();
                                 break;
                         }
                     }
@@ -314,20 +314,20 @@ namespace Braroren.KeyTouch
                  
                     try
                    {
-                       double txt = System.Convert.ToDouble(value, otherNumberFormat);
+                       double metresPerSecond = System.Convert.ToDouble(value, otherNumberFormat);
                        switch (_indicatorDescriptor.Nbdec)
                        {
                            case 0:
-                               _currentValue = (txt * 2.24).ToString("F0");
+                               _currentValue = (metresPerSecond * 2.24).ToString("F0");
                                break;
                            case 1:
-                               _currentValue = (txt * 2.24).ToString("F1", myNumberFormat);
+                               _currentValue = (metresPerSecond * 2.24).ToString("F1", myNumberFormat);
                                break;
                            case 2:
-                               _currentValue = (txt * 2.24).ToString("F2", myNumberFormat);
+                               _currentValue = (metresPerSecond * 2.24).ToString("F2", myNumberFormat);
                                break;
                            default:
-                               _currentValue = (txt * 2.24).ToString();
+                               _currentValue = (metresPerSecond * 2.24).ToString();
                                break;
                        }
                    }
@@ -380,8 +380,8 @@ namespace Braroren.KeyTouch
                 {
                     try
                     {
-                        float txt = float.Parse(value, otherNumberFormat);
-                        _currentValue = ConvertionHelper.CelsiusToFahrenheit(txt);
+                        float celsius = float.Parse(value, otherNumberFormat);
+                        _currentValue = ConvertionHelper.CelsiusToFahrenheit(celsius);
                     }
                     catch (Exception)
                     {
@@ -403,8 +403,8 @@ namespace Braroren.KeyTouch
                 {
                     try
                    {
-                       double txt = System.Convert.ToDouble(value, otherNumberFormat);
-                       _currentValue = (txt * 3.6).ToString();
+                       double metresPerSecond = System.Convert.ToDouble(value, otherNumberFormat);
+                       _currentValue = (metresPerSecond * 3.6).ToString();
                    }
                    catch (Exception)
                    {
@@ -420,8 +420,8 @@ namespace Braroren.KeyTouch
                 {
                     try
                     {
-                        double txt = System.Convert.ToDouble(value, otherNumberFormat);
-                        _currentValue = (txt * 2.24).ToString();
+                        double metresPerSecond = System.Convert.ToDouble(value, otherNumberFormat);
+                        _currentValue = (metresPerSecond * 2.24).ToString();
                     }
                     catch (Exception)
                     {

@@ -5,7 +5,7 @@ namespace Braroren.KeyTouch
 {
     public abstract class ViewContainerWidget : Widget
     {
-        private int _selectedWidget;
+        private int _selectedWidgetIndex;
         public override bool Visible
         {
             get
@@ -20,10 +20,10 @@ namespace Braroren.KeyTouch
                     this.SelectedWidgetIndex = 0;
                     return;
                 }
-                if (this._selectedWidget >= 0)
+                if (this._selectedWidgetIndex >= 0)
                 {
                     this.SelectedWidget.Visible = false;
-                    this._selectedWidget = -1;
+                    this._selectedWidgetIndex = -1;
                 }
             }
         }
@@ -31,18 +31,18 @@ namespace Braroren.KeyTouch
         {
             get
             {
-                return this._selectedWidget;
+                return this._selectedWidgetIndex;
             }
             set
             {
-                if (value != this._selectedWidget && value >= 0 && value < base.Controls.Count)
+                if (value != this._selectedWidgetIndex && value >= 0 && value < base.Controls.Count)
                 {
                     Widget widget = null;
-                    if (this._selectedWidget >= 0)
+                    if (this._selectedWidgetIndex >= 0)
                     {
                         try
                         {
-                            widget = base.Controls[this._selectedWidget];
+                            widget = base.Controls[this._selectedWidgetIndex];
                             if (widget != null)
                             {
                                 widget.Visible = false;
@@ -52,8 +52,8 @@ namespace Braroren.KeyTouch
                         {
                         }
                     }
-                    this._selectedWidget = value;
-                    widget = base.Controls[this._selectedWidget];
+                    this._selectedWidgetIndex = value;
+                    widget = base.Controls[this._selectedWidgetIndex];
                     if (widget != null)
                     {
                         widget.Visible = true;
@@ -70,7 +70,7 @@ namespace Braroren.KeyTouch
                 Widget result;
                 try
                 {
-                    result = base.Controls[this._selectedWidget];
+                    result = base.Controls[this._selectedWidgetIndex];
                 }
                 catch (Exception)
                 {
@@ -81,27 +81,27 @@ namespace Braroren.KeyTouch
         }
         public override void InitializeWidgets()
         {
-            this._selectedWidget = -1;
+            this._selectedWidgetIndex = -1;
         }
         protected override void OnMouseDown(object sender, CustomMouseEventArgs e)
         {
-            if (this._selectedWidget >= 0 && this._selectedWidget < base.Controls.Count)
+            if (this._selectedWidgetIndex >= 0 && this._selectedWidgetIndex < base.Controls.Count)
             {
-                base.Controls[this._selectedWidget].RaiseOnMouseDown(e);
+                base.Controls[this._selectedWidgetIndex].RaiseOnMouseDown(e);
             }
         }
         protected override void OnMouseUp(object sender, CustomMouseEventArgs e)
         {
-            if (this._selectedWidget >= 0 && this._selectedWidget < base.Controls.Count)
+            if (this._selectedWidgetIndex >= 0 && this._selectedWidgetIndex < base.Controls.Count)
             {
-                base.Controls[this._selectedWidget].RaiseOnMouseUp(e);
+                base.Controls[this._selectedWidgetIndex].RaiseOnMouseUp(e);
             }
         }
         protected override void OnMouseMove(object sender, CustomMouseEventArgs e)
         {
-            if (this._selectedWidget >= 0 && this._selectedWidget < base.Controls.Count)
+            if (this._selectedWidgetIndex >= 0 && this._selectedWidgetIndex < base.Controls.Count)
             {
-                base.Controls[this._selectedWidget].RaiseOnMouseMove(e);
+                base.Controls[this._selectedWidgetIndex].RaiseOnMouseMove(e);
             }
         }
         protected void AddView(Widget view)
@@ -110,7 +110,7 @@ namespace Braroren.KeyTouch
         }
         public override void Draw(System.Drawing.Graphics gx)
         {
-            base.Controls[this._selectedWidget].DrawInternal(gx);
+            base.Controls[this._selectedWidgetIndex].DrawInternal(gx);
         }
     }
 }

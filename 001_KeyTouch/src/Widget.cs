@@ -389,12 +389,12 @@ namespace Braroren.KeyTouch
 
         if (Parent != null)
         {
-          Widget pre = Parent;
-          while (pre != null)
+          Widget ancestor = Parent;
+          while (ancestor != null)
           {
-            absLeft += pre.RelativeLeft;
-            absTop += pre.RelativeTop;
-            pre = pre.Parent;
+            absLeft += ancestor.RelativeLeft;
+            absTop += ancestor.RelativeTop;
+            ancestor = ancestor.Parent;
           }
         }
 
