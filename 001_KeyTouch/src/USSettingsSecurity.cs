@@ -1,4 +1,3 @@
-// using Keytouch.hises.KNX;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
