@@ -46,7 +46,7 @@ namespace KnxLinking
       {
         if (File.Exists(str2))
           File.Delete(str2);
-        using (StreamWriter streamWriter = new StreamWriter((Stream) File.Create(str2)))
+        using (StreamWriter streamWriter = new StreamWriter(File.Create(str2)))
         {
           streamWriter.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
           streamWriter.WriteLine("<TranscodageKnxCfg>");
@@ -65,36 +65,36 @@ namespace KnxLinking
         for (int index1 = 0; index1 < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo.Count; ++index1)
         {
           int num1 = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].GraphDeviceId;
-          if (num1 != (int) byte.MaxValue)
+          if (num1 != byte.MaxValue)
           {
-            XmlNode xmlNode3 = xmlDocument1.SelectSingleNode("descendant::device[@DeviceId='" + (object) num1 + "']");
+            XmlNode xmlNode3 = xmlDocument1.SelectSingleNode("descendant::device[@DeviceId='" + num1 + "']");
             if (xmlNode3 == null)
             {
-              XmlNode node1 = xmlDocument1.CreateNode(XmlNodeType.Element, "device", (string) null);
+              XmlNode node1 = xmlDocument1.CreateNode(XmlNodeType.Element, "device", null);
               XmlAttribute attribute1 = xmlDocument1.CreateAttribute("DeviceId");
-              attribute1.Value = ((object) num1).ToString();
+              attribute1.Value = num1.ToString();
               node1.Attributes.Append(attribute1);
-              XmlNode node2 = xmlDocument1.CreateNode(XmlNodeType.Element, "parameterKnxList", (string) null);
+              XmlNode node2 = xmlDocument1.CreateNode(XmlNodeType.Element, "parameterKnxList", null);
               XmlAttribute attribute2 = xmlDocument1.CreateAttribute("ParamNb");
               attribute2.Value = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ParamValue.Length.ToString();
               node2.Attributes.Append(attribute2);
               int index2 = 0;
               while (index2 < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ParamValue.Length)
               {
-                XmlNode node3 = xmlDocument1.CreateNode(XmlNodeType.Element, "parameterKnx", (string) null);
+                XmlNode node3 = xmlDocument1.CreateNode(XmlNodeType.Element, "parameterKnx", null);
                 XmlAttribute attribute3 = xmlDocument1.CreateAttribute("ParamVal");
                 attribute3.Value = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ParamValue[index2].ToString();
                 node3.Attributes.Append(attribute3);
                 node2.AppendChild(node3);
                 ++index2;
               }
-              XmlNode node4 = xmlDocument1.CreateNode(XmlNodeType.Element, "KnxObjects", (string) null);
+              XmlNode node4 = xmlDocument1.CreateNode(XmlNodeType.Element, "KnxObjects", null);
               XmlAttribute attribute4 = xmlDocument1.CreateAttribute("KnxObjectNb");
               attribute4.Value = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ObjectAddress.Length.ToString();
               node4.Attributes.Append(attribute4);
               for (int index3 = 0; index3 < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ObjectAddress.Length; ++index3)
               {
-                XmlNode node3 = xmlDocument1.CreateNode(XmlNodeType.Element, "KnxObject", (string) null);
+                XmlNode node3 = xmlDocument1.CreateNode(XmlNodeType.Element, "KnxObject", null);
                 XmlAttribute attribute3 = xmlDocument1.CreateAttribute("KnxAddress");
                 attribute3.Value = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ObjectAddress[index3].ToString();
                 node3.Attributes.Append(attribute3);
@@ -133,7 +133,7 @@ namespace KnxLinking
       {
         try
         {
-          XmlReader xmlReader = (XmlReader) new XmlTextReader(path) { XmlResolver = null };
+          XmlReader xmlReader = new XmlTextReader(path) { XmlResolver = null };
           try
           {
             while (xmlReader.Read())
@@ -175,14 +175,14 @@ namespace KnxLinking
                     if (File.Exists(TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + FilesManager._UserSettingsFileName))
                     {
                       xmlDocument.Load(TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + FilesManager._UserSettingsFileName);
-                      XmlNode xmlNode = xmlDocument.SelectSingleNode("UserSettings/DisplayConfiguration/device[@deviceid='" + (object) num2 + "']");
+                      XmlNode xmlNode = xmlDocument.SelectSingleNode("UserSettings/DisplayConfiguration/device[@deviceid='" + num2 + "']");
                       if (xmlNode != null && xmlNode.Attributes != null && (xmlNode.Attributes["category"] != null && xmlNode.Attributes["category"].Value != null) && (xmlNode.Attributes["category"].Value.ToLower() == "empty" && xmlNode.Attributes["type"] != null && (xmlNode.Attributes["type"].Value != null && xmlNode.Attributes["type"].Value.ToLower() == "empty")))
                         flag2 = true;
                     }
                   }
                   catch (Exception ex)
                   {
-                    TranscoderKNX.Log("Error while loading file " + TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + "UserSettings.xml for DeviceID " + (object) num2, ex);
+                    TranscoderKNX.Log("Error while loading file " + TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + "UserSettings.xml for DeviceID " + num2, ex);
                   }
                   if (!flag2)
                     throw new Exception("empty device");
@@ -226,7 +226,7 @@ namespace KnxLinking
       XmlReader xmlReader;
       try
       {
-        xmlReader = (XmlReader) new XmlTextReader(this.GroupAddressCfgFile) { XmlResolver = null };
+        xmlReader = new XmlTextReader(this.GroupAddressCfgFile) { XmlResolver = null };
       }
       catch (Exception ex)
       {
@@ -253,7 +253,7 @@ namespace KnxLinking
             knxGrpeAddress.ListOfGrpeAddress = new List<string>();
             for (int index = 0; index < strArray.Length; ++index)
               knxGrpeAddress.ListOfGrpeAddress.Add(strArray[index]);
-            TranscoderKNX.Log("Device id : " + (object) knxGrpeAddress.DeviceId + ", KNX object adress : " + (object) knxGrpeAddress.ObjectId + ", Group adresses : " + attribute);
+            TranscoderKNX.Log("Device id : " + knxGrpeAddress.DeviceId + ", KNX object adress : " + knxGrpeAddress.ObjectId + ", Group adresses : " + attribute);
             this.m_KnxGrpeAddress.Add(knxGrpeAddress);
           }
         }
@@ -285,7 +285,7 @@ namespace KnxLinking
       {
         if (!File.Exists(str1))
         {
-          using (StreamWriter streamWriter = new StreamWriter((Stream) File.Create(str1)))
+          using (StreamWriter streamWriter = new StreamWriter(File.Create(str1)))
           {
             streamWriter.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
             streamWriter.WriteLine("<TranscodageKnxCfg>");
@@ -302,32 +302,32 @@ namespace KnxLinking
         xmlDocument1.Load(str1);
         XmlNode xmlNode1 = xmlDocument1.SelectSingleNode("TranscodageKnxCfg");
         XmlNode xmlNode2 = xmlNode1.SelectSingleNode("KnxConfiguration");
-        XmlNode xmlNode3 = xmlDocument1.SelectSingleNode("descendant::device[@DeviceId='" + (object) par_GraphDeviceId + "']");
+        XmlNode xmlNode3 = xmlDocument1.SelectSingleNode("descendant::device[@DeviceId='" + par_GraphDeviceId + "']");
         if (xmlNode3 == null)
         {
-          XmlNode node1 = xmlDocument1.CreateNode(XmlNodeType.Element, "device", (string) null);
+          XmlNode node1 = xmlDocument1.CreateNode(XmlNodeType.Element, "device", null);
           XmlAttribute attribute1 = xmlDocument1.CreateAttribute("DeviceId");
-          attribute1.Value = ((object) par_GraphDeviceId).ToString();
+          attribute1.Value = par_GraphDeviceId.ToString();
           node1.Attributes.Append(attribute1);
-          XmlNode node2 = xmlDocument1.CreateNode(XmlNodeType.Element, "parameterKnxList", (string) null);
+          XmlNode node2 = xmlDocument1.CreateNode(XmlNodeType.Element, "parameterKnxList", null);
           XmlAttribute attribute2 = xmlDocument1.CreateAttribute("ParamNb");
           attribute2.Value = TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].ParametersNumber.ToString();
           node2.Attributes.Append(attribute2);
           for (int index = 0; index < TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].ParametersNumber; ++index)
           {
-            XmlNode node3 = xmlDocument1.CreateNode(XmlNodeType.Element, "parameterKnx", (string) null);
+            XmlNode node3 = xmlDocument1.CreateNode(XmlNodeType.Element, "parameterKnx", null);
             XmlAttribute attribute3 = xmlDocument1.CreateAttribute("ParamVal");
             attribute3.Value = TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].Parameter[index].Value.ToString();
             node3.Attributes.Append(attribute3);
             node2.AppendChild(node3);
           }
-          XmlNode node4 = xmlDocument1.CreateNode(XmlNodeType.Element, "KnxObjects", (string) null);
+          XmlNode node4 = xmlDocument1.CreateNode(XmlNodeType.Element, "KnxObjects", null);
           XmlAttribute attribute4 = xmlDocument1.CreateAttribute("KnxObjectNb");
           attribute4.Value = TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].ObjectNumber.ToString();
           node4.Attributes.Append(attribute4);
           for (int index = 0; index < TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].ObjectNumber; ++index)
           {
-            XmlNode node3 = xmlDocument1.CreateNode(XmlNodeType.Element, "KnxObject", (string) null);
+            XmlNode node3 = xmlDocument1.CreateNode(XmlNodeType.Element, "KnxObject", null);
             XmlAttribute attribute3 = xmlDocument1.CreateAttribute("KnxAddress");
             attribute3.Value = TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].m_TrObject[index].AddressKnx.ToString();
             node3.Attributes.Append(attribute3);
@@ -356,7 +356,7 @@ namespace KnxLinking
       {
         if (!File.Exists(str1))
         {
-          using (StreamWriter streamWriter = new StreamWriter((Stream) File.Create(str1)))
+          using (StreamWriter streamWriter = new StreamWriter(File.Create(str1)))
           {
             streamWriter.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
             streamWriter.WriteLine("<TranscodageKnxCfg>");
@@ -373,7 +373,7 @@ namespace KnxLinking
         xmlDocument.Load(str1);
         XmlNode xmlNode1 = xmlDocument.SelectSingleNode("TranscodageKnxCfg");
         XmlNode xmlNode2 = xmlNode1.SelectSingleNode("KnxConfiguration");
-        XmlNode oldChild = xmlDocument.SelectSingleNode("descendant::device[@DeviceId='" + (object) par_GraphDeviceId + "']");
+        XmlNode oldChild = xmlDocument.SelectSingleNode("descendant::device[@DeviceId='" + par_GraphDeviceId + "']");
         if (oldChild != null)
           xmlNode2.RemoveChild(oldChild);
         xmlDocument.Save(str2);
@@ -437,7 +437,7 @@ namespace KnxLinking
       string path = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + FilesManager._GroupAddressCfgFileName;
       if (File.Exists(path))
         File.Delete(path);
-      using (StreamWriter streamWriter = new StreamWriter((Stream) File.Create(path)))
+      using (StreamWriter streamWriter = new StreamWriter(File.Create(path)))
       {
         streamWriter.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
         streamWriter.WriteLine("<KnxObjects>");
@@ -455,7 +455,7 @@ namespace KnxLinking
         {
           if (this.m_KnxGrpeAddress[index].ListOfGrpeAddress.Count != 0)
           {
-            XmlNode node = xmlDocument.CreateNode(XmlNodeType.Element, "KnxObject", (string) null);
+            XmlNode node = xmlDocument.CreateNode(XmlNodeType.Element, "KnxObject", null);
             XmlAttribute attribute1 = xmlDocument.CreateAttribute("DeviceId");
             XmlAttribute xmlAttribute1 = attribute1;
             int num = this.m_KnxGrpeAddress[index].DeviceId;
@@ -526,13 +526,13 @@ namespace KnxLinking
           par_fileDatas = streamReader.ReadToEnd();
       }
       int num = par_fileDatas.Length + par_BinCfgBuffer.Count;
-      string str = string.Format("{0:X}", (object) num);
+      string str = string.Format("{0:X}", num);
       int index1 = 4 - str.Length;
       for (int index2 = 0; index2 < index1; ++index2)
         str = str.Insert(0, "0");
       for (int index2 = 0; index2 < par_BinCfgBuffer.Count; ++index2)
         par_fileDatas += par_BinCfgBuffer[index2].ToString();
-      string s = string.Format("{0:X}", (object) this.ComputeCheckSumCrc(par_fileDatas));
+      string s = string.Format("{0:X}", this.ComputeCheckSumCrc(par_fileDatas));
       for (int index3 = 0; index3 < 4 - s.Length; ++index3)
         s = s.Insert(0, "0");
       if (WriteFileInfos)
@@ -552,7 +552,7 @@ namespace KnxLinking
           int num1 = this.GetSizeOfBinarayCfgFile(par_PathBinCfgFile);
           int num2 = 0;
           FilesManager.ConfigFileContext config = new FilesManager.ConfigFileContext();
-          TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo = (List<FilesManager.ConfigFileContext>) null;
+          TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo = null;
           TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo = new List<FilesManager.ConfigFileContext>();
           for (int index = 0; index < par_PtrReadIndex; ++index)
             streamReader.Read();
@@ -562,7 +562,7 @@ namespace KnxLinking
               break;
             config.GraphDeviceId = streamReader.Read();
             ++num2;
-            if (config.GraphDeviceId != (int) byte.MaxValue)
+            if (config.GraphDeviceId != byte.MaxValue)
             {
               config.ParamValue = new string[streamReader.Read()];
               ++num2;
@@ -579,13 +579,13 @@ namespace KnxLinking
                 ++num2;
               }
               List<FilesManager.ConfigFileContext> cfgDeviceInfo1 = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo;
-              if (cfgDeviceInfo1.Exists((Predicate<FilesManager.ConfigFileContext>) (c => c.GraphDeviceId == config.GraphDeviceId)))
+              if (cfgDeviceInfo1.Exists(c => c.GraphDeviceId == config.GraphDeviceId))
               {
-                if (config.ObjectAddress.Length == (int) byte.MaxValue)
+                if (config.ObjectAddress.Length == byte.MaxValue)
                   break;
                 return false;
               }
-              if (config.ObjectAddress.Length == (int) byte.MaxValue)
+              if (config.ObjectAddress.Length == byte.MaxValue)
                 break;
               TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo.Add(config);
             }
@@ -636,7 +636,7 @@ namespace KnxLinking
           s = streamReader.ReadToEnd();
         return this.SplitStringEachBytesPeach(s, TranscoderKNX.ComUartMaxMemorySegmentSize);
       }
-      return (string[]) null;
+      return null;
     }
 
     public bool RecupFromArchiveBinCfFile(string par_BinFileName, string par_ArchCfgFilePath)
