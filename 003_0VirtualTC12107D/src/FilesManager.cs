@@ -194,8 +194,7 @@ namespace KnxLinking
                 ++num4;
               }
             }
-            int num6 = 1;
-            flag1 = num6 != 0;
+            flag1 = true;
           }
           catch (Exception ex)
           {
@@ -212,8 +211,7 @@ namespace KnxLinking
       }
       else
       {
-        int num6 = 1;
-        flag1 = num6 != 0;
+        flag1 = true;
       }
       return flag1;
     }
@@ -245,11 +243,7 @@ namespace KnxLinking
             knxGrpeAddress.ObjectSize = xmlReader.GetAttribute("ObjectSize");
             knxGrpeAddress.ObjectDir = int.Parse(xmlReader.GetAttribute("ObjectDir")) == 1;
             string attribute = xmlReader.GetAttribute("GroupesAddresses");
-            char[] chArray = new char[1]
-            {
-              ','
-            };
-            string[] strArray = attribute.Split(chArray);
+            string[] strArray = attribute.Split(',');
             knxGrpeAddress.ListOfGrpeAddress = new List<string>();
             for (int index = 0; index < strArray.Length; ++index)
               knxGrpeAddress.ListOfGrpeAddress.Add(strArray[index]);
@@ -457,28 +451,19 @@ namespace KnxLinking
           {
             XmlNode node = xmlDocument.CreateNode(XmlNodeType.Element, "KnxObject", null);
             XmlAttribute attribute1 = xmlDocument.CreateAttribute("DeviceId");
-            XmlAttribute xmlAttribute1 = attribute1;
-            int num = this.m_KnxGrpeAddress[index].DeviceId;
-            string str1 = num.ToString();
-            xmlAttribute1.Value = str1;
+            attribute1.Value = this.m_KnxGrpeAddress[index].DeviceId.ToString();
             node.Attributes.Append(attribute1);
             XmlAttribute attribute2 = xmlDocument.CreateAttribute("KnxObjectAdress");
-            XmlAttribute xmlAttribute2 = attribute2;
-            num = this.m_KnxGrpeAddress[index].ObjectId;
-            string str2 = num.ToString();
-            xmlAttribute2.Value = str2;
+            attribute2.Value = this.m_KnxGrpeAddress[index].ObjectId.ToString();
             node.Attributes.Append(attribute2);
             XmlAttribute attribute3 = xmlDocument.CreateAttribute("EISType");
-            string str3 = this.m_KnxGrpeAddress[index].ObjectEisType.ToString();
-            attribute3.Value = str3;
+            attribute3.Value = this.m_KnxGrpeAddress[index].ObjectEisType.ToString();
             node.Attributes.Append(attribute3);
             XmlAttribute attribute4 = xmlDocument.CreateAttribute("ObjectSize");
-            string str4 = this.m_KnxGrpeAddress[index].ObjectSize.ToString();
-            attribute4.Value = str4;
+            attribute4.Value = this.m_KnxGrpeAddress[index].ObjectSize.ToString();
             node.Attributes.Append(attribute4);
             XmlAttribute attribute5 = xmlDocument.CreateAttribute("ObjectDir");
-            string str5 = Convert.ToInt16(this.m_KnxGrpeAddress[index].ObjectDir).ToString();
-            attribute5.Value = str5;
+            attribute5.Value = Convert.ToInt16(this.m_KnxGrpeAddress[index].ObjectDir).ToString();
             node.Attributes.Append(attribute5);
             XmlAttribute attribute6 = xmlDocument.CreateAttribute("GroupesAddresses");
             string str6 = "";
@@ -487,8 +472,7 @@ namespace KnxLinking
               str6 += this.m_KnxGrpeAddress[index].ListOfGrpeAddress[par_Index].ToString();
               str6 += ",";
             }
-            string str7 = str6.Remove(str6.Length - 1, 1);
-            attribute6.Value = str7;
+            attribute6.Value = str6.Remove(str6.Length - 1, 1);
             node.Attributes.Append(attribute6);
             xmlNode.AppendChild(node);
           }
@@ -578,8 +562,7 @@ namespace KnxLinking
                 config.ObjectAddress[index] = streamReader.Read();
                 ++num2;
               }
-              List<FilesManager.ConfigFileContext> cfgDeviceInfo1 = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo;
-              if (cfgDeviceInfo1.Exists(c => c.GraphDeviceId == config.GraphDeviceId))
+              if (TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo.Exists(c => c.GraphDeviceId == config.GraphDeviceId))
               {
                 if (config.ObjectAddress.Length == byte.MaxValue)
                   break;
