@@ -40,13 +40,13 @@ namespace KnxLinking
 
     private bool LoadBinaryInXmlFile()
     {
-      string str1 = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + "Tmp_TranscodageKnxCfg.xml";
-      string str2 = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + FilesManager._ConfigurationFileName;
+      string tmpConfigPath = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + "Tmp_TranscodageKnxCfg.xml";
+      string configPath = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + FilesManager._ConfigurationFileName;
       try
       {
-        if (File.Exists(str2))
-          File.Delete(str2);
-        using (StreamWriter streamWriter = new StreamWriter(File.Create(str2)))
+        if (File.Exists(configPath))
+          File.Delete(configPath);
+        using (StreamWriter streamWriter = new StreamWriter(File.Create(configPath)))
         {
           streamWriter.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
           streamWriter.WriteLine("<TranscodageKnxCfg>");
@@ -54,60 +54,60 @@ namespace KnxLinking
           streamWriter.WriteLine("</KnxConfiguration>");
           streamWriter.WriteLine("</TranscodageKnxCfg>");
         }
-        if (File.Exists(str1))
-          File.Delete(str1);
-        File.Copy(str2, str1);
-        XmlDocument xmlDocument1 = new XmlDocument();
-        xmlDocument1.XmlResolver = null;
-        xmlDocument1.Load(str2);
-        XmlNode xmlNode1 = xmlDocument1.SelectSingleNode("TranscodageKnxCfg");
-        XmlNode xmlNode2 = xmlNode1.SelectSingleNode("KnxConfiguration");
-        for (int index1 = 0; index1 < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo.Count; ++index1)
+        if (File.Exists(tmpConfigPath))
+          File.Delete(tmpConfigPath);
+        File.Copy(configPath, tmpConfigPath);
+        XmlDocument xmlDocument = new XmlDocument();
+        xmlDocument.XmlResolver = null;
+        xmlDocument.Load(configPath);
+        XmlNode rootNode = xmlDocument.SelectSingleNode("TranscodageKnxCfg");
+        XmlNode knxConfigurationNode = rootNode.SelectSingleNode("KnxConfiguration");
+        for (int deviceIndex = 0; deviceIndex < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo.Count; ++deviceIndex)
         {
-          int num1 = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].GraphDeviceId;
-          if (num1 != byte.MaxValue)
+          int deviceId = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].GraphDeviceId;
+          if (deviceId != byte.MaxValue)
           {
-            XmlNode xmlNode3 = xmlDocument1.SelectSingleNode("descendant::device[@DeviceId='" + num1 + "']");
-            if (xmlNode3 == null)
+            XmlNode existingDeviceNode = xmlDocument.SelectSingleNode("descendant::device[@DeviceId='" + deviceId + "']");
+            if (existingDeviceNode == null)
             {
-              XmlNode node1 = xmlDocument1.CreateNode(XmlNodeType.Element, "device", null);
-              XmlAttribute attribute1 = xmlDocument1.CreateAttribute("DeviceId");
-              attribute1.Value = num1.ToString();
-              node1.Attributes.Append(attribute1);
-              XmlNode node2 = xmlDocument1.CreateNode(XmlNodeType.Element, "parameterKnxList", null);
-              XmlAttribute attribute2 = xmlDocument1.CreateAttribute("ParamNb");
-              attribute2.Value = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ParamValue.Length.ToString();
-              node2.Attributes.Append(attribute2);
-              int index2 = 0;
-              while (index2 < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ParamValue.Length)
+              XmlNode deviceNode = xmlDocument.CreateNode(XmlNodeType.Element, "device", null);
+              XmlAttribute deviceIdAttribute = xmlDocument.CreateAttribute("DeviceId");
+              deviceIdAttribute.Value = deviceId.ToString();
+              deviceNode.Attributes.Append(deviceIdAttribute);
+              XmlNode parameterListNode = xmlDocument.CreateNode(XmlNodeType.Element, "parameterKnxList", null);
+              XmlAttribute paramNbAttribute = xmlDocument.CreateAttribute("ParamNb");
+              paramNbAttribute.Value = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].ParamValue.Length.ToString();
+              parameterListNode.Attributes.Append(paramNbAttribute);
+              int paramIndex = 0;
+              while (paramIndex < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].ParamValue.Length)
               {
-                XmlNode node3 = xmlDocument1.CreateNode(XmlNodeType.Element, "parameterKnx", null);
-                XmlAttribute attribute3 = xmlDocument1.CreateAttribute("ParamVal");
-                attribute3.Value = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ParamValue[index2].ToString();
-                node3.Attributes.Append(attribute3);
-                node2.AppendChild(node3);
-                ++index2;
+                XmlNode parameterNode = xmlDocument.CreateNode(XmlNodeType.Element, "parameterKnx", null);
+                XmlAttribute paramValAttribute = xmlDocument.CreateAttribute("ParamVal");
+                paramValAttribute.Value = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].ParamValue[paramIndex].ToString();
+                parameterNode.Attributes.Append(paramValAttribute);
+                parameterListNode.AppendChild(parameterNode);
+                ++paramIndex;
               }
-              XmlNode node4 = xmlDocument1.CreateNode(XmlNodeType.Element, "KnxObjects", null);
-              XmlAttribute attribute4 = xmlDocument1.CreateAttribute("KnxObjectNb");
-              attribute4.Value = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ObjectAddress.Length.ToString();
-              node4.Attributes.Append(attribute4);
-              for (int index3 = 0; index3 < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ObjectAddress.Length; ++index3)
+              XmlNode knxObjectsNode = xmlDocument.CreateNode(XmlNodeType.Element, "KnxObjects", null);
+              XmlAttribute knxObjectNbAttribute = xmlDocument.CreateAttribute("KnxObjectNb");
+              knxObjectNbAttribute.Value = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].ObjectAddress.Length.ToString();
+              knxObjectsNode.Attributes.Append(knxObjectNbAttribute);
+              for (int objectIndex = 0; objectIndex < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].ObjectAddress.Length; ++objectIndex)
               {
-                XmlNode node3 = xmlDocument1.CreateNode(XmlNodeType.Element, "KnxObject", null);
-                XmlAttribute attribute3 = xmlDocument1.CreateAttribute("KnxAddress");
-                attribute3.Value = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ObjectAddress[index3].ToString();
-                node3.Attributes.Append(attribute3);
-                node4.AppendChild(node3);
+                XmlNode knxObjectNode = xmlDocument.CreateNode(XmlNodeType.Element, "KnxObject", null);
+                XmlAttribute knxAddressAttribute = xmlDocument.CreateAttribute("KnxAddress");
+                knxAddressAttribute.Value = TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].ObjectAddress[objectIndex].ToString();
+                knxObjectNode.Attributes.Append(knxAddressAttribute);
+                knxObjectsNode.AppendChild(knxObjectNode);
               }
-              node1.AppendChild(node2);
-              node1.AppendChild(node4);
-              xmlNode2.AppendChild(node1);
+              deviceNode.AppendChild(parameterListNode);
+              deviceNode.AppendChild(knxObjectsNode);
+              knxConfigurationNode.AppendChild(deviceNode);
             }
           }
         }
-        xmlDocument1.Save(str1);
-        File.Copy(str1, str2, true);
+        xmlDocument.Save(tmpConfigPath);
+        File.Copy(tmpConfigPath, configPath, true);
         return true;
       }
       catch (Exception ex)
@@ -119,14 +119,14 @@ namespace KnxLinking
 
     public bool LoadXmlFileContext()
     {
-      bool flag1 = false;
+      bool loaded = false;
       string path = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + FilesManager._ConfigurationFileName;
-      int num1 = 0;
-      int num2 = 0;
-      int index = 0;
-      int num3 = 0;
-      int num4 = 0;
-      int num5 = 0;
+      int deviceCount = 0;
+      int deviceId = 0;
+      int paramIndex = 0;
+      int objectCount = 0;
+      int objectIndex = 0;
+      int paramCount = 0;
       this.CfgDeviceInfo = new List<FilesManager.ConfigFileContext>();
       FilesManager.ConfigFileContext cfgDeviceInfo = new FilesManager.ConfigFileContext();
       if (File.Exists(path))
@@ -140,34 +140,34 @@ namespace KnxLinking
             {
               if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "device")
               {
-                num2 = int.Parse(xmlReader.GetAttribute("DeviceId"));
-                cfgDeviceInfo.GraphDeviceId = num2;
-                num4 = 0;
-                index = 0;
+                deviceId = int.Parse(xmlReader.GetAttribute("DeviceId"));
+                cfgDeviceInfo.GraphDeviceId = deviceId;
+                objectIndex = 0;
+                paramIndex = 0;
               }
               else if (xmlReader.NodeType == XmlNodeType.EndElement && xmlReader.Name == "device")
               {
                 this.CfgDeviceInfo.Add(cfgDeviceInfo);
                 cfgDeviceInfo = new FilesManager.ConfigFileContext();
-                ++num1;
+                ++deviceCount;
               }
               if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "parameterKnxList")
               {
-                num5 = int.Parse(xmlReader.GetAttribute("ParamNb"));
-                cfgDeviceInfo.ParamValue = new string[num5];
+                paramCount = int.Parse(xmlReader.GetAttribute("ParamNb"));
+                cfgDeviceInfo.ParamValue = new string[paramCount];
               }
-              else if (num5 != 0 && xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "parameterKnx")
+              else if (paramCount != 0 && xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "parameterKnx")
               {
-                cfgDeviceInfo.ParamValue[index] = xmlReader.GetAttribute("ParamVal");
-                ++index;
+                cfgDeviceInfo.ParamValue[paramIndex] = xmlReader.GetAttribute("ParamVal");
+                ++paramIndex;
               }
               if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "KnxObjects")
               {
-                num3 = int.Parse(xmlReader.GetAttribute("KnxObjectNb"));
-                cfgDeviceInfo.ObjectAddress = new int[num3];
-                if (num3 == 0)
+                objectCount = int.Parse(xmlReader.GetAttribute("KnxObjectNb"));
+                cfgDeviceInfo.ObjectAddress = new int[objectCount];
+                if (objectCount == 0)
                 {
-                  bool flag2 = false;
+                  bool isEmptyDevice = false;
                   try
                   {
                     XmlDocument xmlDocument = new XmlDocument();
@@ -175,26 +175,26 @@ namespace KnxLinking
                     if (File.Exists(TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + FilesManager._UserSettingsFileName))
                     {
                       xmlDocument.Load(TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + FilesManager._UserSettingsFileName);
-                      XmlNode xmlNode = xmlDocument.SelectSingleNode("UserSettings/DisplayConfiguration/device[@deviceid='" + num2 + "']");
+                      XmlNode xmlNode = xmlDocument.SelectSingleNode("UserSettings/DisplayConfiguration/device[@deviceid='" + deviceId + "']");
                       if (xmlNode != null && xmlNode.Attributes != null && (xmlNode.Attributes["category"] != null && xmlNode.Attributes["category"].Value != null) && (xmlNode.Attributes["category"].Value.ToLower() == "empty" && xmlNode.Attributes["type"] != null && (xmlNode.Attributes["type"].Value != null && xmlNode.Attributes["type"].Value.ToLower() == "empty")))
-                        flag2 = true;
+                        isEmptyDevice = true;
                     }
                   }
                   catch (Exception ex)
                   {
-                    TranscoderKNX.Log("Error while loading file " + TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + "UserSettings.xml for DeviceID " + num2, ex);
+                    TranscoderKNX.Log("Error while loading file " + TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + "UserSettings.xml for DeviceID " + deviceId, ex);
                   }
-                  if (!flag2)
+                  if (!isEmptyDevice)
                     throw new Exception("empty device");
                 }
               }
               else if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "KnxObject")
               {
-                cfgDeviceInfo.ObjectAddress[num4] = int.Parse(xmlReader.GetAttribute("KnxAddress"));
-                ++num4;
+                cfgDeviceInfo.ObjectAddress[objectIndex] = int.Parse(xmlReader.GetAttribute("KnxAddress"));
+                ++objectIndex;
               }
             }
-            flag1 = true;
+            loaded = true;
           }
           catch (Exception ex)
           {
@@ -211,9 +211,9 @@ namespace KnxLinking
       }
       else
       {
-        flag1 = true;
+        loaded = true;
       }
-      return flag1;
+      return loaded;
     }
 
     public bool LoadXmlFileKnxObjectGroupeAddress()
@@ -242,12 +242,12 @@ namespace KnxLinking
             knxGrpeAddress.ObjectEisType = xmlReader.GetAttribute("EISType");
             knxGrpeAddress.ObjectSize = xmlReader.GetAttribute("ObjectSize");
             knxGrpeAddress.ObjectDir = int.Parse(xmlReader.GetAttribute("ObjectDir")) == 1;
-            string attribute = xmlReader.GetAttribute("GroupesAddresses");
-            string[] strArray = attribute.Split(',');
+            string groupAddresses = xmlReader.GetAttribute("GroupesAddresses");
+            string[] groupAddressArray = groupAddresses.Split(',');
             knxGrpeAddress.ListOfGrpeAddress = new List<string>();
-            for (int index = 0; index < strArray.Length; ++index)
-              knxGrpeAddress.ListOfGrpeAddress.Add(strArray[index]);
-            TranscoderKNX.Log("Device id : " + knxGrpeAddress.DeviceId + ", KNX object adress : " + knxGrpeAddress.ObjectId + ", Group adresses : " + attribute);
+            for (int index = 0; index < groupAddressArray.Length; ++index)
+              knxGrpeAddress.ListOfGrpeAddress.Add(groupAddressArray[index]);
+            TranscoderKNX.Log("Device id : " + knxGrpeAddress.DeviceId + ", KNX object adress : " + knxGrpeAddress.ObjectId + ", Group adresses : " + groupAddresses);
             this.m_KnxGrpeAddress.Add(knxGrpeAddress);
           }
         }
@@ -273,13 +273,13 @@ namespace KnxLinking
 
     public bool AddDeviceToXmlConfigFile(int par_GraphDeviceId)
     {
-      string str1 = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + FilesManager._ConfigurationFileName;
-      string str2 = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + "Tmp_TranscodageKnxCfg.xml";
+      string configPath = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + FilesManager._ConfigurationFileName;
+      string tmpConfigPath = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + "Tmp_TranscodageKnxCfg.xml";
       try
       {
-        if (!File.Exists(str1))
+        if (!File.Exists(configPath))
         {
-          using (StreamWriter streamWriter = new StreamWriter(File.Create(str1)))
+          using (StreamWriter streamWriter = new StreamWriter(File.Create(configPath)))
           {
             streamWriter.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
             streamWriter.WriteLine("<TranscodageKnxCfg>");
@@ -288,50 +288,50 @@ namespace KnxLinking
             streamWriter.WriteLine("</TranscodageKnxCfg>");
           }
         }
-        if (File.Exists(str2))
-          File.Delete(str2);
-        File.Copy(str1, str2);
-        XmlDocument xmlDocument1 = new XmlDocument();
-        xmlDocument1.XmlResolver = null;
-        xmlDocument1.Load(str1);
-        XmlNode xmlNode1 = xmlDocument1.SelectSingleNode("TranscodageKnxCfg");
-        XmlNode xmlNode2 = xmlNode1.SelectSingleNode("KnxConfiguration");
-        XmlNode xmlNode3 = xmlDocument1.SelectSingleNode("descendant::device[@DeviceId='" + par_GraphDeviceId + "']");
-        if (xmlNode3 == null)
+        if (File.Exists(tmpConfigPath))
+          File.Delete(tmpConfigPath);
+        File.Copy(configPath, tmpConfigPath);
+        XmlDocument xmlDocument = new XmlDocument();
+        xmlDocument.XmlResolver = null;
+        xmlDocument.Load(configPath);
+        XmlNode rootNode = xmlDocument.SelectSingleNode("TranscodageKnxCfg");
+        XmlNode knxConfigurationNode = rootNode.SelectSingleNode("KnxConfiguration");
+        XmlNode existingDeviceNode = xmlDocument.SelectSingleNode("descendant::device[@DeviceId='" + par_GraphDeviceId + "']");
+        if (existingDeviceNode == null)
         {
-          XmlNode node1 = xmlDocument1.CreateNode(XmlNodeType.Element, "device", null);
-          XmlAttribute attribute1 = xmlDocument1.CreateAttribute("DeviceId");
-          attribute1.Value = par_GraphDeviceId.ToString();
-          node1.Attributes.Append(attribute1);
-          XmlNode node2 = xmlDocument1.CreateNode(XmlNodeType.Element, "parameterKnxList", null);
-          XmlAttribute attribute2 = xmlDocument1.CreateAttribute("ParamNb");
-          attribute2.Value = TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].ParametersNumber.ToString();
-          node2.Attributes.Append(attribute2);
+          XmlNode deviceNode = xmlDocument.CreateNode(XmlNodeType.Element, "device", null);
+          XmlAttribute deviceIdAttribute = xmlDocument.CreateAttribute("DeviceId");
+          deviceIdAttribute.Value = par_GraphDeviceId.ToString();
+          deviceNode.Attributes.Append(deviceIdAttribute);
+          XmlNode parameterListNode = xmlDocument.CreateNode(XmlNodeType.Element, "parameterKnxList", null);
+          XmlAttribute paramNbAttribute = xmlDocument.CreateAttribute("ParamNb");
+          paramNbAttribute.Value = TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].ParametersNumber.ToString();
+          parameterListNode.Attributes.Append(paramNbAttribute);
           for (int index = 0; index < TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].ParametersNumber; ++index)
           {
-            XmlNode node3 = xmlDocument1.CreateNode(XmlNodeType.Element, "parameterKnx", null);
-            XmlAttribute attribute3 = xmlDocument1.CreateAttribute("ParamVal");
-            attribute3.Value = TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].Parameter[index].Value.ToString();
-            node3.Attributes.Append(attribute3);
-            node2.AppendChild(node3);
+            XmlNode parameterNode = xmlDocument.CreateNode(XmlNodeType.Element, "parameterKnx", null);
+            XmlAttribute paramValAttribute = xmlDocument.CreateAttribute("ParamVal");
+            paramValAttribute.Value = TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].Parameter[index].Value.ToString();
+            parameterNode.Attributes.Append(paramValAttribute);
+            parameterListNode.AppendChild(parameterNode);
           }
-          XmlNode node4 = xmlDocument1.CreateNode(XmlNodeType.Element, "KnxObjects", null);
-          XmlAttribute attribute4 = xmlDocument1.CreateAttribute("KnxObjectNb");
-          attribute4.Value = TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].ObjectNumber.ToString();
-          node4.Attributes.Append(attribute4);
+          XmlNode knxObjectsNode = xmlDocument.CreateNode(XmlNodeType.Element, "KnxObjects", null);
+          XmlAttribute knxObjectNbAttribute = xmlDocument.CreateAttribute("KnxObjectNb");
+          knxObjectNbAttribute.Value = TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].ObjectNumber.ToString();
+          knxObjectsNode.Attributes.Append(knxObjectNbAttribute);
           for (int index = 0; index < TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].ObjectNumber; ++index)
           {
-            XmlNode node3 = xmlDocument1.CreateNode(XmlNodeType.Element, "KnxObject", null);
-            XmlAttribute attribute3 = xmlDocument1.CreateAttribute("KnxAddress");
-            attribute3.Value = TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].m_TrObject[index].AddressKnx.ToString();
-            node3.Attributes.Append(attribute3);
-            node4.AppendChild(node3);
+            XmlNode knxObjectNode = xmlDocument.CreateNode(XmlNodeType.Element, "KnxObject", null);
+            XmlAttribute knxAddressAttribute = xmlDocument.CreateAttribute("KnxAddress");
+            knxAddressAttribute.Value = TranscoderKNX.theUniqueInstance.m_GraphDevice[par_GraphDeviceId].m_TrObject[index].AddressKnx.ToString();
+            knxObjectNode.Attributes.Append(knxAddressAttribute);
+            knxObjectsNode.AppendChild(knxObjectNode);
           }
-          node1.AppendChild(node2);
-          node1.AppendChild(node4);
-          xmlNode2.AppendChild(node1);
-          xmlDocument1.Save(str2);
-          File.Copy(str2, str1, true);
+          deviceNode.AppendChild(parameterListNode);
+          deviceNode.AppendChild(knxObjectsNode);
+          knxConfigurationNode.AppendChild(deviceNode);
+          xmlDocument.Save(tmpConfigPath);
+          File.Copy(tmpConfigPath, configPath, true);
           return true;
         }
       }
@@ -344,13 +344,13 @@ namespace KnxLinking
 
     public bool DeleteDeviceInXmlConfigFile(int par_GraphDeviceId)
     {
-      string str1 = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + FilesManager._ConfigurationFileName;
-      string str2 = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + "Tmp_TranscodageKnxCfg.xml";
+      string configPath = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + FilesManager._ConfigurationFileName;
+      string tmpConfigPath = TranscoderKNX.theUniqueInstance.WorkingDirectoryPath + "Tmp_TranscodageKnxCfg.xml";
       try
       {
-        if (!File.Exists(str1))
+        if (!File.Exists(configPath))
         {
-          using (StreamWriter streamWriter = new StreamWriter(File.Create(str1)))
+          using (StreamWriter streamWriter = new StreamWriter(File.Create(configPath)))
           {
             streamWriter.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
             streamWriter.WriteLine("<TranscodageKnxCfg>");
@@ -359,19 +359,19 @@ namespace KnxLinking
             streamWriter.WriteLine("</TranscodageKnxCfg>");
           }
         }
-        if (File.Exists(str2))
-          File.Delete(str2);
-        File.Copy(str1, str2);
+        if (File.Exists(tmpConfigPath))
+          File.Delete(tmpConfigPath);
+        File.Copy(configPath, tmpConfigPath);
         XmlDocument xmlDocument = new XmlDocument();
         xmlDocument.XmlResolver = null;
-        xmlDocument.Load(str1);
-        XmlNode xmlNode1 = xmlDocument.SelectSingleNode("TranscodageKnxCfg");
-        XmlNode xmlNode2 = xmlNode1.SelectSingleNode("KnxConfiguration");
-        XmlNode oldChild = xmlDocument.SelectSingleNode("descendant::device[@DeviceId='" + par_GraphDeviceId + "']");
-        if (oldChild != null)
-          xmlNode2.RemoveChild(oldChild);
-        xmlDocument.Save(str2);
-        File.Copy(str2, str1, true);
+        xmlDocument.Load(configPath);
+        XmlNode rootNode = xmlDocument.SelectSingleNode("TranscodageKnxCfg");
+        XmlNode knxConfigurationNode = rootNode.SelectSingleNode("KnxConfiguration");
+        XmlNode deviceNode = xmlDocument.SelectSingleNode("descendant::device[@DeviceId='" + par_GraphDeviceId + "']");
+        if (deviceNode != null)
+          knxConfigurationNode.RemoveChild(deviceNode);
+        xmlDocument.Save(tmpConfigPath);
+        File.Copy(tmpConfigPath, configPath, true);
         return true;
       }
       catch (Exception ex)
@@ -394,20 +394,20 @@ namespace KnxLinking
         this._PathBinCfgFile = par_PathBinCfgFile;
       try
       {
-        List<char> chList1 = new List<char>();
+        List<char> binCfgBuffer = new List<char>();
         if (TranscoderKNX.theUniqueInstance.CfgFiles.LoadXmlFileContext())
         {
-          for (int index1 = 0; index1 < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo.Count; ++index1)
+          for (int deviceIndex = 0; deviceIndex < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo.Count; ++deviceIndex)
           {
-            chList1.Add((char) TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].GraphDeviceId);
-            chList1.Add((char) TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ParamValue.Length);
-            for (int index2 = 0; index2 < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ParamValue.Length; ++index2)
-              chList1.Add((char) Convert.ToInt16(TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ParamValue[index2]));
-            chList1.Add((char) TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ObjectAddress.Length);
-            for (int index2 = 0; index2 < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ObjectAddress.Length; ++index2)
-              chList1.Add((char) TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[index1].ObjectAddress[index2]);
+            binCfgBuffer.Add((char) TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].GraphDeviceId);
+            binCfgBuffer.Add((char) TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].ParamValue.Length);
+            for (int paramIndex = 0; paramIndex < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].ParamValue.Length; ++paramIndex)
+              binCfgBuffer.Add((char) Convert.ToInt16(TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].ParamValue[paramIndex]));
+            binCfgBuffer.Add((char) TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].ObjectAddress.Length);
+            for (int objectIndex = 0; objectIndex < TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].ObjectAddress.Length; ++objectIndex)
+              binCfgBuffer.Add((char) TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo[deviceIndex].ObjectAddress[objectIndex]);
           }
-          this.WriteCfgBinaryFile(chList1, par_PathBinCfgFile, true);
+          this.WriteCfgBinaryFile(binCfgBuffer, par_PathBinCfgFile, true);
           return true;
         }
       }
@@ -444,37 +444,37 @@ namespace KnxLinking
         XmlDocument xmlDocument = new XmlDocument();
         xmlDocument.XmlResolver = null;
         xmlDocument.Load(path);
-        XmlNode xmlNode = xmlDocument.SelectSingleNode("KnxObjects");
+        XmlNode knxObjectsNode = xmlDocument.SelectSingleNode("KnxObjects");
         for (int index = 0; index < this.m_KnxGrpeAddress.Count; ++index)
         {
           if (this.m_KnxGrpeAddress[index].ListOfGrpeAddress.Count != 0)
           {
-            XmlNode node = xmlDocument.CreateNode(XmlNodeType.Element, "KnxObject", null);
-            XmlAttribute attribute1 = xmlDocument.CreateAttribute("DeviceId");
-            attribute1.Value = this.m_KnxGrpeAddress[index].DeviceId.ToString();
-            node.Attributes.Append(attribute1);
-            XmlAttribute attribute2 = xmlDocument.CreateAttribute("KnxObjectAdress");
-            attribute2.Value = this.m_KnxGrpeAddress[index].ObjectId.ToString();
-            node.Attributes.Append(attribute2);
-            XmlAttribute attribute3 = xmlDocument.CreateAttribute("EISType");
-            attribute3.Value = this.m_KnxGrpeAddress[index].ObjectEisType.ToString();
-            node.Attributes.Append(attribute3);
-            XmlAttribute attribute4 = xmlDocument.CreateAttribute("ObjectSize");
-            attribute4.Value = this.m_KnxGrpeAddress[index].ObjectSize.ToString();
-            node.Attributes.Append(attribute4);
-            XmlAttribute attribute5 = xmlDocument.CreateAttribute("ObjectDir");
-            attribute5.Value = Convert.ToInt16(this.m_KnxGrpeAddress[index].ObjectDir).ToString();
-            node.Attributes.Append(attribute5);
-            XmlAttribute attribute6 = xmlDocument.CreateAttribute("GroupesAddresses");
-            string str6 = "";
+            XmlNode knxObjectNode = xmlDocument.CreateNode(XmlNodeType.Element, "KnxObject", null);
+            XmlAttribute deviceIdAttribute = xmlDocument.CreateAttribute("DeviceId");
+            deviceIdAttribute.Value = this.m_KnxGrpeAddress[index].DeviceId.ToString();
+            knxObjectNode.Attributes.Append(deviceIdAttribute);
+            XmlAttribute objectAddressAttribute = xmlDocument.CreateAttribute("KnxObjectAdress");
+            objectAddressAttribute.Value = this.m_KnxGrpeAddress[index].ObjectId.ToString();
+            knxObjectNode.Attributes.Append(objectAddressAttribute);
+            XmlAttribute eisTypeAttribute = xmlDocument.CreateAttribute("EISType");
+            eisTypeAttribute.Value = this.m_KnxGrpeAddress[index].ObjectEisType.ToString();
+            knxObjectNode.Attributes.Append(eisTypeAttribute);
+            XmlAttribute objectSizeAttribute = xmlDocument.CreateAttribute("ObjectSize");
+            objectSizeAttribute.Value = this.m_KnxGrpeAddress[index].ObjectSize.ToString();
+            knxObjectNode.Attributes.Append(objectSizeAttribute);
+            XmlAttribute objectDirAttribute = xmlDocument.CreateAttribute("ObjectDir");
+            objectDirAttribute.Value = Convert.ToInt16(this.m_KnxGrpeAddress[index].ObjectDir).ToString();
+            knxObjectNode.Attributes.Append(objectDirAttribute);
+            XmlAttribute groupAddressesAttribute = xmlDocument.CreateAttribute("GroupesAddresses");
+            string groupAddresses = "";
             for (int par_Index = 0; par_Index < this.m_KnxGrpeAddress[index].ListOfGrpeAddress.Count; ++par_Index)
             {
-              str6 += this.m_KnxGrpeAddress[index].ListOfGrpeAddress[par_Index].ToString();
-              str6 += ",";
+              groupAddresses += this.m_KnxGrpeAddress[index].ListOfGrpeAddress[par_Index].ToString();
+              groupAddresses += ",";
             }
-            attribute6.Value = str6.Remove(str6.Length - 1, 1);
-            node.Attributes.Append(attribute6);
-            xmlNode.AppendChild(node);
+            groupAddressesAttribute.Value = groupAddresses.Remove(groupAddresses.Length - 1, 1);
+            knxObjectNode.Attributes.Append(groupAddressesAttribute);
+            knxObjectsNode.AppendChild(knxObjectNode);
           }
         }
         xmlDocument.Save(path);
@@ -490,15 +490,15 @@ namespace KnxLinking
     public void ConvertRxBuffToBinary(string[] par_ConfigFileReceived, string par_PathOfFileBinExtractName)
     {
       UnicodeEncoding unicodeEncoding = new UnicodeEncoding();
-      List<char> chList = new List<char>();
+      List<char> binCfgBuffer = new List<char>();
       for (int index = 0; index < par_ConfigFileReceived.Length; ++index)
       {
         foreach (char ch in Encoding.UTF8.GetChars(Encoding.Convert(Encoding.Unicode, Encoding.UTF8, unicodeEncoding.GetBytes(par_ConfigFileReceived[index].ToCharArray()))))
-          chList.Add(ch);
+          binCfgBuffer.Add(ch);
       }
       if (File.Exists(par_PathOfFileBinExtractName))
         File.Delete(par_PathOfFileBinExtractName);
-      this.WriteCfgBinaryFile(chList, par_PathOfFileBinExtractName, false);
+      this.WriteCfgBinaryFile(binCfgBuffer, par_PathOfFileBinExtractName, false);
     }
 
     public void WriteCfgBinaryFile(List<char> par_BinCfgBuffer, string par_PathOfBincfgFile, bool WriteFileInfos)
@@ -509,18 +509,18 @@ namespace KnxLinking
         using (StreamReader streamReader = new StreamReader(par_PathOfBincfgFile))
           par_fileDatas = streamReader.ReadToEnd();
       }
-      int num = par_fileDatas.Length + par_BinCfgBuffer.Count;
-      string str = string.Format("{0:X}", num);
-      int index1 = 4 - str.Length;
-      for (int index2 = 0; index2 < index1; ++index2)
-        str = str.Insert(0, "0");
-      for (int index2 = 0; index2 < par_BinCfgBuffer.Count; ++index2)
-        par_fileDatas += par_BinCfgBuffer[index2].ToString();
-      string s = string.Format("{0:X}", this.ComputeCheckSumCrc(par_fileDatas));
-      for (int index3 = 0; index3 < 4 - s.Length; ++index3)
-        s = s.Insert(0, "0");
+      int fileSize = par_fileDatas.Length + par_BinCfgBuffer.Count;
+      string sizeHex = string.Format("{0:X}", fileSize);
+      int missingDigits = 4 - sizeHex.Length;
+      for (int index = 0; index < missingDigits; ++index)
+        sizeHex = sizeHex.Insert(0, "0");
+      for (int index = 0; index < par_BinCfgBuffer.Count; ++index)
+        par_fileDatas += par_BinCfgBuffer[index].ToString();
+      string crcHex = string.Format("{0:X}", this.ComputeCheckSumCrc(par_fileDatas));
+      for (int index = 0; index < 4 - crcHex.Length; ++index)
+        crcHex = crcHex.Insert(0, "0");
       if (WriteFileInfos)
-        par_fileDatas = par_fileDatas.Insert(0, str);
+        par_fileDatas = par_fileDatas.Insert(0, sizeHex);
       using (StreamWriter streamWriter = new StreamWriter(par_PathOfBincfgFile))
         streamWriter.Write(par_fileDatas);
     }
@@ -533,8 +533,8 @@ namespace KnxLinking
       {
         using (StreamReader streamReader = new StreamReader(this._PathBinCfgFile))
         {
-          int num1 = this.GetSizeOfBinarayCfgFile(par_PathBinCfgFile);
-          int num2 = 0;
+          int fileSize = this.GetSizeOfBinarayCfgFile(par_PathBinCfgFile);
+          int readCount = 0;
           FilesManager.ConfigFileContext config = new FilesManager.ConfigFileContext();
           TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo = null;
           TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo = new List<FilesManager.ConfigFileContext>();
@@ -542,25 +542,25 @@ namespace KnxLinking
             streamReader.Read();
           while (!streamReader.EndOfStream)
           {
-            if (num2 >= num1)
+            if (readCount >= fileSize)
               break;
             config.GraphDeviceId = streamReader.Read();
-            ++num2;
+            ++readCount;
             if (config.GraphDeviceId != byte.MaxValue)
             {
               config.ParamValue = new string[streamReader.Read()];
-              ++num2;
+              ++readCount;
               for (int index = 0; index < config.ParamValue.Length; ++index)
               {
                 config.ParamValue[index] = Convert.ToInt16(streamReader.Read()).ToString();
-                ++num2;
+                ++readCount;
               }
               config.ObjectAddress = new int[streamReader.Read()];
-              ++num2;
+              ++readCount;
               for (int index = 0; index < config.ObjectAddress.Length; ++index)
               {
                 config.ObjectAddress[index] = streamReader.Read();
-                ++num2;
+                ++readCount;
               }
               if (TranscoderKNX.theUniqueInstance.CfgFiles.CfgDeviceInfo.Exists(c => c.GraphDeviceId == config.GraphDeviceId))
               {
@@ -614,10 +614,10 @@ namespace KnxLinking
     {
       if (File.Exists(this._PathBinCfgFile))
       {
-        string s;
+        string fileDatas;
         using (StreamReader streamReader = new StreamReader(this._PathBinCfgFile))
-          s = streamReader.ReadToEnd();
-        return this.SplitStringEachBytesPeach(s, TranscoderKNX.ComUartMaxMemorySegmentSize);
+          fileDatas = streamReader.ReadToEnd();
+        return this.SplitStringEachBytesPeach(fileDatas, TranscoderKNX.ComUartMaxMemorySegmentSize);
       }
       return null;
     }
@@ -649,24 +649,24 @@ namespace KnxLinking
 
     public string[] SplitStringEachBytesPeach(string par_StringToSplit, int par_BytePeach)
     {
-      double num1 = (double) par_StringToSplit.Length / (double) par_BytePeach;
-      int Length = (int) num1;
-      if (num1 - (double) Length > 0.0)
-        ++Length;
-      string[] strArray = new string[Length];
-      for (int index1 = 0; index1 < Length; ++index1)
+      double exactSegmentCount = (double) par_StringToSplit.Length / (double) par_BytePeach;
+      int segmentCount = (int) exactSegmentCount;
+      if (exactSegmentCount - (double) segmentCount > 0.0)
+        ++segmentCount;
+      string[] segments = new string[segmentCount];
+      for (int segmentIndex = 0; segmentIndex < segmentCount; ++segmentIndex)
       {
-        int num2;
+        int segmentLength;
         if (par_StringToSplit.Length < par_BytePeach)
-          num2 = par_StringToSplit.Length;
-        else if (index1 == Length - 1)
-          num2 = par_StringToSplit.Length - (Length - 1) * par_BytePeach;
+          segmentLength = par_StringToSplit.Length;
+        else if (segmentIndex == segmentCount - 1)
+          segmentLength = par_StringToSplit.Length - (segmentCount - 1) * par_BytePeach;
         else
-          num2 = par_BytePeach;
-        for (int index2 = 0; index2 < num2; ++index2)
-          strArray[index1] = strArray[index1] + par_StringToSplit[index1 * par_BytePeach + index2].ToString();
+          segmentLength = par_BytePeach;
+        for (int charIndex = 0; charIndex < segmentLength; ++charIndex)
+          segments[segmentIndex] = segments[segmentIndex] + par_StringToSplit[segmentIndex * par_BytePeach + charIndex].ToString();
       }
-      return strArray;
+      return segments;
     }
 
     public List<int> GetDiffFromArchiveBinaryFile()
@@ -675,32 +675,32 @@ namespace KnxLinking
       int index = 0;
       try
       {
-        string s1;
+        string binFileDatas;
         using (StreamReader streamReader = new StreamReader(this._PathBinCfgFile))
-          s1 = streamReader.ReadToEnd();
-        string[] strArray1 = this.SplitStringEachBytesPeach(s1, TranscoderKNX.ComUartMaxMemorySegmentSize);
+          binFileDatas = streamReader.ReadToEnd();
+        string[] binSegments = this.SplitStringEachBytesPeach(binFileDatas, TranscoderKNX.ComUartMaxMemorySegmentSize);
         if (File.Exists(this._ArchCfgFilePath))
         {
-          string s2;
+          string archFileDatas;
           using (StreamReader streamReader = new StreamReader(this._ArchCfgFilePath))
-            s2 = streamReader.ReadToEnd();
-          string[] strArray2 = this.SplitStringEachBytesPeach(s2, TranscoderKNX.ComUartMaxMemorySegmentSize);
-          if (strArray1.Length <= strArray2.Length)
+            archFileDatas = streamReader.ReadToEnd();
+          string[] archSegments = this.SplitStringEachBytesPeach(archFileDatas, TranscoderKNX.ComUartMaxMemorySegmentSize);
+          if (binSegments.Length <= archSegments.Length)
           {
-            for (int index1 = 0; index1 < strArray1.Length; ++index1)
+            for (int segmentIndex = 0; segmentIndex < binSegments.Length; ++segmentIndex)
             {
-              if (strArray1[index1].CompareTo(strArray2[index1]) != 0)
-                intList.Add(index1);
+              if (binSegments[segmentIndex].CompareTo(archSegments[segmentIndex]) != 0)
+                intList.Add(segmentIndex);
             }
           }
           else
           {
-            for (; index < strArray2.Length; ++index)
+            for (; index < archSegments.Length; ++index)
             {
-              if (strArray2[index].CompareTo(strArray1[index]) != 0)
+              if (archSegments[index].CompareTo(binSegments[index]) != 0)
                 intList.Add(index);
             }
-            while (index < strArray1.Length)
+            while (index < binSegments.Length)
             {
               intList.Add(index);
               ++index;
@@ -709,7 +709,7 @@ namespace KnxLinking
         }
         else
         {
-          while (index < strArray1.Length)
+          while (index < binSegments.Length)
           {
             intList.Add(index);
             ++index;
