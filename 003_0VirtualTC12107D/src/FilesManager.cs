@@ -467,9 +467,9 @@ namespace KnxLinking
             knxObjectNode.Attributes.Append(objectDirAttribute);
             XmlAttribute groupAddressesAttribute = xmlDocument.CreateAttribute("GroupesAddresses");
             string groupAddresses = "";
-            for (int par_Index = 0; par_Index < this.m_KnxGrpeAddress[index].ListOfGrpeAddress.Count; ++par_Index)
+            for (int addressIndex = 0; addressIndex < this.m_KnxGrpeAddress[index].ListOfGrpeAddress.Count; ++addressIndex)
             {
-              groupAddresses += this.m_KnxGrpeAddress[index].ListOfGrpeAddress[par_Index].ToString();
+              groupAddresses += this.m_KnxGrpeAddress[index].ListOfGrpeAddress[addressIndex].ToString();
               groupAddresses += ",";
             }
             groupAddressesAttribute.Value = groupAddresses.Remove(groupAddresses.Length - 1, 1);
@@ -503,26 +503,26 @@ namespace KnxLinking
 
     public void WriteCfgBinaryFile(List<char> par_BinCfgBuffer, string par_PathOfBincfgFile, bool WriteFileInfos)
     {
-      string par_fileDatas = "";
+      string fileDatas = "";
       if (File.Exists(par_PathOfBincfgFile))
       {
         using (StreamReader streamReader = new StreamReader(par_PathOfBincfgFile))
-          par_fileDatas = streamReader.ReadToEnd();
+          fileDatas = streamReader.ReadToEnd();
       }
-      int fileSize = par_fileDatas.Length + par_BinCfgBuffer.Count;
+      int fileSize = fileDatas.Length + par_BinCfgBuffer.Count;
       string sizeHex = string.Format("{0:X}", fileSize);
       int missingDigits = 4 - sizeHex.Length;
       for (int index = 0; index < missingDigits; ++index)
         sizeHex = sizeHex.Insert(0, "0");
       for (int index = 0; index < par_BinCfgBuffer.Count; ++index)
-        par_fileDatas += par_BinCfgBuffer[index].ToString();
-      string crcHex = string.Format("{0:X}", this.ComputeCheckSumCrc(par_fileDatas));
+        fileDatas += par_BinCfgBuffer[index].ToString();
+      string crcHex = string.Format("{0:X}", this.ComputeCheckSumCrc(fileDatas));
       for (int index = 0; index < 4 - crcHex.Length; ++index)
         crcHex = crcHex.Insert(0, "0");
       if (WriteFileInfos)
-        par_fileDatas = par_fileDatas.Insert(0, sizeHex);
+        fileDatas = fileDatas.Insert(0, sizeHex);
       using (StreamWriter streamWriter = new StreamWriter(par_PathOfBincfgFile))
-        streamWriter.Write(par_fileDatas);
+        streamWriter.Write(fileDatas);
     }
 
     public bool ConvertBinaryToXml(int par_PtrReadIndex, string par_PathBinCfgFile)
@@ -725,16 +725,16 @@ namespace KnxLinking
 
     public ushort GetCRC16OfBinarayCfgFile(string Par_BinaryFilePath)
     {
-      string par_fileDatas = "";
+      string crcHex = "";
       if (File.Exists(this._PathBinCfgFile))
       {
         using (StreamReader streamReader = new StreamReader(this._PathBinCfgFile))
         {
           for (int index = 0; index < 0; ++index)
-            par_fileDatas += Convert.ToString((char) streamReader.Read());
+            crcHex += Convert.ToString((char) streamReader.Read());
         }
       }
-      return (ushort) Convert.ToInt32(par_fileDatas, 16);
+      return (ushort) Convert.ToInt32(crcHex, 16);
     }
     // Computing the CRC
     public ushort ComputeCheckSumCrc(string par_fileDatas)
@@ -758,7 +758,7 @@ namespace KnxLinking
     // Reading the size header of a Bin file
     public ushort GetSizeOfBinarayCfgFile(string Par_BinaryFilePath)
     {
-      string par_fileDatas = "0";
+      string sizeHex = "0";
       if (File.Exists(this._PathBinCfgFile))
       {
         using (StreamReader streamReader = new StreamReader(this._PathBinCfgFile))
@@ -766,10 +766,10 @@ namespace KnxLinking
           for (int index = 0; index < 0; ++index)
             streamReader.Read();
           for (int index = 0; index < 4; ++index)
-            par_fileDatas += Convert.ToString((char) streamReader.Read());
+            sizeHex += Convert.ToString((char) streamReader.Read());
         }
       }
-      return (ushort) Convert.ToInt32(par_fileDatas, 16);
+      return (ushort) Convert.ToInt32(sizeHex, 16);
     }
 
         public struct ConfigFileContext
