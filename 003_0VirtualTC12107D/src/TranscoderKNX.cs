@@ -104,7 +104,7 @@ namespace KnxLinking
 
         public bool DeleteAllGroupsAddress                       = DELETE_ALL_GROUPS_ADDRESSES;
 
-        private bool _value = true;
+        private bool m_UARTBusAvailable = true;
         public  bool UARTBusAvailable
         {
             get
@@ -115,14 +115,14 @@ namespace KnxLinking
                 }
                 else
                 {
-                    return _value;
+                    return m_UARTBusAvailable;
                 }
             }
             set
             {
                 if (value == true)
                 {
-                    _value = value;
+                    m_UARTBusAvailable = value;
                     firstConnection = value;
                     DeconnectionCount = 0;
                 }
@@ -134,7 +134,7 @@ namespace KnxLinking
                         {
                             returnDisconnectedWhileInit = true;
                         }
-                        _value = value;
+                        m_UARTBusAvailable = value;
                     }
                     else
                     {
@@ -285,7 +285,7 @@ namespace KnxLinking
             return KnxToolboxIsOk;
         }
 
-        private void AddressingModeChangedEvtHandler(bool par_AddMdeChd)
+        private void AddressingModeChangedEvtHandler(bool par_AddressingMode)
         {            
             if (UART_ADDRESS_MODE_CHANGED != null)
             {
@@ -573,13 +573,13 @@ namespace KnxLinking
                                     Boolean DirectionError = false;
                                     if (theUniqueInstance.CfgFiles.m_KnxGrpeAddress != null)
                                     {
-                                        for (int pmin = 0; pmin < theUniqueInstance.CfgFiles.m_KnxGrpeAddress.Count; pmin++)
+                                        for (int groupAddressIndex = 0; groupAddressIndex < theUniqueInstance.CfgFiles.m_KnxGrpeAddress.Count; groupAddressIndex++)
                                         {
                                             // Pour chaque objectKnx de la liste importée, je vérifie que j'ai un objetKnx pincant en local
-                                            if (theUniqueInstance.CfgFiles.m_KnxGrpeAddress[pmin].ObjectId == m_GraphDevice[par_GraphDeviceId].m_TrObject[idx].AddressKnx)
+                                            if (theUniqueInstance.CfgFiles.m_KnxGrpeAddress[groupAddressIndex].ObjectId == m_GraphDevice[par_GraphDeviceId].m_TrObject[idx].AddressKnx)
                                             {
                                                 // On enleve l objet de la liste importée
-                                                theUniqueInstance.CfgFiles.m_KnxGrpeAddress.RemoveAt(pmin);
+                                                theUniqueInstance.CfgFiles.m_KnxGrpeAddress.RemoveAt(groupAddressIndex);
                                             }
                                         }
                                     }
