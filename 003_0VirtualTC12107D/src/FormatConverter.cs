@@ -462,7 +462,7 @@ namespace KnxLinking
 			{
 				case "EIS1":
 				case "EIS7":
-					if (par_Size == 1 && (byte)par_ObjectTypeKnxFormat == (byte)EObjectType.DPT_1BIT_TYPE)
+					if (par_Size == 1 && par_ObjectTypeKnxFormat == EObjectType.DPT_1BIT_TYPE)
 					{
 						res = true;
 					}
