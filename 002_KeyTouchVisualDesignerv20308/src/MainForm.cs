@@ -182,7 +182,7 @@ namespace KeyTouchPlugInETS
                 }
                 for (int step = 0; step < 11; step++)
                 {
-                    DataBaseObjects.ProgressionPercent = DataBaseObjects.s4 + step;
+                    DataBaseObjects.ProgressionPercent = DataBaseObjects.GroupAddressesIndexedPercent + step;
                     System.Threading.Thread.Sleep(200);
                 }
             }
@@ -190,7 +190,7 @@ namespace KeyTouchPlugInETS
             {
             }
             //-----                                 -----
-            DataBaseObjects.ProgressionPercent = DataBaseObjects.s5;
+            DataBaseObjects.ProgressionPercent = DataBaseObjects.FalconProcessCheckedPercent;
             Text = sup.GetTextFromLabel("MainFormTitle");
             AllKnxObjectIsUpToDate = true;
 
@@ -198,22 +198,22 @@ namespace KeyTouchPlugInETS
             if (Directory.Exists(WorkingLocalData))
             {
                 int elementCount = CountElement(WorkingLocalData);
-                double deleteStep = elementCount == 0 ? -1d : (DataBaseObjects.s6 - DataBaseObjects.s5) / elementCount;
+                double deleteStep = elementCount == 0 ? -1d : (DataBaseObjects.WorkingDataClearedPercent - DataBaseObjects.FalconProcessCheckedPercent) / elementCount;
                 RecursiveDelete(WorkingLocalData, deleteStep);
                 for (int step = 0; step < elementCount; step++)
                 {
-                    DataBaseObjects.ProgressionPercent = DataBaseObjects.s5 + (DataBaseObjects.s6 - DataBaseObjects.s5) * step / elementCount;
+                    DataBaseObjects.ProgressionPercent = DataBaseObjects.FalconProcessCheckedPercent + (DataBaseObjects.WorkingDataClearedPercent - DataBaseObjects.FalconProcessCheckedPercent) * step / elementCount;
                     System.Threading.Thread.Sleep(200);
                 }
             }
-            DataBaseObjects.ProgressionPercent = DataBaseObjects.s6;
+            DataBaseObjects.ProgressionPercent = DataBaseObjects.WorkingDataClearedPercent;
 
             bool searchUniqueNameResult = dbo.GetUniqueName(out sUniqueName);	            //search unique name
 
             bool backupFromDirectory = true;
             if (searchUniqueNameResult) backupFromDirectory = TestInitDirectory(ApplicationDataPath + @"\" + sUniqueName);
 
-            DataBaseObjects.ProgressionPercent = DataBaseObjects.s7;
+            DataBaseObjects.ProgressionPercent = DataBaseObjects.BackupDirectoryCheckedPercent;
             if (backupFromDirectory)
             {
                 LoadCfgFileFromVd();	    //recover configuration file stored on VD
@@ -222,7 +222,7 @@ namespace KeyTouchPlugInETS
             {
                 for (int step = 0; step < 10; step++)
                 {
-                    DataBaseObjects.ProgressionPercent = DataBaseObjects.s7 + (DataBaseObjects.s8 - DataBaseObjects.s7) * step / 10d;
+                    DataBaseObjects.ProgressionPercent = DataBaseObjects.BackupDirectoryCheckedPercent + (DataBaseObjects.PlugInInitialisedPercent - DataBaseObjects.BackupDirectoryCheckedPercent) * step / 10d;
                     System.Threading.Thread.Sleep(100);
                 }
             }
@@ -230,48 +230,48 @@ namespace KeyTouchPlugInETS
             bool restartBackup = (searchUniqueNameResult && (!backupFromDirectory) && !string.IsNullOrEmpty(sUniqueName));
 
             Initialisation(restartBackup, sUniqueName);
-            DataBaseObjects.ProgressionPercent = DataBaseObjects.s8;
+            DataBaseObjects.ProgressionPercent = DataBaseObjects.PlugInInitialisedPercent;
 
             StartOfPlugInContextApplication = false;
 
             if (InitByEIBConfigurationFile())
             {
-                for (int step = 0; step < DataBaseObjects.s9 - DataBaseObjects.s8; step++)
+                for (int step = 0; step < DataBaseObjects.EibConfigurationReadPercent - DataBaseObjects.PlugInInitialisedPercent; step++)
                 {
-                    DataBaseObjects.ProgressionPercent = DataBaseObjects.s8 + step;
+                    DataBaseObjects.ProgressionPercent = DataBaseObjects.PlugInInitialisedPercent + step;
                     System.Threading.Thread.Sleep(75);
                 }
-                DataBaseObjects.ProgressionPercent = DataBaseObjects.s9;
+                DataBaseObjects.ProgressionPercent = DataBaseObjects.EibConfigurationReadPercent;
                 Watcher.FilesUpdated -= new EventHandler(Watcher_FilesUpdated);
                 KeyTouchManager.StopKeyTouchEmulation();
                 InitConfiguratorCfg();
                 InitKeyTouchConfigurator();
-                for (int step = 0; step < DataBaseObjects.s10 - DataBaseObjects.s9; step++)
+                for (int step = 0; step < DataBaseObjects.ConfiguratorRestartedPercent - DataBaseObjects.EibConfigurationReadPercent; step++)
                 {
-                    DataBaseObjects.ProgressionPercent = DataBaseObjects.s9 + step;
+                    DataBaseObjects.ProgressionPercent = DataBaseObjects.EibConfigurationReadPercent + step;
                     System.Threading.Thread.Sleep(75);
                 }
-                DataBaseObjects.ProgressionPercent = DataBaseObjects.s10;
+                DataBaseObjects.ProgressionPercent = DataBaseObjects.ConfiguratorRestartedPercent;
                 updatePlugInControlsView();
                 TimerWatcher.Stop();
 
                 Watcher.InitFileWatcher(WorkingLocalData + DirNameSetupFiles);
                 Watcher.FilesUpdated += new EventHandler(Watcher_FilesUpdated);
-                for (int step = 0; step < DataBaseObjects.s11 - DataBaseObjects.s10; step++)
+                for (int step = 0; step < DataBaseObjects.LoadingDonePercent - DataBaseObjects.ConfiguratorRestartedPercent; step++)
                 {
-                    DataBaseObjects.ProgressionPercent = DataBaseObjects.s10 + step;
+                    DataBaseObjects.ProgressionPercent = DataBaseObjects.ConfiguratorRestartedPercent + step;
                     System.Threading.Thread.Sleep(75);
                 }
-                DataBaseObjects.ProgressionPercent = DataBaseObjects.s11;
+                DataBaseObjects.ProgressionPercent = DataBaseObjects.LoadingDonePercent;
             }
             else
             {
-                for (int step = 0; step < DataBaseObjects.s11 - DataBaseObjects.s8; step++)
+                for (int step = 0; step < DataBaseObjects.LoadingDonePercent - DataBaseObjects.PlugInInitialisedPercent; step++)
                 {
-                    DataBaseObjects.ProgressionPercent = DataBaseObjects.s8 + step;
+                    DataBaseObjects.ProgressionPercent = DataBaseObjects.PlugInInitialisedPercent + step;
                     System.Threading.Thread.Sleep(75);
                 }
-                DataBaseObjects.ProgressionPercent = DataBaseObjects.s11;
+                DataBaseObjects.ProgressionPercent = DataBaseObjects.LoadingDonePercent;
             }
             System.Threading.Thread.Sleep(WATECHER_BOUNCED_TEMPO);
         }//
@@ -704,7 +704,7 @@ namespace KeyTouchPlugInETS
                     for (int i = 0; i < memoryData.Length; i++)
                     {
                         BinConfigFileDatas += Convert.ToChar(memoryData[i]);
-                        DataBaseObjects.ProgressionPercent = DataBaseObjects.s6 + (DataBaseObjects.s7 - DataBaseObjects.s6) * i / memoryData.Length;
+                        DataBaseObjects.ProgressionPercent = DataBaseObjects.WorkingDataClearedPercent + (DataBaseObjects.BackupDirectoryCheckedPercent - DataBaseObjects.WorkingDataClearedPercent) * i / memoryData.Length;
                     }
                 }
             }
@@ -929,7 +929,7 @@ namespace KeyTouchPlugInETS
 
         public bool UpdateVD()
         {
-            double increment = DataBaseObjects.e4 - DataBaseObjects.e3;
+            double increment = DataBaseObjects.ObjectsInfoWrittenPercent - DataBaseObjects.MemoryDataWrittenPercent;
             try
             {
                 UpdateVD(increment);
@@ -948,7 +948,7 @@ namespace KeyTouchPlugInETS
             int i;
             for (i = 0; i < cfgChars.Length; i++)
             {
-                DataBaseObjects.ProgressionPercent = DataBaseObjects.e2 + i * (DataBaseObjects.e3 - DataBaseObjects.e2) / cfgChars.Length;
+                DataBaseObjects.ProgressionPercent = DataBaseObjects.BinConfigReadPercent + i * (DataBaseObjects.MemoryDataWrittenPercent - DataBaseObjects.BinConfigReadPercent) / cfgChars.Length;
                 try
                 {
                     memoryData.Add(Convert.ToByte(cfgChars[i]));
@@ -983,7 +983,7 @@ namespace KeyTouchPlugInETS
         {
             for (int i = 0; i < PlugInContext.CfgDeviceInfoPlugIn.Count; i++)
             {
-                DataBaseObjects.ProgressionPercent = DataBaseObjects.s2 + i * (DataBaseObjects.s3 - DataBaseObjects.s2) / PlugInContext.CfgDeviceInfoPlugIn.Count;
+                DataBaseObjects.ProgressionPercent = DataBaseObjects.ParametersIndexedPercent + i * (DataBaseObjects.DownloadParametersIndexedPercent - DataBaseObjects.ParametersIndexedPercent) / PlugInContext.CfgDeviceInfoPlugIn.Count;
                 try
                 {
                     for (int j = 0; j < PlugInContext.CfgDeviceInfoPlugIn[i].KnxObject.Length; j++)
@@ -2030,7 +2030,7 @@ namespace KeyTouchPlugInETS
                 string backupPath = ApplicationDataPath + @"\" + sUniqueName + @"\";
                 double elementCount = CountElement(backupPath);
                 int deleteCount = Convert.ToInt32(elementCount);
-                double deleteStep = elementCount == 0d ? -1d : DataBaseObjects.e1 / elementCount;
+                double deleteStep = elementCount == 0d ? -1d : DataBaseObjects.OldBackupDeletedPercent / elementCount;
                 RecursiveDelete(backupPath, deleteStep);
                 for (int i = 0; i < deleteCount; i++)
                 {
@@ -2047,13 +2047,13 @@ namespace KeyTouchPlugInETS
                         if (KeyTouchApplication.UserSettings.ToBinary())
                         {
                             string binCfgFileDatas = PlugInContext.ReadBinCfgFileFromConfigurator();
-                            DataBaseObjects.ProgressionPercent = DataBaseObjects.e2;
+                            DataBaseObjects.ProgressionPercent = DataBaseObjects.BinConfigReadPercent;
                             if (binCfgFileDatas != "")
                             {
                                 VdEnvironementSaving(binCfgFileDatas);
-                                DataBaseObjects.ProgressionPercent = DataBaseObjects.e3;
+                                DataBaseObjects.ProgressionPercent = DataBaseObjects.MemoryDataWrittenPercent;
                                 VdObjectsInfoWriting();
-                                DataBaseObjects.ProgressionPercent = DataBaseObjects.e4;
+                                DataBaseObjects.ProgressionPercent = DataBaseObjects.ObjectsInfoWrittenPercent;
                             }
                             else
                             {
@@ -2075,16 +2075,16 @@ namespace KeyTouchPlugInETS
                 LocalDispose();
 
                 int workingElementCount = CountElement(WorkingLocalData);
-                double step = workingElementCount == 0 ? workingElementCount : (DataBaseObjects.e5 - DataBaseObjects.e4) / workingElementCount;
+                double step = workingElementCount == 0 ? workingElementCount : (DataBaseObjects.WorkingDataBackedUpPercent - DataBaseObjects.ObjectsInfoWrittenPercent) / workingElementCount;
                 backupDirectory(WorkingLocalData, backupPath, step);
-                step = workingElementCount == 0 ? workingElementCount : (DataBaseObjects.e6 - DataBaseObjects.e5) / workingElementCount;
+                step = workingElementCount == 0 ? workingElementCount : (DataBaseObjects.ClosingDonePercent - DataBaseObjects.WorkingDataBackedUpPercent) / workingElementCount;
                 RecursiveDelete(ApplicationDataPath + WorkingLocalDataDriectoryName, step);
                 for (int i = 0; i < workingElementCount; i++)
                 {
-                    DataBaseObjects.ProgressionPercent = DataBaseObjects.e5 + (DataBaseObjects.e6 - DataBaseObjects.e5) * i / workingElementCount;
+                    DataBaseObjects.ProgressionPercent = DataBaseObjects.WorkingDataBackedUpPercent + (DataBaseObjects.ClosingDonePercent - DataBaseObjects.WorkingDataBackedUpPercent) * i / workingElementCount;
                     System.Threading.Thread.Sleep(50);
                 }
-                DataBaseObjects.ProgressionPercent = DataBaseObjects.e6;
+                DataBaseObjects.ProgressionPercent = DataBaseObjects.ClosingDonePercent;
                 System.Threading.Thread.Sleep(WATECHER_BOUNCED_TEMPO);
                 endProgressBar();
             }

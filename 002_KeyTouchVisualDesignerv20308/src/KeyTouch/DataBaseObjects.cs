@@ -20,15 +20,15 @@ namespace KeyTouch
         public static object progressLock = new object();
         // Private
         private static double privateProgressionPercent = 0;
-        public static readonly double s1 = 10; public static readonly double s2 = 20; public static readonly double s3 = 30;
-        public static readonly double s4 = 40; public static readonly double s5 = 50; 
-        public static readonly double s6 = 65;
-        public static readonly double s7 = 70; public static readonly double s71 = 70; 
-        public static readonly double s8 = 85;
-        public static readonly double s9 = 90; public static readonly double s10 = 95; public static readonly double s11 = 100;
-        public static readonly double e1 = 20; public static readonly double e2 = 40; public static readonly double e3 = 60; 
-        public static readonly double e4 = 80; public static readonly double e5 = 90; public static readonly double e6 = 100; 
-        public static readonly double StartPercent = e1; public static readonly double EndPercent = e2;     // ReadBinCfgFileFromConfigurator, between e1 and e2
+        public static readonly double ObjectsIndexedPercent = 10; public static readonly double ParametersIndexedPercent = 20; public static readonly double DownloadParametersIndexedPercent = 30;
+        public static readonly double GroupAddressesIndexedPercent = 40; public static readonly double FalconProcessCheckedPercent = 50; 
+        public static readonly double WorkingDataClearedPercent = 65;
+        public static readonly double BackupDirectoryCheckedPercent = 70; public static readonly double s71 = 70; 
+        public static readonly double PlugInInitialisedPercent = 85;
+        public static readonly double EibConfigurationReadPercent = 90; public static readonly double ConfiguratorRestartedPercent = 95; public static readonly double LoadingDonePercent = 100;
+        public static readonly double OldBackupDeletedPercent = 20; public static readonly double BinConfigReadPercent = 40; public static readonly double MemoryDataWrittenPercent = 60; 
+        public static readonly double ObjectsInfoWrittenPercent = 80; public static readonly double WorkingDataBackedUpPercent = 90; public static readonly double ClosingDonePercent = 100; 
+        public static readonly double StartPercent = OldBackupDeletedPercent; public static readonly double EndPercent = BinConfigReadPercent;     // ReadBinCfgFileFromConfigurator, between OldBackupDeletedPercent and BinConfigReadPercent
 
         // Variables de type privé
         // Constantes
@@ -100,11 +100,11 @@ namespace KeyTouch
             foreach (IDeviceCommunicationObject DeviceObject in DeviceObjects)
             {
 				progressionPercent++;
-				ProgressionPercent = s1 * progressionPercent / DeviceObjects.Count;
+				ProgressionPercent = ObjectsIndexedPercent * progressionPercent / DeviceObjects.Count;
 				m_deviceObjectsByNumberAndLength.Add(new KeyValuePair<short, short>(DeviceObject.CommunicationObjectNumber, DeviceObject.CommunicationObjectLength), DeviceObject);
                 if (DeviceObject.Visible) { m_visibleDeviceObjectsByNumber.Add(DeviceObject.CommunicationObjectNumber, DeviceObject); }
             }
-            ProgressionPercent = s1;
+            ProgressionPercent = ObjectsIndexedPercent;
             progressionPercent = 0;
             DeviceParameters = EibDevice.DeviceParameters;
             m_deviceParametersByParameterName = new Dictionary<string, IDeviceParameter>(DeviceParameters.Count);
@@ -112,28 +112,28 @@ namespace KeyTouch
             foreach (IDeviceParameter DeviceParameter in DeviceParameters)
             {
 				progressionPercent++;
-				ProgressionPercent = s1 + (s2 - s1) * progressionPercent / DeviceParameters.Count;
+				ProgressionPercent = ObjectsIndexedPercent + (ParametersIndexedPercent - ObjectsIndexedPercent) * progressionPercent / DeviceParameters.Count;
 				m_deviceParametersByParameterName.Add(DeviceParameter.Parameter.Name, DeviceParameter);
                 m_deviceParametersByUniqueNumber.Add(DeviceParameter.Parameter.UniqueNumber, DeviceParameter);
             }
-            ProgressionPercent = s2;
+            ProgressionPercent = ParametersIndexedPercent;
             progressionPercent = 0;
             m_downloadParametersByAddress = new Dictionary<int, IDownloadParameter>(EibDevice.ApplicationProgram.DownloadParameters.Count);
             m_downloadParametersByName = new Dictionary<string, IDownloadParameter>(EibDevice.ApplicationProgram.DownloadParameters.Count);
             foreach (IDownloadParameter DownloadParameter in EibDevice.ApplicationProgram.DownloadParameters)
             {
 				progressionPercent++;
-				ProgressionPercent = s2 + (s3 - s2) * progressionPercent / EibDevice.ApplicationProgram.DownloadParameters.Count;
+				ProgressionPercent = ParametersIndexedPercent + (DownloadParametersIndexedPercent - ParametersIndexedPercent) * progressionPercent / EibDevice.ApplicationProgram.DownloadParameters.Count;
 				m_downloadParametersByAddress.Add(DownloadParameter.Address, DownloadParameter);
                 m_downloadParametersByName.Add(DownloadParameter.Name, DownloadParameter);
             }
-            ProgressionPercent = s3;
+            ProgressionPercent = DownloadParametersIndexedPercent;
             progressionPercent = 0;
             m_groupAddressesByComponents = new Dictionary<byte, KeyValuePair<IMainGroup, Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>>>(TheDevice.Instance().EibDevice.Project.MainGroups.Count);
             foreach (IMainGroup CurrentMainGroup in EibDevice.Project.MainGroups)
             {
 				progressionPercent++;
-				ProgressionPercent = s3 + (s4 - s3) * progressionPercent / EibDevice.Project.MainGroups.Count;
+				ProgressionPercent = DownloadParametersIndexedPercent + (GroupAddressesIndexedPercent - DownloadParametersIndexedPercent) * progressionPercent / EibDevice.Project.MainGroups.Count;
 				Thread.Sleep(200);
                 KeyValuePair<IMainGroup, Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>> NewMainGroupKVP = new KeyValuePair<IMainGroup, Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>>(
                     CurrentMainGroup, new Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>(CurrentMainGroup.MiddleGroups.Count));
@@ -149,7 +149,7 @@ namespace KeyTouch
                     }
                 }
             }
-            ProgressionPercent = s4;
+            ProgressionPercent = GroupAddressesIndexedPercent;
         }
 
         // Accesseurs
