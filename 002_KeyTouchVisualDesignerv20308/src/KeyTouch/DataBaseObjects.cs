@@ -234,9 +234,9 @@ namespace KeyTouch
         private static bool IsValidGroupAddress(string sGroupAddress)
         {
             string[] Components = sGroupAddress.Replace(" ", "").Split(new char[] { '/' });
-            byte add0, add1, add2;
+            byte mainGroupNumber, middleGroupNumber, subGroupNumber;
             return Components.Length == 3 && !Ets3Helper.UsesTwoLevelGroupaddresses
-                && byte.TryParse(Components[0], out add0) && add0 <= 15 && byte.TryParse(Components[1], out add1) && add1 <= 7 && byte.TryParse(Components[2], out add2);
+                && byte.TryParse(Components[0], out mainGroupNumber) && mainGroupNumber <= 15 && byte.TryParse(Components[1], out middleGroupNumber) && middleGroupNumber <= 7 && byte.TryParse(Components[2], out subGroupNumber);
         }
 
         // Propriétés
@@ -329,31 +329,31 @@ namespace KeyTouch
                             string[] Components = lGroupAddresses[i].Replace(" ", "").Split(new char[] { '/' });
                             if (Components.Length == 3 && !Ets3Helper.UsesTwoLevelGroupaddresses)
                             {
-                                byte add0, add1, add2;
-                                if (!byte.TryParse(Components[0], out add0) || add0 > 15 || !byte.TryParse(Components[1], out add1) || add1 > 7 || !byte.TryParse(Components[2], out add2)) { return false; }
-                                if (!m_groupAddressesByComponents.ContainsKey(add0))
+                                byte mainGroupNumber, middleGroupNumber, subGroupNumber;
+                                if (!byte.TryParse(Components[0], out mainGroupNumber) || mainGroupNumber > 15 || !byte.TryParse(Components[1], out middleGroupNumber) || middleGroupNumber > 7 || !byte.TryParse(Components[2], out subGroupNumber)) { return false; }
+                                if (!m_groupAddressesByComponents.ContainsKey(mainGroupNumber))
                                 {
                                     // Le groupe principal n'existe pas, on le crée ainsi que ses enfants et celui qui doit être affecté
                                     IMainGroup NewMainGroup = TheDevice.Instance().EibDevice.Project.MainGroups.Add(Components[0], null);
                                     IMiddleGroup NewMiddleGroup = NewMainGroup.MiddleGroups.Add(Components[1], null);
-                                    Dictionary<byte, IGroupAddress> NewAddress3Dictionary = new Dictionary<byte, IGroupAddress>(1) { { add2, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
+                                    Dictionary<byte, IGroupAddress> NewAddress3Dictionary = new Dictionary<byte, IGroupAddress>(1) { { subGroupNumber, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
                                     Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>> NewAddress1Dictionary = new Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>(1) {
-                                        { add1, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewAddress3Dictionary) } };
-                                    m_groupAddressesByComponents.Add(add0, new KeyValuePair<IMainGroup, Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>>(NewMainGroup, NewAddress1Dictionary));
+                                        { middleGroupNumber, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewAddress3Dictionary) } };
+                                    m_groupAddressesByComponents.Add(mainGroupNumber, new KeyValuePair<IMainGroup, Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>>(NewMainGroup, NewAddress1Dictionary));
                                 }
-                                else if (!m_groupAddressesByComponents[add0].Value.ContainsKey(add1))
+                                else if (!m_groupAddressesByComponents[mainGroupNumber].Value.ContainsKey(middleGroupNumber))
                                 {
                                     // Le groupe intermédiaire n'existe pas, on le crée ainsi que ses enfants et celui qui doit être affecté
-                                    IMiddleGroup NewMiddleGroup = m_groupAddressesByComponents[add0].Key.MiddleGroups.Add(Components[1], null);
-                                    Dictionary<byte, IGroupAddress> NewAddress3Dictionary = new Dictionary<byte, IGroupAddress>(1) { { add2, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
-                                    m_groupAddressesByComponents[add0].Value.Add(add1, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewAddress3Dictionary));
+                                    IMiddleGroup NewMiddleGroup = m_groupAddressesByComponents[mainGroupNumber].Key.MiddleGroups.Add(Components[1], null);
+                                    Dictionary<byte, IGroupAddress> NewAddress3Dictionary = new Dictionary<byte, IGroupAddress>(1) { { subGroupNumber, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
+                                    m_groupAddressesByComponents[mainGroupNumber].Value.Add(middleGroupNumber, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewAddress3Dictionary));
                                 }
-                                else if (!m_groupAddressesByComponents[add0].Value[add1].Value.ContainsKey(add2))
+                                else if (!m_groupAddressesByComponents[mainGroupNumber].Value[middleGroupNumber].Value.ContainsKey(subGroupNumber))
                                 {
                                     // Le groupe n'existe pas, on le crée et on l'affecte
-                                    m_groupAddressesByComponents[add0].Value[add1].Value.Add(add2, m_groupAddressesByComponents[add0].Value[add1].Key.GroupAddresses.Add(Components[2], null));
+                                    m_groupAddressesByComponents[mainGroupNumber].Value[middleGroupNumber].Value.Add(subGroupNumber, m_groupAddressesByComponents[mainGroupNumber].Value[middleGroupNumber].Key.GroupAddresses.Add(Components[2], null));
                                 }
-                                DeviceObject.Associations.Add(m_groupAddressesByComponents[add0].Value[add1].Value[add2]);
+                                DeviceObject.Associations.Add(m_groupAddressesByComponents[mainGroupNumber].Value[middleGroupNumber].Value[subGroupNumber]);
                             }
                             else { return false; }
                         }
@@ -385,30 +385,30 @@ namespace KeyTouch
                             string[] Components = lGroupAddresses[i].Replace(" ", "").Split(new char[] { '/' });
                             if (Components.Length == 3 && !Ets3Helper.UsesTwoLevelGroupaddresses)
                             {
-                                byte add0, add1, add2;
-                                if (!byte.TryParse(Components[0], out add0) || add0 > 15 || !byte.TryParse(Components[1], out add1) || add1 > 7 || !byte.TryParse(Components[2], out add2)) { return false; }
-                                if (!m_groupAddressesByComponents.ContainsKey(add0))
+                                byte mainGroupNumber, middleGroupNumber, subGroupNumber;
+                                if (!byte.TryParse(Components[0], out mainGroupNumber) || mainGroupNumber > 15 || !byte.TryParse(Components[1], out middleGroupNumber) || middleGroupNumber > 7 || !byte.TryParse(Components[2], out subGroupNumber)) { return false; }
+                                if (!m_groupAddressesByComponents.ContainsKey(mainGroupNumber))
                                 {
                                     // Le groupe principal n'existe pas, on le crée ainsi que ses enfants et celui qui doit être affecté
                                     IMainGroup NewMainGroup = TheDevice.Instance().EibDevice.Project.MainGroups.Add(Components[0], null);
                                     IMiddleGroup NewMiddleGroup = NewMainGroup.MiddleGroups.Add(Components[1], null);
-                                    Dictionary<byte, IGroupAddress> NewAddress3Dictionary = new Dictionary<byte, IGroupAddress>(1) { { add2, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
-                                    Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>> NewAddress1Dictionary = new Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>(1) { { add1, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewAddress3Dictionary) } };
-                                    m_groupAddressesByComponents.Add(add0, new KeyValuePair<IMainGroup, Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>>(NewMainGroup, NewAddress1Dictionary));
+                                    Dictionary<byte, IGroupAddress> NewAddress3Dictionary = new Dictionary<byte, IGroupAddress>(1) { { subGroupNumber, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
+                                    Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>> NewAddress1Dictionary = new Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>(1) { { middleGroupNumber, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewAddress3Dictionary) } };
+                                    m_groupAddressesByComponents.Add(mainGroupNumber, new KeyValuePair<IMainGroup, Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>>(NewMainGroup, NewAddress1Dictionary));
                                 }
-                                else if (!m_groupAddressesByComponents[add0].Value.ContainsKey(add1))
+                                else if (!m_groupAddressesByComponents[mainGroupNumber].Value.ContainsKey(middleGroupNumber))
                                 {
                                     // Le groupe intermédiaire n'existe pas, on le crée ainsi que ses enfants et celui qui doit être affecté
-                                    IMiddleGroup NewMiddleGroup = m_groupAddressesByComponents[add0].Key.MiddleGroups.Add(Components[1], null);
-                                    Dictionary<byte, IGroupAddress> NewAddress3Dictionary = new Dictionary<byte, IGroupAddress>(1) { { add2, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
-                                    m_groupAddressesByComponents[add0].Value.Add(add1, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewAddress3Dictionary));
+                                    IMiddleGroup NewMiddleGroup = m_groupAddressesByComponents[mainGroupNumber].Key.MiddleGroups.Add(Components[1], null);
+                                    Dictionary<byte, IGroupAddress> NewAddress3Dictionary = new Dictionary<byte, IGroupAddress>(1) { { subGroupNumber, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
+                                    m_groupAddressesByComponents[mainGroupNumber].Value.Add(middleGroupNumber, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewAddress3Dictionary));
                                 }
-                                else if (!m_groupAddressesByComponents[add0].Value[add1].Value.ContainsKey(add2))
+                                else if (!m_groupAddressesByComponents[mainGroupNumber].Value[middleGroupNumber].Value.ContainsKey(subGroupNumber))
                                 {
                                     // Le groupe n'existe pas, on le crée et on l'affecte
-                                    m_groupAddressesByComponents[add0].Value[add1].Value.Add(add2, m_groupAddressesByComponents[add0].Value[add1].Key.GroupAddresses.Add(Components[2], null));
+                                    m_groupAddressesByComponents[mainGroupNumber].Value[middleGroupNumber].Value.Add(subGroupNumber, m_groupAddressesByComponents[mainGroupNumber].Value[middleGroupNumber].Key.GroupAddresses.Add(Components[2], null));
                                 }
-                                DeviceObject.Associations.Add(m_groupAddressesByComponents[add0].Value[add1].Value[add2]);
+                                DeviceObject.Associations.Add(m_groupAddressesByComponents[mainGroupNumber].Value[middleGroupNumber].Value[subGroupNumber]);
                             }
                             else { return false; }
                         }
