@@ -336,17 +336,17 @@ namespace KeyTouch
                                     // Le groupe principal n'existe pas, on le crée ainsi que ses enfants et celui qui doit être affecté
                                     IMainGroup NewMainGroup = TheDevice.Instance().EibDevice.Project.MainGroups.Add(Components[0], null);
                                     IMiddleGroup NewMiddleGroup = NewMainGroup.MiddleGroups.Add(Components[1], null);
-                                    Dictionary<byte, IGroupAddress> NewAddress3Dictionary = new Dictionary<byte, IGroupAddress>(1) { { subGroupNumber, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
-                                    Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>> NewAddress1Dictionary = new Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>(1) {
-                                        { middleGroupNumber, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewAddress3Dictionary) } };
-                                    m_groupAddressesByComponents.Add(mainGroupNumber, new KeyValuePair<IMainGroup, Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>>(NewMainGroup, NewAddress1Dictionary));
+                                    Dictionary<byte, IGroupAddress> NewGroupAddressDictionary = new Dictionary<byte, IGroupAddress>(1) { { subGroupNumber, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
+                                    Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>> NewMiddleGroupDictionary = new Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>(1) {
+                                        { middleGroupNumber, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewGroupAddressDictionary) } };
+                                    m_groupAddressesByComponents.Add(mainGroupNumber, new KeyValuePair<IMainGroup, Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>>(NewMainGroup, NewMiddleGroupDictionary));
                                 }
                                 else if (!m_groupAddressesByComponents[mainGroupNumber].Value.ContainsKey(middleGroupNumber))
                                 {
                                     // Le groupe intermédiaire n'existe pas, on le crée ainsi que ses enfants et celui qui doit être affecté
                                     IMiddleGroup NewMiddleGroup = m_groupAddressesByComponents[mainGroupNumber].Key.MiddleGroups.Add(Components[1], null);
-                                    Dictionary<byte, IGroupAddress> NewAddress3Dictionary = new Dictionary<byte, IGroupAddress>(1) { { subGroupNumber, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
-                                    m_groupAddressesByComponents[mainGroupNumber].Value.Add(middleGroupNumber, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewAddress3Dictionary));
+                                    Dictionary<byte, IGroupAddress> NewGroupAddressDictionary = new Dictionary<byte, IGroupAddress>(1) { { subGroupNumber, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
+                                    m_groupAddressesByComponents[mainGroupNumber].Value.Add(middleGroupNumber, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewGroupAddressDictionary));
                                 }
                                 else if (!m_groupAddressesByComponents[mainGroupNumber].Value[middleGroupNumber].Value.ContainsKey(subGroupNumber))
                                 {
@@ -392,16 +392,16 @@ namespace KeyTouch
                                     // Le groupe principal n'existe pas, on le crée ainsi que ses enfants et celui qui doit être affecté
                                     IMainGroup NewMainGroup = TheDevice.Instance().EibDevice.Project.MainGroups.Add(Components[0], null);
                                     IMiddleGroup NewMiddleGroup = NewMainGroup.MiddleGroups.Add(Components[1], null);
-                                    Dictionary<byte, IGroupAddress> NewAddress3Dictionary = new Dictionary<byte, IGroupAddress>(1) { { subGroupNumber, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
-                                    Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>> NewAddress1Dictionary = new Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>(1) { { middleGroupNumber, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewAddress3Dictionary) } };
-                                    m_groupAddressesByComponents.Add(mainGroupNumber, new KeyValuePair<IMainGroup, Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>>(NewMainGroup, NewAddress1Dictionary));
+                                    Dictionary<byte, IGroupAddress> NewGroupAddressDictionary = new Dictionary<byte, IGroupAddress>(1) { { subGroupNumber, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
+                                    Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>> NewMiddleGroupDictionary = new Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>(1) { { middleGroupNumber, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewGroupAddressDictionary) } };
+                                    m_groupAddressesByComponents.Add(mainGroupNumber, new KeyValuePair<IMainGroup, Dictionary<byte, KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>>>(NewMainGroup, NewMiddleGroupDictionary));
                                 }
                                 else if (!m_groupAddressesByComponents[mainGroupNumber].Value.ContainsKey(middleGroupNumber))
                                 {
                                     // Le groupe intermédiaire n'existe pas, on le crée ainsi que ses enfants et celui qui doit être affecté
                                     IMiddleGroup NewMiddleGroup = m_groupAddressesByComponents[mainGroupNumber].Key.MiddleGroups.Add(Components[1], null);
-                                    Dictionary<byte, IGroupAddress> NewAddress3Dictionary = new Dictionary<byte, IGroupAddress>(1) { { subGroupNumber, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
-                                    m_groupAddressesByComponents[mainGroupNumber].Value.Add(middleGroupNumber, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewAddress3Dictionary));
+                                    Dictionary<byte, IGroupAddress> NewGroupAddressDictionary = new Dictionary<byte, IGroupAddress>(1) { { subGroupNumber, NewMiddleGroup.GroupAddresses.Add(Components[2], null) } };
+                                    m_groupAddressesByComponents[mainGroupNumber].Value.Add(middleGroupNumber, new KeyValuePair<IMiddleGroup, Dictionary<byte, IGroupAddress>>(NewMiddleGroup, NewGroupAddressDictionary));
                                 }
                                 else if (!m_groupAddressesByComponents[mainGroupNumber].Value[middleGroupNumber].Value.ContainsKey(subGroupNumber))
                                 {
