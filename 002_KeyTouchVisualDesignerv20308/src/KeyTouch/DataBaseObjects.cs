@@ -561,10 +561,10 @@ namespace KeyTouch
             sUName = null;
             try
             {
-                IDeviceParameter NameUN;
-                if (m_deviceParametersByParameterName.TryGetValue(UNIQUENAME, out NameUN))
+                IDeviceParameter UniqueNameParameter;
+                if (m_deviceParametersByParameterName.TryGetValue(UNIQUENAME, out UniqueNameParameter))
                 {
-                    sUName = NameUN.Value.ToString();
+                    sUName = UniqueNameParameter.Value.ToString();
                     return true;
                 }
             }
@@ -581,10 +581,10 @@ namespace KeyTouch
             if (string.IsNullOrEmpty(sUName)) { throw new ArgumentOutOfRangeException("sUName", "Unique name cannot be null or empty"); }
             try
             {
-                IDeviceParameter NameUN;
-                if (m_deviceParametersByParameterName.TryGetValue(UNIQUENAME, out NameUN))
+                IDeviceParameter UniqueNameParameter;
+                if (m_deviceParametersByParameterName.TryGetValue(UNIQUENAME, out UniqueNameParameter))
                 {
-                    NameUN.Value = sUName;
+                    UniqueNameParameter.Value = sUName;
                     return true;
                 }
             }
