@@ -251,7 +251,7 @@ namespace KeyTouch
                 if (cObjNr > MAX_OBJECTS) { throw new ArgumentOutOfRangeException("cObjNr", "Object number must be smaller than or equal to " + MAX_OBJECTS); }
                 if (!SetObjectLength(cObjNr, cLength)) return false;
                 IDeviceCommunicationObject DeviceObject;
-                if (m_deviceObjectsByNumberAndLength.TryGetValue(new KeyValuePair<short, short>((short)cObjNr, (short)(((byte)cLength) - 1)), out DeviceObject))
+                if (m_deviceObjectsByNumberAndLength.TryGetValue(new KeyValuePair<short, short>(cObjNr, (short)(((byte)cLength) - 1)), out DeviceObject))
                 {
                     bool value;
                     if (dCommunicationFlags.TryGetValue(COMMUNICATION_FLAG, out value)) DeviceObject.CommunicationEnabled = value;
@@ -282,7 +282,7 @@ namespace KeyTouch
             try
             {
                 IDeviceCommunicationObject DeviceObject;
-                if (m_visibleDeviceObjectsByNumber.TryGetValue((short)cObjNr, out DeviceObject))
+                if (m_visibleDeviceObjectsByNumber.TryGetValue(cObjNr, out DeviceObject))
                 {
                     dCommunicationFlags.Add(COMMUNICATION_FLAG, DeviceObject.CommunicationEnabled);
                     dCommunicationFlags.Add(READ_FLAG, false);
@@ -309,7 +309,7 @@ namespace KeyTouch
                 if (cObjNr > MAX_OBJECTS) { throw new ArgumentOutOfRangeException("cObjNr", "Object number must be smaller than or equal to " + MAX_OBJECTS); }
                 if (!SetObjectLength(cObjNr, cLength)) return false;
                 IDeviceCommunicationObject DeviceObject;
-                if (m_deviceObjectsByNumberAndLength.TryGetValue(new KeyValuePair<short, short>((short)cObjNr, (short)(((byte)cLength) - 1)), out DeviceObject))
+                if (m_deviceObjectsByNumberAndLength.TryGetValue(new KeyValuePair<short, short>(cObjNr, (short)(((byte)cLength) - 1)), out DeviceObject))
                 {
                     bool value;
                     if (dCommunicationFlags.TryGetValue(COMMUNICATION_FLAG, out value)) DeviceObject.CommunicationEnabled = value;
@@ -373,7 +373,7 @@ namespace KeyTouch
             try
             {
                 IDeviceCommunicationObject DeviceObject;
-                if (m_visibleDeviceObjectsByNumber.TryGetValue((short)cObjNr, out DeviceObject))
+                if (m_visibleDeviceObjectsByNumber.TryGetValue(cObjNr, out DeviceObject))
                 {
                     if (DeviceObject.Associations != null)
                     {
@@ -432,7 +432,7 @@ namespace KeyTouch
             try
             {
                 IDeviceCommunicationObject DeviceObject;
-                if (m_visibleDeviceObjectsByNumber.TryGetValue((short)cObjNr, out DeviceObject))
+                if (m_visibleDeviceObjectsByNumber.TryGetValue(cObjNr, out DeviceObject))
                 {
                     if (DeviceObject.AssociationsText != null)
                     {
