@@ -700,8 +700,7 @@ namespace KeyTouch
                 if (_ptrMemoryAccess == null) { return false; }
                 if (iLength > 0)
                 {
-                    object ReadData = _ptrMemoryAccess.Read(iLength, iStartAddress);
-                    aData = (byte[])ReadData;
+                    aData = (byte[])_ptrMemoryAccess.Read(iLength, iStartAddress);
                     return true;
                 }
                 return false;
