@@ -33,7 +33,7 @@ namespace KeyTouchPlugInETS
         Boolean AllKnxObjectIsUpToDate = false;
         Boolean PlugInConfigurationIsModify = false;
         Boolean HasBeenSaved = false;
-        ImageList im = new ImageList();
+        ImageList statusImages = new ImageList();
         StartUp sup = new StartUp();
         SoftInfo SoftInfoForm = new SoftInfo();
 
@@ -560,10 +560,10 @@ namespace KeyTouchPlugInETS
         private void InitPlugInRessources()
         {
             Image imOk = Image.FromStream(new MemoryStream(File.ReadAllBytes(this.PlugInApplicationDatas + PlugIn_Rcs_OK_FileName)));
-            im.Images.Add(OK_KeyName, imOk);
+            statusImages.Images.Add(OK_KeyName, imOk);
             Image imWarning = Image.FromStream(new MemoryStream(File.ReadAllBytes(this.PlugInApplicationDatas + PlugIn_Rcs_Warning_FileName)));
-            im.Images.Add(Warning_KeyName, imWarning);
-            treeView1.ImageList = im;
+            statusImages.Images.Add(Warning_KeyName, imWarning);
+            treeView1.ImageList = statusImages;
         }//InitPlugInRessources
 
         private void InitControlsLanguageText()
@@ -2105,11 +2105,11 @@ namespace KeyTouchPlugInETS
             TimerWatcher.Stop();
             Watcher.FilesUpdated -= new EventHandler(Watcher_FilesUpdated);
             Watcher.Dispose();
-            if (im != null)
+            if (statusImages != null)
             {
-                im.Dispose();
+                statusImages.Dispose();
             }
-            im = null;
+            statusImages = null;
             sup = null;
             LoadingWdt = null;
             try
