@@ -597,13 +597,13 @@ namespace KeyTouchPlugInETS
 
 		private void InitCustomImagesList()
 		{
-			string[] s;
-			string[] path;
-			Image ti;
-			Bitmap bi;
+			string[] imageFiles;
+			string[] pathParts;
+			Image image;
+			Bitmap resizedImage;
 
 
-			s = Directory.GetFiles(WorkingLocalData + PlugInCustomImagesFileName);
+			imageFiles = Directory.GetFiles(WorkingLocalData + PlugInCustomImagesFileName);
 
 			if (treeView2.Nodes != null)
 			{
@@ -612,16 +612,16 @@ namespace KeyTouchPlugInETS
 			}
 			treeView2.ImageList = new ImageList();		//create new one
 
-			foreach (string p in s)
+			foreach (string imageFile in imageFiles)
 			{
-				path = p.Split('\\');	// filename without path
+				pathParts = imageFile.Split('\\');	// filename without path
 				try
 				{
-					treeView2.Nodes.Add(path[path.Length - 1]);
-					ti = Image.FromStream(new MemoryStream(File.ReadAllBytes(WorkingLocalData + PlugInCustomImagesFileName + treeView2.Nodes[treeView2.Nodes.Count-1].Text)));
-                    bi = ResizeBitmap(new Bitmap(ti), pictureBox2.Width, pictureBox2.Height);
-					ti.Dispose();
-					ti = null;
+					treeView2.Nodes.Add(pathParts[pathParts.Length - 1]);
+					image = Image.FromStream(new MemoryStream(File.ReadAllBytes(WorkingLocalData + PlugInCustomImagesFileName + treeView2.Nodes[treeView2.Nodes.Count-1].Text)));
+                    resizedImage = ResizeBitmap(new Bitmap(image), pictureBox2.Width, pictureBox2.Height);
+					image.Dispose();
+					image = null;
 				}
 				catch (Exception)
 				{
