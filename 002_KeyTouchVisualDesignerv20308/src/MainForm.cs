@@ -24,7 +24,7 @@ namespace KeyTouchPlugInETS
         //VD addr data : cf TheVD.ChgConfig()
         internal const ushort MEMORY_DATA_ADDR = 0x4900;
         internal const ushort MAX_MEMORY_DATA = 0x6400;
-        internal const int NEW_DEVICE_COUNT = 7777;
+        internal const int OBJECT_FOUND_MARKER = 7777;
 
         #region private members
         Boolean MainFormProcAlreadyCalled = false;
@@ -820,12 +820,12 @@ namespace KeyTouchPlugInETS
                                 _PlugInObjectsList[k].KnxParameters = PlugInContext.CfgDeviceInfoPlugIn[deviceIndex].KnxParameters;
                                 _PlugInObjectsList[k].IsInContextObject = true;
                                 _PlugInObjectsList[k].DeviceContext = PlugInContext.CfgDeviceInfoPlugIn[deviceIndex];
-                                foundMarker = NEW_DEVICE_COUNT;
+                                foundMarker = OBJECT_FOUND_MARKER;
                                 break;
                             }
                         }
 
-                        if (foundMarker != NEW_DEVICE_COUNT)
+                        if (foundMarker != OBJECT_FOUND_MARKER)
                         {	//object not found : new one
                             PlugInDeviceList newObject = new PlugInDeviceList();
                             newObject.DeviceContext = PlugInContext.CfgDeviceInfoPlugIn[deviceIndex];
