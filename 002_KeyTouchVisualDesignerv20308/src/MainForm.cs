@@ -276,7 +276,7 @@ namespace KeyTouchPlugInETS
             System.Threading.Thread.Sleep(WATECHER_BOUNCED_TEMPO);
         }//
 
-        private void Initialisation(bool backupFromDirectory, string dUnPath)
+        private void Initialisation(bool backupFromDirectory, string sUniqueName)
         {
             InitConfiguratorCfg();
 
@@ -284,13 +284,13 @@ namespace KeyTouchPlugInETS
             {						    //but in this case we must copy all config files in the working directory in appdata (because dont call configurator)
                 try
                 {
-                    backupDirectory(ApplicationDataPath + @"\" + dUnPath + "\\", WorkingLocalData, 0d);
+                    backupDirectory(ApplicationDataPath + @"\" + sUniqueName + "\\", WorkingLocalData, 0d);
                 }
                 catch (Exception)
                 {
                     try
                     {
-                        RecursiveDelete(ApplicationDataPath + @"\" + dUnPath, -1d);
+                        RecursiveDelete(ApplicationDataPath + @"\" + sUniqueName, -1d);
                         RecursiveDelete(WorkingLocalData, -1d);
                         InitConfiguratorCfg();
                     }
