@@ -1080,12 +1080,12 @@ namespace KeyTouchPlugInETS
             }
         }//updatePlugInControlsView
 
-        private void SetDisplayKeyTouchMode(ApplicationOrientation par_LandscapeMode)
+        private void SetDisplayKeyTouchMode(ApplicationOrientation par_Orientation)
         {
             PlugInContext._currentResolution = KeyTouchApplication.UserSettings.CurrentResolution;
             if (PlugInContext._currentResolution == ApplicationResolution.Resolution5)
             {
-                if (par_LandscapeMode == ApplicationOrientation.Lanscape)
+                if (par_Orientation == ApplicationOrientation.Lanscape)
                 {
                     pictureBox1.Width = 480;
                     pictureBox1.Height = 272;
@@ -1108,7 +1108,7 @@ namespace KeyTouchPlugInETS
             }
             else
             {
-                if (par_LandscapeMode == ApplicationOrientation.Lanscape)
+                if (par_Orientation == ApplicationOrientation.Lanscape)
                 {
                     pictureBox1.Width = 800;
                     pictureBox1.Height = 480;
