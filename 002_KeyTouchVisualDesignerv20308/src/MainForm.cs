@@ -117,8 +117,7 @@ namespace KeyTouchPlugInETS
         {
             if (DataBaseObjects.loadingWindow.InvokeRequired)
             {
-                VoidCloser voidCloser = new VoidCloser(DataBaseObjects.loadingWindow.Close);
-                DataBaseObjects.loadingWindow.Invoke(voidCloser);
+                DataBaseObjects.loadingWindow.Invoke(new VoidCloser(DataBaseObjects.loadingWindow.Close));
             }
             else
             {
