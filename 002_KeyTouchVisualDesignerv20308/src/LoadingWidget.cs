@@ -70,13 +70,13 @@ namespace KeyTouchPlugInETS
             {
                 Thread UpdateProgressbarThread = new Thread(() =>
                 {
-                    double progress_tmp = 0;
+                    double shownProgress = 0;
                     while (UpdateVDThread.IsAlive)
                     {
-                        if (progress_tmp != MainForm.actionProgressionPercent)
+                        if (shownProgress != MainForm.actionProgressionPercent)
                         {
-                            progress_tmp = MainForm.actionProgressionPercent;
-                            IncreaseProgressBar((int)progress_tmp);
+                            shownProgress = MainForm.actionProgressionPercent;
+                            IncreaseProgressBar((int)shownProgress);
                         }
 
                         Thread.Sleep(2000);
