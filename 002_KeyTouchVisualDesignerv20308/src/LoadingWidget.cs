@@ -92,8 +92,7 @@ namespace KeyTouchPlugInETS
             {
                 if (this.progressBar1.InvokeRequired)
                 {
-                    IncreaseProgressBarDelegateHandler increaseProgressBarDelegate = new IncreaseProgressBarDelegateHandler(IncreaseProgressBar);
-                    this.Invoke(increaseProgressBarDelegate, new object[] { value });
+                    this.Invoke(new IncreaseProgressBarDelegateHandler(IncreaseProgressBar), new object[] { value });
                 }
                 else
                 {
