@@ -224,7 +224,7 @@ namespace KeyTouchPlugInETS
                 else // if the token is cleared in the plug in save the lost KNX configuration
                 {
 
-                    List<int> tmpintlist = new List<int>();
+                    List<int> addedDeviceIds = new List<int>();
 
                     for (int i = 0; i < KeyTouchApplication.UserSettings.Devices.Count; i++)
                     {
@@ -275,18 +275,18 @@ namespace KeyTouchPlugInETS
                             }
                         }
 
-                        if(tmpintlist.Count!=0)
+                        if(addedDeviceIds.Count!=0)
                         {
-                            if (!tmpintlist.Contains(context.GraphDeviceId))
+                            if (!addedDeviceIds.Contains(context.GraphDeviceId))
                             {
-                                tmpintlist.Add(context.GraphDeviceId);
+                                addedDeviceIds.Add(context.GraphDeviceId);
                                 _cfgDeviceInfoPlugIn.Add(context);
                             }
 
                         }
                         else
                         {
-                            tmpintlist.Add(context.GraphDeviceId);
+                            addedDeviceIds.Add(context.GraphDeviceId);
                             _cfgDeviceInfoPlugIn.Add(context);
 
                         }
