@@ -504,34 +504,34 @@ namespace KeyTouchPlugInETS
         {
             byte[] RxBufferKnx = new byte[MainForm.MAX_MEMORY_DATA];
 
-            int ExpNbrDelDatas = 0;
+            int exportedByteCount = 0;
 
             string[] VirtualBufferSplitted = TranscoderKNX.theUniqueInstance.CfgFiles.GetBinConfigData();
 
             for (int index = 0; index < VirtualBufferSplitted.Length; index++)
             {
                 UInt16 p_SegmentOffset = Convert.ToUInt16((index) * ((Int32)TranscoderKNX.ComUartMaxMemorySegmentSize));
-                byte[] TmpVirtualBufferSplitted = new byte[VirtualBufferSplitted[index].Length];
+                byte[] segmentBytes = new byte[VirtualBufferSplitted[index].Length];
 
                 //Convert to byte array
                 for (int j = 0; j < VirtualBufferSplitted[index].Length; j++)
                 {
-                    TmpVirtualBufferSplitted[j] = Convert.ToByte(VirtualBufferSplitted[index][j]);
+                    segmentBytes[j] = Convert.ToByte(VirtualBufferSplitted[index][j]);
                 }
 
                 //convert to received buffer to knx
-                for (int j = 0; j < TmpVirtualBufferSplitted.Length; j++)
+                for (int j = 0; j < segmentBytes.Length; j++)
                 {
-                    RxBufferKnx[p_SegmentOffset + j] = TmpVirtualBufferSplitted[j];
+                    RxBufferKnx[p_SegmentOffset + j] = segmentBytes[j];
                 }
 
-                ExpNbrDelDatas += TmpVirtualBufferSplitted.Length;
+                exportedByteCount += segmentBytes.Length;
             }
 
 
-            for (int j = 0; j < MainForm.MAX_MEMORY_DATA - ExpNbrDelDatas; j++)
+            for (int j = 0; j < MainForm.MAX_MEMORY_DATA - exportedByteCount; j++)
             {
-                RxBufferKnx[ExpNbrDelDatas + j] = 0xFF;
+                RxBufferKnx[exportedByteCount + j] = 0xFF;
             }
 
             return RxBufferKnx;
