@@ -492,7 +492,7 @@ namespace KeyTouchPlugInETS
         /// <param name="par_PathOfFileBinExtractName"> Path to </param>
         internal static void WriteBinCfgFileFromVirtualDevice(string par_BinCfgFileDatas, string par_PathOfFileBinExtractName)
         {
-            string[] VirtualBufferSplitted = TranscoderKNX.theUniqueInstance.CfgFiles.SplitStringEachBytesPeach(par_BinCfgFileDatas, (int)TranscoderKNX.ComUartMaxMemorySegmentSize);
+            string[] VirtualBufferSplitted = TranscoderKNX.theUniqueInstance.CfgFiles.SplitStringEachBytesPeach(par_BinCfgFileDatas, TranscoderKNX.ComUartMaxMemorySegmentSize);
             TranscoderKNX.theUniqueInstance.CfgFiles.ConvertRxBuffToBinary(VirtualBufferSplitted, par_PathOfFileBinExtractName);
         }
 
@@ -510,7 +510,7 @@ namespace KeyTouchPlugInETS
 
             for (int index = 0; index < VirtualBufferSplitted.Length; index++)
             {
-                UInt16 p_SegmentOffset = Convert.ToUInt16((index) * ((Int32)TranscoderKNX.ComUartMaxMemorySegmentSize));
+                UInt16 p_SegmentOffset = Convert.ToUInt16((index) * TranscoderKNX.ComUartMaxMemorySegmentSize);
                 byte[] segmentBytes = new byte[VirtualBufferSplitted[index].Length];
 
                 //Convert to byte array
