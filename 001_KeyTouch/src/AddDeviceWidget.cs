@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Collections.Generic;
-// using KeyTouch.hmi.hagercommon;
 using System.Windows.Forms;
 
 namespace Braroren.KeyTouch

@@ -9,7 +9,6 @@ using System.Threading;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using ICSharpCode.SharpZipLib.Zip;
-// using Braroren.KeyTouch.Taskmgr;
 
 
 

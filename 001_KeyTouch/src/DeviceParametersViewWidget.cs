@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-// using Braroren.KeyTouch.Kernel;
 using System.Collections.Generic;
 
 namespace Braroren.KeyTouch

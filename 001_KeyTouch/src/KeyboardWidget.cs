@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using System.Linq;
-// using Braroren.KeyTouch.Img;
 using KeyboardHook;
 
 namespace Braroren.KeyTouch
