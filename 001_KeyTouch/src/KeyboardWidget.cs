@@ -378,15 +378,15 @@ namespace Braroren.KeyTouch
 				global::Braroren.KeyTouch.KeyTouchApplication.Translation.GetText("KeyBoard.Validate"),
 				global::Braroren.KeyTouch.KeyTouchApplication.Translation.GetText("KeyBoard.Cancel")
 			};
-			string imageName = "Bt_small.png";
-			string imageName2 = "Bt_middle.png";
-			string imageName3 = "Bt_middle_keyboard.png";
-			int num3 = ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + imageName).Size.Width;
-			int num4 = ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + imageName2).Size.Width;
-			int num5 = ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + imageName3).Size.Width;
-			int num = global::Braroren.KeyTouch.KeyTouchApplication.UserSettings.CurrentOrientation.Equals(ApplicationOrientation.Portrait) ? 113 : 56;
-			int num2 = global::Braroren.KeyTouch.KeyTouchApplication.UserSettings.CurrentOrientation.Equals(ApplicationOrientation.Portrait) ? 9 : 6;
-			int[] array = (global::Braroren.KeyTouch.KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Portrait) ? new int[]
+			string smallKeyImage = "Bt_small.png";
+			string middleKeyImage = "Bt_middle.png";
+			string wideKeyImage = "Bt_middle_keyboard.png";
+			int smallKeyWidth = ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + smallKeyImage).Size.Width;
+			int middleKeyWidth = ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + middleKeyImage).Size.Width;
+			int wideKeyWidth = ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + wideKeyImage).Size.Width;
+			int firstRowY = global::Braroren.KeyTouch.KeyTouchApplication.UserSettings.CurrentOrientation.Equals(ApplicationOrientation.Portrait) ? 113 : 56;
+			int rowCount = global::Braroren.KeyTouch.KeyTouchApplication.UserSettings.CurrentOrientation.Equals(ApplicationOrientation.Portrait) ? 9 : 6;
+			int[] keysPerRow = (global::Braroren.KeyTouch.KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Portrait) ? new int[]
 			{
 				5,
 				5,
@@ -406,28 +406,28 @@ namespace Braroren.KeyTouch
 				4,
 				2
 			};
-			int num6 = ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + imageName).Size.Height;
-			int[] array2 = (global::Braroren.KeyTouch.KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Portrait) ? new int[]
+			int keyHeight = ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + smallKeyImage).Size.Height;
+			int[] keyWidthPerRow = (global::Braroren.KeyTouch.KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Portrait) ? new int[]
 			{
-				num3,
-				num3,
-				num3,
-				num3,
-				num3,
-				num3,
-				num3,
-				num4,
-				num5
+				smallKeyWidth,
+				smallKeyWidth,
+				smallKeyWidth,
+				smallKeyWidth,
+				smallKeyWidth,
+				smallKeyWidth,
+				smallKeyWidth,
+				middleKeyWidth,
+				wideKeyWidth
 			} : new int[]
 			{
-				num3,
-				num3,
-				num3,
-				num3,
-				num4,
-				num5
+				smallKeyWidth,
+				smallKeyWidth,
+				smallKeyWidth,
+				smallKeyWidth,
+				middleKeyWidth,
+				wideKeyWidth
 			};
-			int[] array3 = (global::Braroren.KeyTouch.KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Portrait) ? new int[]
+			int[] keySpacingPerRow = (global::Braroren.KeyTouch.KeyTouchApplication.UserSettings.CurrentOrientation == ApplicationOrientation.Portrait) ? new int[]
 			{
 				6,
 				6,
@@ -447,22 +447,22 @@ namespace Braroren.KeyTouch
 				6,
 				12
 			};
-			int num7 = 6;
+			int rowSpacing = 6;
 			Font font = null;
-			int num8 = 0;
-			int num9 = 0;
-			while (num9 < num2)
+			int keyIndex = 0;
+			int row = 0;
+			while (row < rowCount)
 			{
-				int num10 = (this.Width - array[num9] * array2[num9] - (array[num9] - 1) * array3[num9]) / 2;
-				for (int i = 0; i < array[num9]; i++)
+				int rowStartX = (this.Width - keysPerRow[row] * keyWidthPerRow[row] - (keysPerRow[row] - 1) * keySpacingPerRow[row]) / 2;
+				for (int i = 0; i < keysPerRow[row]; i++)
 				{
-					int x = num10 + i * (array2[num9] + array3[num9]);
-					int y = num + num9 * (num6 + num7);
+					int x = rowStartX + i * (keyWidthPerRow[row] + keySpacingPerRow[row]);
+					int y = firstRowY + row * (keyHeight + rowSpacing);
 					Keys keys = Keys.Execute;
 					KeyboardWidget.KeyButton keyButton = null;
-					string text = this._translationKeys[num8];
+					string text = this._translationKeys[keyIndex];
 					char c = '\0';
-					char c2 = '\0';
+					char upperChar = '\0';
 					EventHandler<CustomMouseEventArgs> mouseDown;
 					if (text != null && text.StartsWith("img:"))
 					{
@@ -492,29 +492,29 @@ namespace Braroren.KeyTouch
 							mouseDown = new EventHandler<CustomMouseEventArgs>(this.Key_MouseDown);
 							break;
 						}
-						keyButton = new KeyboardWidget.KeyButton(ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + imageName2), x, y, ResourceManager.GetAlphaImage(KeyTouchApplication.IconsDirectory + iconName), keys, mouseDown, '\0', '\0', null, null);
+						keyButton = new KeyboardWidget.KeyButton(ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + middleKeyImage), x, y, ResourceManager.GetAlphaImage(KeyTouchApplication.IconsDirectory + iconName), keys, mouseDown, '\0', '\0', null, null);
 						this._buttonWidgets.Add(keys, keyButton);
 					}
 					else
 					{
-						string imageName4 = imageName;
-						List<char> list = new List<char>();
-						List<char> list2 = new List<char>();
-						string text2 = global::Braroren.KeyTouch.KeyTouchApplication.Translation.GetText("KeyBoard.Validate");
-						string text3 = global::Braroren.KeyTouch.KeyTouchApplication.Translation.GetText("KeyBoard.Cancel");
-						if (text == text2 || text == text3)
+						string keyImage = smallKeyImage;
+						List<char> lowerAltGrChars = new List<char>();
+						List<char> upperAltGrChars = new List<char>();
+						string validateText = global::Braroren.KeyTouch.KeyTouchApplication.Translation.GetText("KeyBoard.Validate");
+						string cancelText = global::Braroren.KeyTouch.KeyTouchApplication.Translation.GetText("KeyBoard.Cancel");
+						if (text == validateText || text == cancelText)
 						{
-							if (text == text2)
+							if (text == validateText)
 							{
 								keys = Keys.Return;
 								mouseDown = new EventHandler<CustomMouseEventArgs>(this.OkBtn_MouseDown);
-								imageName4 = imageName3;
+								keyImage = wideKeyImage;
 							}
 							else
 							{
 								keys = Keys.EraseEof;
 								mouseDown = new EventHandler<CustomMouseEventArgs>(this.CancelBtn_MouseDown);
-								imageName4 = imageName3;
+								keyImage = wideKeyImage;
 							}
 						}
 						else
@@ -554,14 +554,14 @@ namespace Braroren.KeyTouch
 								break;
 							default:
 								keys = (Keys)Enum.Parse(typeof(Keys), text, false);
-								c2 = text[0];
-								c = (char)(c2 + ' ');
-								this.GetSpecialChars(list, list2, keys);
+								upperChar = text[0];
+								c = (char)(upperChar + ' ');
+								this.GetSpecialChars(lowerAltGrChars, upperAltGrChars, keys);
 								mouseDown = new EventHandler<CustomMouseEventArgs>(this.Key_MouseDown);
 								break;
 							}
 						}
-						keyButton = new KeyboardWidget.KeyButton(ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + imageName4), x, y, text, keys, mouseDown, c, c2, list, list2);
+						keyButton = new KeyboardWidget.KeyButton(ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + keyImage), x, y, text, keys, mouseDown, c, upperChar, lowerAltGrChars, upperAltGrChars);
 						keyButton.Text = keyButton.Text.ToLower();
 						this._buttonWidgets.Add(keys, keyButton);
 						if (font == null)
@@ -572,9 +572,9 @@ namespace Braroren.KeyTouch
 					}
 					keyButton.Tag = c;
 					base.Controls.Add(keyButton);
-					num8++;
+					keyIndex++;
 				}
-				num9++;
+				row++;
 			}
 		}
 
@@ -880,11 +880,11 @@ namespace Braroren.KeyTouch
 									text += keyChar;
 								}
 							}
-							int num;
-							int.TryParse(text, out num);
-							if (num > 0)
+							int altCode;
+							int.TryParse(text, out altCode);
+							if (altCode > 0)
 							{
-								switch (num)
+								switch (altCode)
 								{
 								case 129:
 								case 141:
@@ -896,7 +896,7 @@ namespace Braroren.KeyTouch
 								{
 									char charToAdd = Encoding.Default.GetChars(new byte[]
 									{
-										(byte)num
+										(byte)altCode
 									}, 0, 1)[0];
 									this.SetText(charToAdd);
 									this._textbox.Refresh();
@@ -914,8 +914,8 @@ namespace Braroren.KeyTouch
 					default:
 						if (e.KeyCode >= Keys.NumPad0 && e.KeyCode <= Keys.NumPad9)
 						{
-							int num2 = (int)(e.KeyCode - 48);
-							this._history.Add(new KeyHookEventArgs((Keys)num2, (char)num2, true, false, false, false, false, false, false, false));
+							int digitKey = (int)(e.KeyCode - 48);
+							this._history.Add(new KeyHookEventArgs((Keys)digitKey, (char)digitKey, true, false, false, false, false, false, false, false));
 							break;
 						}
 						if (this._dead.ContainsKey(this._history[0].KeyChar) && this._history.Count > 1)
@@ -1229,8 +1229,8 @@ namespace Braroren.KeyTouch
 			{
 				return;
 			}
-			var num = Convert.ToInt32(e.KeyChar);
-			switch (num)
+			var charCode = Convert.ToInt32(e.KeyChar);
+			switch (charCode)
 			{
 			case 60:
 			case 62:
