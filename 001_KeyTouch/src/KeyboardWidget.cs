@@ -180,8 +180,7 @@ namespace Braroren.KeyTouch
 			this.MaxLength = 15;
 			this.MaxWidth = -1;
 			this._backgroundImage = ResourceManager.GetAlphaImage(KeyTouchApplication.WallpaperDirectory + "D000.png");
-			global::System.Drawing.Size size = ResourceManager.GetAlphaImageSize(this._backgroundImage);
-			this.Size = size;
+			this.Size = ResourceManager.GetAlphaImageSize(this._backgroundImage);
 			this.Visible = false;
 			this._buttonWidgets = new Dictionary<Keys, KeyboardWidget.KeyButton>();
 			this.InitializeWidgets();
@@ -519,8 +518,7 @@ namespace Braroren.KeyTouch
 						}
 						else
 						{
-							string text4 = text;
-							switch (text4)
+							switch (text)
 							{
 							case "0":
 							case "1":
@@ -660,8 +658,7 @@ namespace Braroren.KeyTouch
 			if (this._textbox.Text.Length < this.MinLength)
 			{
 				result = PopupResult.Error;
-				string lastError = string.Format(KeyTouchApplication.Translation.GetText("Keyboard.MinLengthRequired"), this.MinLength);
-				this.LastError = lastError;
+				this.LastError = string.Format(KeyTouchApplication.Translation.GetText("Keyboard.MinLengthRequired"), this.MinLength);
 			}
 			else
 			{
@@ -708,8 +705,7 @@ namespace Braroren.KeyTouch
 			}
 			if (this._textbox.Text.Length < this.MaxLength)
 			{
-				string text = "";
-				text = buttonWidget.Text;
+				string text = buttonWidget.Text;
 				if (string.IsNullOrEmpty(text))
 				{
 					text = string.Concat((char)buttonWidget.Tag);
@@ -751,8 +747,7 @@ namespace Braroren.KeyTouch
 			{
 				return;
 			}
-			LabelWidget textbox = this._textbox;
-			textbox.Text += charToAdd;
+			this._textbox.Text += charToAdd;
 		}
 
 		protected override void Close(PopupResult result)
@@ -1238,8 +1233,7 @@ namespace Braroren.KeyTouch
 			default:
 				if (this._textbox.Text.Length < this.MaxLength || e.KeyChar == '\r' || e.KeyChar == '\x1b')
 				{
-					var keyChar = e.KeyChar;
-					switch (keyChar)
+					switch (e.KeyChar)
 					{
 					case '\b':
 						this.Bksp_MouseDown(null, null);
