@@ -43,23 +43,23 @@ namespace Braroren.KeyTouch
         {
             if (!this._isDisposed && this.isloaded)
             {
-                int x;
-                int num;
-                int num2;
-                int num3;
+                int contractedX;
+                int contractedY;
+                int expandedX;
+                int expandedY;
                 if (this.UseDescriptorInBoundCalcul)
                 {
-                    x = this.ExpandableDescriptor.GraphContractX;
-                    num = this.ExpandableDescriptor.GraphContractY;
-                    num2 = this.ExpandableDescriptor.GraphExpandX;
-                    num3 = this.ExpandableDescriptor.GraphExpandY;
+                    contractedX = this.ExpandableDescriptor.GraphContractX;
+                    contractedY = this.ExpandableDescriptor.GraphContractY;
+                    expandedX = this.ExpandableDescriptor.GraphExpandX;
+                    expandedY = this.ExpandableDescriptor.GraphExpandY;
                 }
                 else
                 {
-                    x = this.RelativeLeft;
-                    num = this.RelativeTop;
-                    num2 = this.RelativeLeft;
-                    num3 = this.RelativeTop;
+                    contractedX = this.RelativeLeft;
+                    contractedY = this.RelativeTop;
+                    expandedX = this.RelativeLeft;
+                    expandedY = this.RelativeTop;
                 }
                 Widget widget = this.Parent;
                 while (widget != null)
@@ -67,28 +67,28 @@ namespace Braroren.KeyTouch
                     if (widget is ExpandableWidget && widget.UseDescriptorInBoundCalcul)
                     {
                         ExpandableWidget expandableWidget = widget as ExpandableWidget;
-                        x += expandableWidget.ExpandableDescriptor.GraphContractX;
-                        num += expandableWidget.ExpandableDescriptor.GraphContractY;
-                        num2 += expandableWidget.ExpandableDescriptor.GraphExpandX;
-                        num3 += expandableWidget.ExpandableDescriptor.GraphExpandY;
+                        contractedX += expandableWidget.ExpandableDescriptor.GraphContractX;
+                        contractedY += expandableWidget.ExpandableDescriptor.GraphContractY;
+                        expandedX += expandableWidget.ExpandableDescriptor.GraphExpandX;
+                        expandedY += expandableWidget.ExpandableDescriptor.GraphExpandY;
                     }
                     else
                     {
-                        x += widget.RelativeLeft;
-                        num += widget.RelativeTop;
-                        num2 += widget.RelativeLeft;
-                        num3 += widget.RelativeTop;
+                        contractedX += widget.RelativeLeft;
+                        contractedY += widget.RelativeTop;
+                        expandedX += widget.RelativeLeft;
+                        expandedY += widget.RelativeTop;
                     }
                     widget = widget.Parent;
                 }
                 if (this.UseDescriptorInBoundCalcul)
                 {
-                    this._contractedAbsoluteBound = new Rectangle(x, num, this.ExpandableDescriptor.GraphContractWidth, this.ExpandableDescriptor.GraphContractHeight);
-                    this._expandedAbsoluteBound = new Rectangle(num2, num3, this.ExpandableDescriptor.GraphExpandWidth, this.ExpandableDescriptor.GraphExpandHeight);
+                    this._contractedAbsoluteBound = new Rectangle(contractedX, contractedY, this.ExpandableDescriptor.GraphContractWidth, this.ExpandableDescriptor.GraphContractHeight);
+                    this._expandedAbsoluteBound = new Rectangle(expandedX, expandedY, this.ExpandableDescriptor.GraphExpandWidth, this.ExpandableDescriptor.GraphExpandHeight);
                     return;
                 }
-                this._contractedAbsoluteBound = new Rectangle(x, num, this._Width, this._Height);
-                this._expandedAbsoluteBound = new Rectangle(num2, num3, this._Width, this._Height);
+                this._contractedAbsoluteBound = new Rectangle(contractedX, contractedY, this._Width, this._Height);
+                this._expandedAbsoluteBound = new Rectangle(expandedX, expandedY, this._Width, this._Height);
                 return;
             }
             else
