@@ -39,31 +39,31 @@ namespace Braroren.KeyTouch
             _backgroundDescriptor = ImageDescriptor.DefaultImage;
             _backgroundDescriptor.ImageFolder = "skins";
 
-            string g_GraveSheetName;
+            string backgroundImageName;
 
             // Test auf leere oder undefinierte Werte
             if (device.Descriptor.BkgndContracted.Equals("")) // check auf leeren Wert (im Plugin ist dieser leer)
             {
                 // Default setzen
-                g_GraveSheetName = "containerQA_H1.png";
+                backgroundImageName = "containerQA_H1.png";
             }
             else
             {
-                g_GraveSheetName = device.Descriptor.BkgndContracted;
+                backgroundImageName = device.Descriptor.BkgndContracted;
             }
-            _backgroundDescriptor.ImageNameContracted = g_GraveSheetName;
+            _backgroundDescriptor.ImageNameContracted = backgroundImageName;
 
             // Test auf leere oder undefinierte Werte
             if (device.Descriptor.BkgndExpanded.Equals(""))
             {
                 // Default setzen
-                g_GraveSheetName = "detailContainer1.png";
+                backgroundImageName = "detailContainer1.png";
             }
             else
             {
-                g_GraveSheetName = device.Descriptor.BkgndExpanded;
+                backgroundImageName = device.Descriptor.BkgndExpanded;
             }
-            _backgroundDescriptor.ImageNameExpanded = g_GraveSheetName;
+            _backgroundDescriptor.ImageNameExpanded = backgroundImageName;
 
             _device = device;
 
@@ -289,17 +289,17 @@ namespace Braroren.KeyTouch
 
         protected virtual void DeviceStateChanged(object sender, StateChangedEventArgs e)
         {
-            bool removed = false;
+            bool iconShown = false;
             for (int i = 0; i < _device.Descriptor.Iconsheader.Count; i++)
             {
                 if (e.IndicatorName == _device.Descriptor.Iconsheader[i].DpName && e.CurrentValue == _device.Descriptor.Iconsheader[i].Value)
                 {
-                    removed = true;
+                    iconShown = true;
                     KeyTouchApplication.Desktop.Header.ChangeIcon(DeviceID.ToString("D3") + _device.Descriptor.CategoryName + _device.Descriptor.TypeName, KeyTouchApplication.IconsContractedDirectory + _device.Descriptor.Iconsheader[i].Icon);
                     break;
                 }
             }
-            if (!removed)
+            if (!iconShown)
             {
                 KeyTouchApplication.Desktop.Header.RemoveIcon(DeviceID.ToString("D3") + _device.Descriptor.CategoryName + _device.Descriptor.TypeName);
                 return;
@@ -886,14 +886,14 @@ namespace Braroren.KeyTouch
                 G2.Dispose();
                 G.Dispose();
 
-                using (var xx = new Bitmap(_contractedAbsoluteBound.Width, _contractedAbsoluteBound.Height))
+                using (var croppedBitmap = new Bitmap(_contractedAbsoluteBound.Width, _contractedAbsoluteBound.Height))
                 {
-                    using (Graphics G1 = Graphics.FromImage(xx))
-                        G1.DrawImage(desktopBackground, new Rectangle(0, 0, _contractedAbsoluteBound.Width, _contractedAbsoluteBound.Height),
+                    using (Graphics croppedGraphics = Graphics.FromImage(croppedBitmap))
+                        croppedGraphics.DrawImage(desktopBackground, new Rectangle(0, 0, _contractedAbsoluteBound.Width, _contractedAbsoluteBound.Height),
                             new Rectangle(AbsoluteBounds.X, AbsoluteBounds.Y, _contractedAbsoluteBound.Width, _contractedAbsoluteBound.Height), GraphicsUnit.Pixel);
 
                     _bufferedBitmapContracted.Dispose();
-                    _bufferedBitmapContracted = (Bitmap)xx.Clone();
+                    _bufferedBitmapContracted = (Bitmap)croppedBitmap.Clone();
                 }
 
                 if (desktopBackground != null)
@@ -1007,10 +1007,10 @@ namespace Braroren.KeyTouch
                     SetCurrentWidthAndHeight();
 
                     using (
-                                var xx = new Bitmap(KeyTouchApplication.UserSettings.CurrentWidth, KeyTouchApplication.UserSettings.CurrentHeight))
+                                var screenBitmap = new Bitmap(KeyTouchApplication.UserSettings.CurrentWidth, KeyTouchApplication.UserSettings.CurrentHeight))
                     {
                         using (Graphics g1 = Graphics.FromImage(_bufferedBitmapContractedConfiguration))
-                        using (Graphics g2 = Graphics.FromImage(xx))
+                        using (Graphics g2 = Graphics.FromImage(screenBitmap))
                         {
                             g2.DrawImage(_bufferedBitmapContractedConfiguration,
                                 new Rectangle(AbsoluteBounds.X, AbsoluteBounds.Y, Width, Height),
@@ -1035,15 +1035,15 @@ namespace Braroren.KeyTouch
                             }
                         }
 
-                        using (var yy = new Bitmap(_bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height))
+                        using (var croppedBitmap = new Bitmap(_bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height))
                         using (
-                            Graphics G1 = Graphics.FromImage(yy))
+                            Graphics croppedGraphics = Graphics.FromImage(croppedBitmap))
                         {
-                            G1.DrawImage(xx, new Rectangle(0, 0, _bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height),
+                            croppedGraphics.DrawImage(screenBitmap, new Rectangle(0, 0, _bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height),
                                 new Rectangle(AbsoluteBounds.X, AbsoluteBounds.Y, _bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height),
                                 GraphicsUnit.Pixel);
                             _bufferedBitmapContractedConfiguration.Dispose();
-                            _bufferedBitmapContractedConfiguration = (Bitmap)yy.Clone();
+                            _bufferedBitmapContractedConfiguration = (Bitmap)croppedBitmap.Clone();
                         }
                     }
 
@@ -1120,10 +1120,10 @@ namespace Braroren.KeyTouch
                 SetCurrentWidthAndHeight();
 
                 using (
-                            var xx = new Bitmap(KeyTouchApplication.UserSettings.CurrentWidth, KeyTouchApplication.UserSettings.CurrentHeight))
+                            var screenBitmap = new Bitmap(KeyTouchApplication.UserSettings.CurrentWidth, KeyTouchApplication.UserSettings.CurrentHeight))
                 {
                     using (Graphics g1 = Graphics.FromImage(_bufferedBitmapContractedConfiguration))
-                    using (Graphics g2 = Graphics.FromImage(xx))
+                    using (Graphics g2 = Graphics.FromImage(screenBitmap))
                     {
                         g2.DrawImage(_bufferedBitmapContractedConfiguration, new Rectangle(AbsoluteBounds.X, AbsoluteBounds.Y, Width, Height),
                                 new Rectangle(0, 0, _bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height), GraphicsUnit.Pixel);
@@ -1148,15 +1148,15 @@ namespace Braroren.KeyTouch
                         }
                     }
 
-                    using (var yy = new Bitmap(_bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height))
+                    using (var croppedBitmap = new Bitmap(_bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height))
                     using (
-                        Graphics G1 = Graphics.FromImage(yy))
+                        Graphics croppedGraphics = Graphics.FromImage(croppedBitmap))
                     {
-                        G1.DrawImage(xx, new Rectangle(0, 0, _bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height),
+                        croppedGraphics.DrawImage(screenBitmap, new Rectangle(0, 0, _bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height),
                                 new Rectangle(AbsoluteBounds.X, AbsoluteBounds.Y, _bufferedBitmapContractedConfiguration.Width, _bufferedBitmapContractedConfiguration.Height),
                                 GraphicsUnit.Pixel);
                         _bufferedBitmapContractedConfiguration.Dispose();
-                        _bufferedBitmapContractedConfiguration = (Bitmap)yy.Clone();
+                        _bufferedBitmapContractedConfiguration = (Bitmap)croppedBitmap.Clone();
                     }
                 }
 
