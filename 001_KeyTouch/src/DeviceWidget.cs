@@ -271,7 +271,7 @@ namespace Braroren.KeyTouch
 
             for (int i = 0; i < _device.Descriptor.Labels.Count; i++)
             {
-                LabelDescriptor l = (_device.Descriptor.Labels[i]) as LabelDescriptor;
+                LabelDescriptor l = _device.Descriptor.Labels[i];
                 LabelWidget labelWidget = new LabelWidget(l) { LabelLayout = LabelLayout.Clip, UseDescriptorInBoundCalcul = true };
                 Controls.Add(labelWidget);
                 Devices.Add(labelWidget);
