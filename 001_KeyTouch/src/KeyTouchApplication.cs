@@ -204,17 +204,17 @@ namespace Braroren.KeyTouch
         {
             get
             {
-                string matVer = string.Empty;
-                string linkVer = string.Empty;
+                string interfaceVersion = string.Empty;
+                string transcodageVersion = string.Empty;
                 try
                 {
-                    TranscoderKNX.theUniqueInstance.AC_GetSoftwareVersion( out matVer, out linkVer);
+                    TranscoderKNX.theUniqueInstance.AC_GetSoftwareVersion( out interfaceVersion, out transcodageVersion);
                 }
                 catch (Exception ex)
                 {
                     Log(string.Format("InterfKNXVersion - {0}", ex));
                 }
-                return matVer;
+                return interfaceVersion;
             }
         }
 
@@ -226,17 +226,17 @@ namespace Braroren.KeyTouch
         {
             get
             {
-                string matVer = string.Empty;
-                string linkVer = string.Empty;
+                string transcodageVersion = string.Empty;
+                string interfaceVersion = string.Empty;
                 try
                 {
-                    TranscoderKNX.theUniqueInstance.AC_GetSoftwareVersion( out linkVer, out matVer);
+                    TranscoderKNX.theUniqueInstance.AC_GetSoftwareVersion( out interfaceVersion, out transcodageVersion);
                 }
                 catch (Exception ex)
                 {
                     Log(string.Format("TranscodageVersion - {0}", ex));
                 }
-                return matVer;
+                return transcodageVersion;
             }
         }
 
@@ -937,9 +937,9 @@ namespace Braroren.KeyTouch
             #region test
 
             KeyTouchApplication.isImportingConfig = true;
-            uint u32Loc1 = disconnectCounter;
+            uint disconnectsBefore = disconnectCounter;
             InitErrorCode result = UsbInitialization();
-            uint u32Loc2 = disconnectCounter;
+            uint disconnectsAfter = disconnectCounter;
             KeyTouchApplication.isImportingConfig = false;
 
             UserSettings.BSP_ScreenSaverWaitTimeInSeconds = UserSettings.BSP_ScreenSaverWaitTimeInSeconds;
@@ -972,7 +972,7 @@ namespace Braroren.KeyTouch
                 Desktop.DesktopInvalidate();
 
             }
-            else if (((u32Loc1 == u32Loc2) && (result != InitErrorCode.None)))
+            else if (((disconnectsBefore == disconnectsAfter) && (result != InitErrorCode.None)))
             {
                 AlertPopup alert = new AlertPopup();
                 alert.Closed += (object sender2, PopupClosedEventArgs e2) =>
@@ -982,7 +982,7 @@ namespace Braroren.KeyTouch
                 alert.Show(Translation.GetText("USBImport.Error"));
                 Desktop.DesktopInvalidate();
             }
-            else if (u32Loc1 != u32Loc2 && result != InitErrorCode.None)
+            else if (disconnectsBefore != disconnectsAfter && result != InitErrorCode.None)
             {
                 KeyTouchApplication.Log("import error + deco ");
                 AlertPopup alert = new AlertPopup();
@@ -1628,9 +1628,9 @@ namespace Braroren.KeyTouch
 
                 }
                 
-				int u32Loc = _userSettings.LoadDisplayConfiguration(initMode);
+				int loadResult = _userSettings.LoadDisplayConfiguration(initMode);
 
-                if (u32Loc == 3 && initMode == InitializationMode.FromUSB)
+                if (loadResult == 3 && initMode == InitializationMode.FromUSB)
                 {
 
                     #region Mantis 0062007 La restauration usine masque l'erreur "Chargement de la configuration réalisé avec succès"
@@ -1648,8 +1648,8 @@ namespace Braroren.KeyTouch
 							File.Copy(SetupFilesDirectory + UserSettings.UserSettingsFileBinExtractName, SetupFilesDirectory + UserSettings.UserSettingsFileName);
 							saveUserSettings();
 							_userSettings = new UserSettings(false);
-							int eProv = _userSettings.LoadDisplayConfiguration(InitializationMode.AppStart);
-							if (eProv != 0)
+							int reloadResult = _userSettings.LoadDisplayConfiguration(InitializationMode.AppStart);
+							if (reloadResult != 0)
 							{
 								ErrorDuringInstallation = InitErrorCode.InitBackUpContextError;
 								ErrorManagement(initMode, InitErrorCode.InitBackUpContextError);
@@ -1674,7 +1674,7 @@ namespace Braroren.KeyTouch
                 }
                 else
                 {
-					if ((u32Loc == 2 && initMode == InitializationMode.AppStart))
+					if ((loadResult == 2 && initMode == InitializationMode.AppStart))
 						{
 							InitializeStandard(InitializationMode.AppStart);
 							EibInitialization(true);
@@ -1682,7 +1682,7 @@ namespace Braroren.KeyTouch
 						}
 						else
 						{
-							if (File.Exists(SetupFilesDirectory + UserSettings.FactoryResetName) && (initMode == InitializationMode.AppStart) && (u32Loc==13)) 
+							if (File.Exists(SetupFilesDirectory + UserSettings.FactoryResetName) && (initMode == InitializationMode.AppStart) && (loadResult==13)) 
 							{
                             	if (!File.Exists(SetupFilesDirectory + UserSettings.UserSettingsFileName))
                                 {
@@ -1698,7 +1698,7 @@ namespace Braroren.KeyTouch
 							}
 							else
 							{
-								if (u32Loc != 0)
+								if (loadResult != 0)
 								{
 									if (initMode == InitializationMode.FromUSB || initMode == InitializationMode.FromCOM)
 									{
@@ -2304,10 +2304,10 @@ namespace Braroren.KeyTouch
 
 			if (_etsLoadingTimer == null)
             {
-                _etsLoadingTimer = new MyTimer(_etsTimerInterval);
+                _etsLoadingTimer = new EtsLoadingTimer(_etsTimerInterval);
 				
-                _etsLoadingTimer.MyEventHandler += new EventHandler(etsTimerProcessing);
-                _etsLoadingTimer.MyEventHandler2 += new EventHandler(etsTimerProcessingEndsGood);
+                _etsLoadingTimer.TimedOut += new EventHandler(etsTimerProcessing);
+                _etsLoadingTimer.LoadedWell += new EventHandler(etsTimerProcessingEndsGood);
 
                 _etsLoadingTimer.start();
                 if (!_etsLoadingTimer.TimerActivated)
@@ -2332,7 +2332,7 @@ namespace Braroren.KeyTouch
                 
             }
         }
-		public class MyTimer
+		public class EtsLoadingTimer
 		{
             private long startTicks = -1;
 	 		public long getElapsedTicks
@@ -2350,26 +2350,26 @@ namespace Braroren.KeyTouch
 			public bool TimerActivated;
 			private int TimerLength;
 
-			public EventHandler MyEventHandler;
-			public EventHandler MyEventHandler2;
+			public EventHandler TimedOut;
+			public EventHandler LoadedWell;
 		 
-			private System.Threading.Thread th;
+			private System.Threading.Thread _thread;
 					 
 		 
-			public MyTimer(int _time)
+			public EtsLoadingTimer(int minutes)
 			{
                 startTicks = DateTime.Now.Ticks;
                 TimerActivated = true;
-		 		TimerLength = _time;
+		 		TimerLength = minutes;
 			}
 		 
 			public void start()
 			{
 				try
 				{
-					if (this.th == null)
+					if (this._thread == null)
 					{
-                        this.th = new Thread
+                        this._thread = new Thread
                         (
 							() => 
                             {
@@ -2377,39 +2377,39 @@ namespace Braroren.KeyTouch
                                 {
                                     System.Threading.Thread.Sleep(60000);
                                 }
-                                throwEvent();
+                                RaiseTimedOut();
                                 TimerActivated = false;
                             }
 						);
 
-						this.th.Start();
+						this._thread.Start();
 						this.TimerActivated = true;
 					}
 				}
 				catch (Exception ex)
 				{
-					Log(string.Format("MyTimer initialisation fail for: {0} - {1}", MyEventHandler, TimerLength), ex);
+					Log(string.Format("MyTimer initialisation fail for: {0} - {1}", TimedOut, TimerLength), ex);
 				}
 			}
 		 
-			public void throwEvent()
+			public void RaiseTimedOut()
 			{						 
-				var handler = MyEventHandler;
+				var handler = TimedOut;
 				handler(null, new EventArgs());	
 			}	
 			
-			public void throwEvent2 ()
+			public void RaiseLoadedWell ()
 			{						 
-				var handler = MyEventHandler2;
+				var handler = LoadedWell;
 				handler(null, new EventArgs());	
 			}			
 			
 		 
 			public void stop()
 			{   
-                if (this.th != null)
+                if (this._thread != null)
                 {
-                    this.th.Abort();
+                    this._thread.Abort();
                 }
 				 
 				this.TimerActivated = false;
@@ -2417,9 +2417,9 @@ namespace Braroren.KeyTouch
 		 
 		 
 		 
-			~MyTimer()
+			~EtsLoadingTimer()
 			{
-				this.th = null;
+				this._thread = null;
 			}
 			  
 		}
@@ -2433,7 +2433,7 @@ namespace Braroren.KeyTouch
         public static int _savedScreensavertimerdisplayoff = 5;
         public static int _savedScreensavertimerstandBy = 19;
 
-        private static MyTimer _etsLoadingTimer = null;
+        private static EtsLoadingTimer _etsLoadingTimer = null;
         private static int _etsTimerInterval = 30;
 
 
