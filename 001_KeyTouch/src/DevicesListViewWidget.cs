@@ -320,12 +320,12 @@ namespace Braroren.KeyTouch
         private void OnAppOutOfSleep(object sender, EventArgs e)
         {
             CanDraw = false;   // obligé pour éviter le render de devinette
-            KeyTouchApplication.Mantis351 = true;   //pour pas que ca redessine en double
+            KeyTouchApplication.SuppressRedraw = true;   //pour pas que ca redessine en double
             CheckNavigationArrows();
             
             KeyTouchApplication.ApplicationMode = ApplicationMode.Runtime;
             
-            KeyTouchApplication.Mantis351 = false;
+            KeyTouchApplication.SuppressRedraw = false;
             
             if (KeyTouchApplication.Desktop.ShowUserSettings || !KeyTouchApplication.Desktop.DevicesListWidget.Visible)
             {
@@ -333,11 +333,11 @@ namespace Braroren.KeyTouch
                 KeyTouchApplication.Desktop.Footer.SwitchBackToNormalView();
             }
             KeyTouchApplication.Desktop.DevicesListWidget.ManagePosition();
-            KeyTouchApplication.Mantis351 = true;
+            KeyTouchApplication.SuppressRedraw = true;
 
             ChangeTitleFromCurrentTab();
             
-            KeyTouchApplication.Mantis351 = false;
+            KeyTouchApplication.SuppressRedraw = false;
             CanDraw = true;
             ShowCurrentPage();
             

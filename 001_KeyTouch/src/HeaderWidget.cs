@@ -88,7 +88,7 @@ namespace Braroren.KeyTouch
 				{
 					_title.RelativeTop = (Height - _title.Height) / 2;
 				}
-				if (!KeyTouchApplication.Mantis351)
+				if (!KeyTouchApplication.SuppressRedraw)
 					this.Refresh();
 			}
 		}

@@ -188,7 +188,7 @@ namespace Braroren.KeyTouch
 				if (value != _mode)
 				{
 					_mode = value;
-                    if (!Mantis351)
+                    if (!SuppressRedraw)
                     {
                         OnApplicationModeChanged();
                     }
@@ -2463,7 +2463,7 @@ namespace Braroren.KeyTouch
 	#endregion
     #endregion
     #region Mantis 0057274 - Timeouts KNX à réduire
-    public static bool Mantis351 = false;
+    public static bool SuppressRedraw = false;
 
     #endregion
     }
