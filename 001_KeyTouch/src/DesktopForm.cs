@@ -903,15 +903,15 @@ namespace Braroren.KeyTouch
             new Thread(delegate()
             {
                 //On rajoute des DP au cas où la config a changé pendant qu'on était dans la conf
-                foreach (Int32 iIndex in KeyTouchApplication.DevicesIndexToRefresh)
+                foreach (Int32 deviceId in KeyTouchApplication.DeviceIdsToRefresh)
                 {
-                    List<DeviceWidget> devicesToFix = _devicesListWidget.Devices.FindAll(delegate(DeviceWidget pDeviceWidget) { return pDeviceWidget.DeviceID == iIndex; });
+                    List<DeviceWidget> devicesToFix = _devicesListWidget.Devices.FindAll(delegate(DeviceWidget pDeviceWidget) { return pDeviceWidget.DeviceID == deviceId; });
                     foreach (DeviceWidget Ddevice in devicesToFix)
                     {
                         Ddevice.InvalidateBuffers(true, false, true);
                     }
                 }
-                KeyTouchApplication.DevicesIndexToRefresh.Clear();
+                KeyTouchApplication.DeviceIdsToRefresh.Clear();
                 KeyTouchApplication.UserSettings.ToBinary();
 
 

@@ -30,7 +30,7 @@ namespace Braroren.KeyTouch
 
         private static readonly object _keyTouchlockObject = new object();
 
-        public static List<int> _devicesIndexToRefresh = null;
+        public static List<int> _deviceIdsToRefresh = null;
 
         private static DesktopForm	  _desktop = null;
 		private static ApplicationMode     _mode = ApplicationMode.Initialization; // mode par défaut de l'application.
@@ -129,13 +129,13 @@ namespace Braroren.KeyTouch
         }
 
         /// <summary>
-        /// Gets or sets the devices index to refresh.
+        /// Gets or sets the ids of the devices to refresh.
         /// </summary>
-        /// <value>The devices index to refresh.</value>
-        public static List<int> DevicesIndexToRefresh
+        /// <value>The ids of the devices to refresh.</value>
+        public static List<int> DeviceIdsToRefresh
         {
-            get { return _devicesIndexToRefresh ?? (_devicesIndexToRefresh = new List<int>()); }
-            set { _devicesIndexToRefresh = value; }
+            get { return _deviceIdsToRefresh ?? (_deviceIdsToRefresh = new List<int>()); }
+            set { _deviceIdsToRefresh = value; }
         }
 
         /// <summary>
@@ -616,9 +616,9 @@ namespace Braroren.KeyTouch
         {
             if (pDeviceWidget != null)
             {
-                if (!DevicesIndexToRefresh.Contains(pDeviceWidget.DeviceID))
+                if (!DeviceIdsToRefresh.Contains(pDeviceWidget.DeviceID))
                 {
-                    DevicesIndexToRefresh.Add(pDeviceWidget.DeviceID);
+                    DeviceIdsToRefresh.Add(pDeviceWidget.DeviceID);
                 }
             }
         }
