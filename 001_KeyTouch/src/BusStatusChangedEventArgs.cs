@@ -4,17 +4,17 @@ namespace Braroren.KeyTouch
 {
     public class BusStatusChangedEventArgs : EventArgs
     {
-        public KnxLinking.TranscoderKNX.EDisconnectionCause DisconnectByETS 
+        public KnxLinking.TranscoderKNX.EDisconnectionCause DisconnectionCause 
         {
             get; set;
         }
 
         public bool IsConnected { get; set; }
 
-        public BusStatusChangedEventArgs(bool isConnected,KnxLinking.TranscoderKNX.EDisconnectionCause disconnectByETS)
+        public BusStatusChangedEventArgs(bool isConnected,KnxLinking.TranscoderKNX.EDisconnectionCause disconnectionCause)
         {
             IsConnected = isConnected;
-            DisconnectByETS = disconnectByETS;
+            DisconnectionCause = disconnectionCause;
         }
     }
 }

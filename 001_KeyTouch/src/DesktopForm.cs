@@ -447,7 +447,7 @@ namespace Braroren.KeyTouch
                     lock (updateLock)
                     {
                         isEIBInterfaceUpdated = KnxLinking.TranscoderKNX.theUniqueInstance.AI_CheckInterfKNXContext();
-                        if (ETSDownloading || (e.DisconnectByETS == KnxLinking.TranscoderKNX.EDisconnectionCause.SystemReset && isEIBInterfaceUpdated != false))// Backup done during eib initialization
+                        if (ETSDownloading || (e.DisconnectionCause == KnxLinking.TranscoderKNX.EDisconnectionCause.SystemReset && isEIBInterfaceUpdated != false))// Backup done during eib initialization
                         {
                             KeyTouchApplication.Log("BusDisconnected : KeyTouchapplication : ETSDownloading or (SystemReset && updateNeeded ");
                             KeyTouchApplication.EibInitialization(isEIBInterfaceUpdated);

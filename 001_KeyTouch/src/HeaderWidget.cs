@@ -324,7 +324,7 @@ namespace Braroren.KeyTouch
 		{
 			if (e != null)
 			{
-				KeyTouchApplication.Log("BusStatusChanged, IsConnected : " + e.IsConnected + ", Reason :" + e.DisconnectByETS);
+				KeyTouchApplication.Log("BusStatusChanged, IsConnected : " + e.IsConnected + ", Reason :" + e.DisconnectionCause);
                 TestMenuImage(e.IsConnected);
 			}
 		}
