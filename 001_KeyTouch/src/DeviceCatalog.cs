@@ -260,29 +260,29 @@ namespace Braroren.KeyTouch
 									break;
 
 								case "state":
-									String[] st = {reader.GetAttribute("image"), reader.GetAttribute("label"), reader.GetAttribute("id")};
+									String[] stateInfo = {reader.GetAttribute("image"), reader.GetAttribute("label"), reader.GetAttribute("id")};
 
 									switch (currentStatesType)
 									{
 										case "unique":
 											int range = (Int32.Parse(reader.GetAttribute("maxValue"))) - (Int32.Parse(reader.GetAttribute("minValue")));
-											String[] states = { reader.GetAttribute("minValue"), reader.GetAttribute("maxValue") }; 
+											String[] uniqueBounds = { reader.GetAttribute("minValue"), reader.GetAttribute("maxValue") }; 
 
 											if (range < 0)
 											{
 												break;
 											}									
-											stateIndicatorDescriptor.States.Add(states, st);
+											stateIndicatorDescriptor.States.Add(uniqueBounds, stateInfo);
 										break;
 
 										case "range":
 											int rangemax = (Int32.Parse(reader.GetAttribute("maxValue"))) - (Int32.Parse(reader.GetAttribute("minValue")));
-											String[] stateuniq = { reader.GetAttribute("minValue"), reader.GetAttribute("maxValue") };
+											String[] rangeBounds = { reader.GetAttribute("minValue"), reader.GetAttribute("maxValue") };
 											if (rangemax < 0)
 											{
 												break;
 											}
-											stateIndicatorDescriptor.States.Add(stateuniq, st);
+											stateIndicatorDescriptor.States.Add(rangeBounds, stateInfo);
 											break;
 									}
 
