@@ -398,8 +398,7 @@ namespace Braroren.KeyTouch
 									//EXPANDED
 									if (reader.GetAttribute("mode") == "Expanded")
 									{
-										String posExpanded = "";
-										posExpanded = reader.GetAttribute("position");
+										String posExpanded = reader.GetAttribute("position");
                                         String[] position = posExpanded.Split(',');
 
 										switch (currentElement)
