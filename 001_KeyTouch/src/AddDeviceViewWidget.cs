@@ -98,7 +98,7 @@ namespace Braroren.KeyTouch
     {
       short numberOfLines;
 
-      const int Width = 170;
+      const int listWidth = 170;
       int height = this.Height;
       numberOfLines = 0;
 
@@ -118,10 +118,10 @@ namespace Braroren.KeyTouch
         numberOfLines = 7;
       }
 
-      _listBtn = new ButtonListWidget(0, 0, Width, 150, numberOfLines);
+      _listBtn = new ButtonListWidget(0, 0, listWidth, 150, numberOfLines);
       _listBtn.Spacing = 10;
 
-      _listBtn.RelativeLocation = new System.Drawing.Point((this.Width - Width) / 2, (height - _listBtn.Height) / 2);
+      _listBtn.RelativeLocation = new System.Drawing.Point((this.Width - listWidth) / 2, (height - _listBtn.Height) / 2);
       _listBtn.OnItemClick += this.ListBtn_OnItemClick;
       this.Controls.Add(_listBtn);
 
@@ -156,25 +156,25 @@ namespace Braroren.KeyTouch
             this.Refresh();
           });
 
-          Device temp = null;
+          Device newDevice = null;
           if (!KeyTouchApplication.Com_CouldCreateDevice(this._currentCategory, this._currentType))
           {
             popup.Show("Popup.AddDevice.TooMuchObjects");
             this.Refresh();
           }
           else
-            temp = KeyTouchApplication.UserSettings.AddDevice(
+            newDevice = KeyTouchApplication.UserSettings.AddDevice(
               newDeviceID, this._currentCategory, this._currentType);
 
-          if (temp != null)
+          if (newDevice != null)
           {
-            KeyTouchApplication.Desktop.DevicesListWidget.AddNewDevice(temp);
+            KeyTouchApplication.Desktop.DevicesListWidget.AddNewDevice(newDevice);
           }
           this.Reset();
 
           (this.Parent as ViewContainerWidget).SelectedWidgetIndex = 0;
 
-          if (temp != null)
+          if (newDevice != null)
           {
             KeyTouchApplication.Desktop.Header.TitleText =
               (KeyTouchApplication.ApplicationMode == ApplicationMode.Configuration
