@@ -46,10 +46,10 @@ namespace Braroren.KeyTouch
 		public override void InitializeWidgets()
 		{
 			base.InitializeWidgets();
-			DeviceAdvancedParametersViewWidget venetianBlindViewWidget = new DeviceAdvancedParametersViewWidget{TranslationKey="Device.Advanced.Parameters"};
-			AddView(venetianBlindViewWidget);
-			DeviceAdvancedParametersTrivialCommandListViewWidget venetianBlindViewWidget1 = new DeviceAdvancedParametersTrivialCommandListViewWidget{TranslationKey="Device.Advanced.Parameters.TrivialCommand"};
-			AddView(venetianBlindViewWidget1);
+			DeviceAdvancedParametersViewWidget advancedParametersView = new DeviceAdvancedParametersViewWidget{TranslationKey="Device.Advanced.Parameters"};
+			AddView(advancedParametersView);
+			DeviceAdvancedParametersTrivialCommandListViewWidget trivialCommandListView = new DeviceAdvancedParametersTrivialCommandListViewWidget{TranslationKey="Device.Advanced.Parameters.TrivialCommand"};
+			AddView(trivialCommandListView);
 		}
 		#endregion
 	}
