@@ -310,10 +310,10 @@ namespace Braroren.KeyTouch
                             if (widget == null)
                                 continue;
 
-                            ButtonActionDescriptor bad = widget.ExpandableDescriptor as ButtonActionDescriptor;
-                            if (bad != null)
+                            ButtonActionDescriptor buttonDescriptor = widget.ExpandableDescriptor as ButtonActionDescriptor;
+                            if (buttonDescriptor != null)
                             {
-                                if (bad.ActionId == type)
+                                if (buttonDescriptor.ActionId == type)
                                 {
                                     DeviceButtonWidget deviceButtonWidget = widget as DeviceButtonWidget;
                                     width = deviceButtonWidget.TextWidth;
@@ -359,9 +359,9 @@ namespace Braroren.KeyTouch
 
                     foreach (DeviceWidget device in devices)
                     {
-                        foreach (Widget deviceWidgets in device.Controls)
+                        foreach (Widget childWidget in device.Controls)
                         {
-                            IWidgetParameter wd = deviceWidgets as IWidgetParameter;
+                            IWidgetParameter wd = childWidget as IWidgetParameter;
                             if (wd != null)
                             {
                                 foreach (string str in ids)
