@@ -193,7 +193,7 @@ namespace Braroren.KeyTouch
                 else if (param as ListParameterKNXDescriptor != null)
                 {
                     ListParameterKNXDescriptor desc = param as ListParameterKNXDescriptor;
-                    string value = KeyTouchApplication.Com_GetKnxObjectParameter(_device.DeviceID, (param as ListParameterKNXDescriptor).KNXName);
+                    string value = KeyTouchApplication.Com_GetKnxObjectParameter(_device.DeviceID, desc.KNXName);
 
                     if(desc.Values.ContainsKey(value))
                         labelParamValue.TranslationKey = desc.Values[value];
