@@ -149,11 +149,11 @@ namespace Braroren.KeyTouch
                 {
                     if (_heatModeActivated)
                     {
-                        pushButton.PressCommand.Value = (_tempConsHeat + GetDeltaHeatTemp(_currentModeSelected) - INC_STEP).ToString(frenchCulture.NumberFormat);
+                        pushButton.PressCommand.Value = (_tempConsHeat + GetDeltaHeatTemp(_currentModeSelected) - DEC_STEP).ToString(frenchCulture.NumberFormat);
                         KeyTouchApplication.Com_SendAction(pushButton.PressCommand, pushButton.DeviceID, false);
                         return;
                     }
-                    pushButton.PressCommand.Value = (_tempConsCool + GetDeltaACTemp(_currentModeSelected) - INC_STEP).ToString(frenchCulture.NumberFormat);
+                    pushButton.PressCommand.Value = (_tempConsCool + GetDeltaACTemp(_currentModeSelected) - DEC_STEP).ToString(frenchCulture.NumberFormat);
                     KeyTouchApplication.Com_SendAction(pushButton.PressCommand, pushButton.DeviceID, false);
                 }
             }

@@ -151,7 +151,7 @@ namespace Braroren.KeyTouch
                 if (_currentModeSelected != "4")
                 {
 
-                    but.PressCommand.Value = (_tempConsHeat + GetDeltaHeatTemp(_currentModeSelected) - INC_STEP).ToString(frenchCulture.NumberFormat);
+                    but.PressCommand.Value = (_tempConsHeat + GetDeltaHeatTemp(_currentModeSelected) - DEC_STEP).ToString(frenchCulture.NumberFormat);
                     KeyTouchApplication.Com_SendAction(but.PressCommand, but.DeviceID, false);
                 }
             }
