@@ -169,8 +169,8 @@ namespace Braroren.KeyTouch
             {
 				if(!KeyTouchApplication.Desktop.DevicesListWidget.IsExpanded && Visible)
 				{
-					Rectangle devicePosition = new Rectangle(AbsoluteBounds.X+ _clickZone.X,AbsoluteBounds.Y + _clickZone.Y, AbsoluteBounds.Width ,_clickZone.Height);
-					if(devicePosition.Contains(e.X,e.Y))
+					Rectangle clickZone = new Rectangle(AbsoluteBounds.X+ _clickZone.X,AbsoluteBounds.Y + _clickZone.Y, AbsoluteBounds.Width ,_clickZone.Height);
+					if(clickZone.Contains(e.X,e.Y))
 					{
 						e.IsUsed = true;
 						KeyTouchApplication.Desktop.RegisterConsumer(this);
