@@ -86,7 +86,7 @@ namespace Braroren.KeyTouch
 
         void bt_MouseDown(object sender, CustomMouseEventArgs e)
         {
-            KeyTouchApplication.Desktop.DevicesListWidget.SelectedWidgetIndex = 1;
+            KeyTouchApplication.Desktop.DevicesListWidget.SelectedWidgetIndex = (int)PopupIndexes.AddDevice;
         }
 
         #endregion

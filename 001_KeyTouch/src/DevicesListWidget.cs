@@ -62,7 +62,7 @@ namespace Braroren.KeyTouch
         {
             get
             {
-                return SelectedWidgetIndex == 1;
+                return SelectedWidgetIndex == (int)PopupIndexes.AddDevice;
             }
         }
 
