@@ -136,33 +136,33 @@ namespace Braroren.KeyTouch
             base.MouseDown += new System.EventHandler<CustomMouseEventArgs>(this.DeviceButtonWidget_MouseDown);
             base.MouseUp += new System.EventHandler<CustomMouseEventArgs>(this.DeviceButtonWidget_MouseUp);
             this.AddCommands(this._buttonActionDescriptor.Commands);
-            AlphaImage icon = ResourceManager.GetAlphaImage(KeyTouchApplication.IconsContractedDirectory + this._buttonActionDescriptor.Icon);
-            AlphaImage background = null;
+            AlphaImage contractedIcon = ResourceManager.GetAlphaImage(KeyTouchApplication.IconsContractedDirectory + this._buttonActionDescriptor.Icon);
+            AlphaImage contractedBackground = null;
             if (!string.IsNullOrEmpty(buttonActionDescriptor.BackgroundContracted) && buttonActionDescriptor.ShowOnContractedMode)
             {
-                background = ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + buttonActionDescriptor.BackgroundContracted);
+                contractedBackground = ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + buttonActionDescriptor.BackgroundContracted);
             }
             if (this.Descriptor.ShowLabelContracted && !string.IsNullOrEmpty(buttonActionDescriptor.Label))
             {
-                this._contractedButton = new ButtonWidget(background, 0, 0, icon, buttonActionDescriptor.Label);
+                this._contractedButton = new ButtonWidget(contractedBackground, 0, 0, contractedIcon, buttonActionDescriptor.Label);
             }
             else
             {
-                this._contractedButton = new ButtonWidget(background, 0, 0, icon);
+                this._contractedButton = new ButtonWidget(contractedBackground, 0, 0, contractedIcon);
             }
             this._contractedButton.Name = "contracted";
             this._contractedButton.Font = StyleSheet.Fonts.Arial13B;
             this._contractedButton.Visible = buttonActionDescriptor.ShowOnContractedMode;
             this._contractedButton.ShowLabel(buttonActionDescriptor.ShowLabelContracted);
-            AlphaImage icon2 = ResourceManager.GetAlphaImage(KeyTouchApplication.IconsExpandedDirectory + this._buttonActionDescriptor.Icon);
-            AlphaImage background2 = ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + buttonActionDescriptor.BackgroundExpand);
+            AlphaImage expandedIcon = ResourceManager.GetAlphaImage(KeyTouchApplication.IconsExpandedDirectory + this._buttonActionDescriptor.Icon);
+            AlphaImage expandedBackground = ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + buttonActionDescriptor.BackgroundExpand);
             if (this.Descriptor.ShowLabelExpand && !string.IsNullOrEmpty(buttonActionDescriptor.Label))
             {
-                this._expandedButton = new ButtonWidget(background2, 0, 0, icon2, buttonActionDescriptor.Label, LabelLayout.Clip);
+                this._expandedButton = new ButtonWidget(expandedBackground, 0, 0, expandedIcon, buttonActionDescriptor.Label, LabelLayout.Clip);
             }
             else
             {
-                this._expandedButton = new ButtonWidget(background2, 0, 0, icon2);
+                this._expandedButton = new ButtonWidget(expandedBackground, 0, 0, expandedIcon);
             }
             this._expandedButton.Name = "expanded";
             this._expandedButton.Font = StyleSheet.Fonts.Arial13B;
