@@ -335,7 +335,7 @@ namespace Braroren.KeyTouch
             {
                 if ((pd as ListParameterKNXDescriptor) is null)
                 {
-                    _parametersValues.Add(pd.Index.ToString(), pd.DefaultValue);
+                    _parametersValues.Add(pd.Index, pd.DefaultValue);
                 }
             }
         }
