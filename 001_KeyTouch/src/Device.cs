@@ -343,27 +343,27 @@ namespace Braroren.KeyTouch
         /// <summary>
         /// Constructeur de la classe "Device"
         /// </summary>
-        public Device(int devicePosition, int deviceId, string name, string description, string icon, bool wakeUp, DeviceDescriptor descriptor) : this(descriptor)
+        public Device(int devicePosition, int deviceId, string name, string description, string image, bool wakeUp, DeviceDescriptor descriptor) : this(descriptor)
         {
             _devicePosition = devicePosition;
             _deviceId = deviceId;
             _name = name;
             _description = description;
-            _image = icon;
+            _image = image;
             _wakeUp = wakeUp;
         }
 
         /// <summary>
         /// Constructeur de la classe "Device" 
         /// </summary>
-        public Device(int devicePosition, int deviceId, string name, string description, string icon, bool wakeUp, DeviceDescriptor descriptor, Dictionary<string, string> indicatorsValues, Dictionary<string, string> parametersValues)
+        public Device(int devicePosition, int deviceId, string name, string description, string image, bool wakeUp, DeviceDescriptor descriptor, Dictionary<string, string> indicatorsValues, Dictionary<string, string> parametersValues)
         {
             _devicePosition = devicePosition;
             _descriptor = descriptor;
             _deviceId = deviceId;
             _name = name;
             _description = description;
-            _image = icon;
+            _image = image;
             _wakeUp = wakeUp;
             _indicatorsValues = indicatorsValues;
             _parametersValues = parametersValues;
