@@ -186,9 +186,9 @@ namespace Braroren.KeyTouch
             KeyTouchApplication_TimeFormatChange(sender, e);   
         }
 
-        private void SystemClock_CurrentDateTimeChanged(DateTime obj)
+        private void SystemClock_CurrentDateTimeChanged(DateTime dateTime)
         {
-            RefreshDateTimeDisplay(obj);
+            RefreshDateTimeDisplay(dateTime);
         }
 
 
@@ -518,27 +518,27 @@ namespace Braroren.KeyTouch
 
         }
 
-        private void RefreshDateTimeDisplay(DateTime? obj = null)
+        private void RefreshDateTimeDisplay(DateTime? dateTime = null)
         {
             if (KeyTouchApplication.Desktop.InvokeRequired)
             {
-                KeyTouchApplication.Desktop.BeginInvoke(new Action(() => RefreshDateTimeDisplay(obj)));
+                KeyTouchApplication.Desktop.BeginInvoke(new Action(() => RefreshDateTimeDisplay(dateTime)));
                 return;
             }
             if (Visible == false) return;
             
             DateTime currentDateTime = _currentDateTime;
-            DateTime newDateTime = !obj.HasValue ? KeyTouchApplication.UserSettings.BSP_CurrentSystemDateTime : obj.Value;
+            DateTime newDateTime = !dateTime.HasValue ? KeyTouchApplication.UserSettings.BSP_CurrentSystemDateTime : dateTime.Value;
 
             bool needRefresh = (currentDateTime.ToString("ddMMyyyy") != newDateTime.ToString("ddMMyyyy")) ||
                                (currentDateTime.ToString("HHmm") != newDateTime.ToString("HHmm"));
-            if (!obj.HasValue)
+            if (!dateTime.HasValue)
             {
                 _currentDateTime = KeyTouchApplication.UserSettings.BSP_CurrentSystemDateTime;
             }
             else
             {
-                _currentDateTime = obj.Value;
+                _currentDateTime = dateTime.Value;
             }
             if (needRefresh == false) return;
 
