@@ -415,20 +415,20 @@ namespace Braroren.KeyTouch
 
 			try {
 				for (int i = 0; i < total; i++) {
-					TabWidget cloneTab = null;
+					TabWidget emptyTab = null;
 					string tabKey = string.Format("Empty{0}", i+1);
-					_allTabs.TryGetValue(tabKey, out cloneTab);
+					_allTabs.TryGetValue(tabKey, out emptyTab);
 					
 					if (addFirst) {
-						cloneTab.RelativeLocation = _allPositions[i+1];
+						emptyTab.RelativeLocation = _allPositions[i+1];
 					} else {
-						cloneTab.RelativeLocation = _allPositions[i];
+						emptyTab.RelativeLocation = _allPositions[i];
 					}
 
 					if (_tabSize > -1) {
-						cloneTab.Width = _tabSize;
+						emptyTab.Width = _tabSize;
 					}
-					_tabs.Add(cloneTab);
+					_tabs.Add(emptyTab);
 				}
 			} catch (Exception) {}
 
@@ -569,16 +569,16 @@ namespace Braroren.KeyTouch
 				addDeviceTab.RelativeLocation = _allPositions[index];
 
 				for (int i = 0; i < total; i++) {
-					TabWidget copyTab = null;
-					_allTabs.TryGetValue(i.ToString(), out copyTab);
+					TabWidget pageTab = null;
+					_allTabs.TryGetValue(i.ToString(), out pageTab);
 
 					if (index == 0) {
-						copyTab.RelativeLocation = _allPositions[i+1];
+						pageTab.RelativeLocation = _allPositions[i+1];
 					} else {
-						copyTab.RelativeLocation = _allPositions[i];
+						pageTab.RelativeLocation = _allPositions[i];
 					}
 
-					_tabs.Add(copyTab);
+					_tabs.Add(pageTab);
 				}
 				
 				if (KeyTouchApplication.UserSettings.CurrentResolution == ApplicationResolution.Four &&
@@ -623,14 +623,14 @@ namespace Braroren.KeyTouch
 			ChangeTabPosition(false, false);
 
 			for (int i = 0; i < total; i++) {
-				TabWidget copyTab = null;
-				_allTabs.TryGetValue(i.ToString(), out copyTab);
-				copyTab.RelativeLocation = _allPositions[i];
+				TabWidget pageTab = null;
+				_allTabs.TryGetValue(i.ToString(), out pageTab);
+				pageTab.RelativeLocation = _allPositions[i];
 				
 				if (_tabSize > -1) {
-					copyTab.Width = _tabSize;
+					pageTab.Width = _tabSize;
 				}
-				_tabs.Add(copyTab);
+				_tabs.Add(pageTab);
 			}
 
 			Refresh();
@@ -717,22 +717,22 @@ namespace Braroren.KeyTouch
 
 						if (pos.X == 0) {
 							if (_allPositions[1].X == 50) {
-								Rectangle refc = _tabs[0].AbsoluteBounds;
+								Rectangle firstTabBounds = _tabs[0].AbsoluteBounds;
 
-								if (refc.X == 0) {
-									Rectangle refc2 = _tabs[1].AbsoluteBounds;
+								if (firstTabBounds.X == 0) {
+									Rectangle secondTabBounds = _tabs[1].AbsoluteBounds;
 
-									if (refc2.X == 50) {
+									if (secondTabBounds.X == 50) {
 										InitializeEight(false, false);
 										CanDraw = false;
 										
 										_tabs.Clear();
 										
 										for (int i = 0; i < _totalTabsDisplayed; i++) {
-											TabWidget tabLeftBisWidget = null;
-											_allTabs.TryGetValue(i.ToString(), out tabLeftBisWidget);
-											tabLeftBisWidget.RelativeLocation = _allPositions[i];
-											_tabs.Add(tabLeftBisWidget);
+											TabWidget tabWidget = null;
+											_allTabs.TryGetValue(i.ToString(), out tabWidget);
+											tabWidget.RelativeLocation = _allPositions[i];
+											_tabs.Add(tabWidget);
 										}
 										
 										CanDraw = true;
@@ -744,9 +744,9 @@ namespace Braroren.KeyTouch
 
 					for(int i = 0; i < _tabs.Count; i++) {
 						if(i > 0) {
-							Rectangle refc = _tabs[i].AbsoluteBounds;
+							Rectangle tabBounds = _tabs[i].AbsoluteBounds;
 
-							Rectangle rect = new Rectangle(refc.X - _separatorBounds.Width, AbsoluteBounds.Y + _separatorBounds.Y , _separatorBounds.Width, _separatorBounds.Height);
+							Rectangle rect = new Rectangle(tabBounds.X - _separatorBounds.Width, AbsoluteBounds.Y + _separatorBounds.Y , _separatorBounds.Width, _separatorBounds.Height);
 							_separatorImage.Draw(gx, rect);
 						}
 
