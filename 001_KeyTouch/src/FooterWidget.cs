@@ -80,7 +80,7 @@ namespace Braroren.KeyTouch
 			}
 		}		
 		
-		void pw_MouseDown(object sender, CustomMouseEventArgs e)
+		void Tab_MouseDown(object sender, CustomMouseEventArgs e)
 		{
 			TabWidget tabWidget = sender as TabWidget;
 			OnTabPressed(_allPositions.IndexOf(tabWidget.RelativeLocation), tabWidget.Page.PageTitle, tabWidget.Page.PageTitleShort);
@@ -302,7 +302,7 @@ namespace Braroren.KeyTouch
 				foreach (TabWidget tabWidget in _tabs) {
 					if (tabWidget != null)
 						if (tabWidget.HitTest(e.X, e.Y)) {
-							pw_MouseDown(tabWidget, e);
+							Tab_MouseDown(tabWidget, e);
 							
 							if (tabWidget.Page.PageTitle == _tabs[0].Page.PageTitle &&
 							   	tabWidget.Page.PageTitle.ToLower() == "trivial command") {
