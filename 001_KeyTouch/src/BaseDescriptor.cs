@@ -75,12 +75,12 @@ namespace Braroren.KeyTouch
 			get {
 				BaseDescriptor _default = new BaseDescriptor();
 				_default.GraphContractHeight = 20;
-				_default.GraphContractWidth = int.Parse(150.ToString());
+				_default.GraphContractWidth = 150;
 				_default.GraphContractX = 0;
 				_default.GraphContractY = 0;
 				_default.ShowOnContractedMode = true;
 				_default.GraphExpandHeight = 20;
-				_default.GraphExpandWidth = int.Parse(150.ToString());
+				_default.GraphExpandWidth = 150;
 				_default.GraphExpandX = 0;
 				_default.GraphExpandY = 0;
 				_default.ShowOnExpandedMode = true;

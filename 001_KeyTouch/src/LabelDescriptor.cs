@@ -153,13 +153,13 @@ namespace Braroren.KeyTouch
 				LabelDescriptor _default = new LabelDescriptor(BaseDescriptor.Default);
 				_default.ContractedLabelAlign = KeyTouch.LabelAlign.left;
 				_default.ContractedFontIsBold = true;
-				_default.ContractedFontSize = int.Parse(StyleSheet.Fonts.Arial13B.Size.ToString());
+				_default.ContractedFontSize = (int)StyleSheet.Fonts.Arial13B.Size;
 				_default.ContractedFontColorR = 255;
 				_default.ContractedFontColorG = 255;
 				_default.ContractedFontColorB = 255;
 				_default.ExpandedLabelAlign = KeyTouch.LabelAlign.left;
 				_default.ExpandedFontIsBold = true;
-				_default.ExpandedFontSize = int.Parse(StyleSheet.Fonts.Arial13B.Size.ToString());
+				_default.ExpandedFontSize = (int)StyleSheet.Fonts.Arial13B.Size;
 				_default.ExpandedFontColorR = 255;
 				_default.ExpandedFontColorG = 255;
 				_default.ExpandedFontColorB = 255;
