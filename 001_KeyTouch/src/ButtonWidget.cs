@@ -651,8 +651,7 @@ namespace Braroren.KeyTouch
 				}
 				else
 				{
-					Point p = new Point(Convert.ToInt32((this.Width - _iconFull.Width) / 2), Convert.ToInt32((this.Height - _iconFull.Height) / 2));
-					_iconFull.RelativeLocation = p;
+					_iconFull.RelativeLocation = new Point((this.Width - _iconFull.Width) / 2, (this.Height - _iconFull.Height) / 2);
 				}
 			}
 			else
