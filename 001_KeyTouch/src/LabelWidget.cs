@@ -487,8 +487,7 @@ namespace Braroren.KeyTouch
             {
                 if (ExpandableDescriptor.ShowOnContractedMode)
                 {
-                    LabelAlign labelAlign = _descriptor.ContractedLabelAlign;
-                    switch (labelAlign)
+                    switch (_descriptor.ContractedLabelAlign)
                     {
                         case LabelAlign.left:
                             xContract = 0;
@@ -504,8 +503,7 @@ namespace Braroren.KeyTouch
 
                 if (ExpandableDescriptor.ShowOnExpandedMode)
                 {
-                    LabelAlign labelAlign = _descriptor.ExpandedLabelAlign;
-                    switch (labelAlign)
+                    switch (_descriptor.ExpandedLabelAlign)
                     {
                         case LabelAlign.left:
                             xExpand = 0;
@@ -527,8 +525,7 @@ namespace Braroren.KeyTouch
                 {
                     if (ExpandableDescriptor.ShowOnContractedMode)
                     {
-                        LabelAlign labelAlign = _descriptor.ContractedLabelAlign;
-                        switch (labelAlign)
+                        switch (_descriptor.ContractedLabelAlign)
                         {
                             case LabelAlign.left:
                                 xContract = 0;
@@ -544,8 +541,7 @@ namespace Braroren.KeyTouch
 
                     if (ExpandableDescriptor.ShowOnExpandedMode)
                     {
-                        LabelAlign labelAlign = _descriptor.ExpandedLabelAlign;
-                        switch (labelAlign)
+                        switch (_descriptor.ExpandedLabelAlign)
                         {
                             case LabelAlign.left:
                                 xExpand = 0;
@@ -573,8 +569,7 @@ namespace Braroren.KeyTouch
 
             if (!IsExpanded)
             {
-                LabelAlign labelAlign = _descriptor.ContractedLabelAlign;
-                switch (labelAlign)
+                switch (_descriptor.ContractedLabelAlign)
                 {
                     case LabelAlign.left:
                         drawFormat.Alignment = StringAlignment.Near;
@@ -589,8 +584,7 @@ namespace Braroren.KeyTouch
             }
             else
             {
-                LabelAlign labelAlign = _descriptor.ExpandedLabelAlign;
-                switch (labelAlign)
+                switch (_descriptor.ExpandedLabelAlign)
                 {
                     case LabelAlign.left:
                         drawFormat.Alignment = StringAlignment.Near;
