@@ -111,10 +111,9 @@ namespace Braroren.KeyTouch
                 }
 
                 //Dessiner un rectangle rouge a la place de l'image.
-                Rectangle rect = new Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height);
                 using (Brush br = new SolidBrush(Color.Red))
                 {
-                    gx.FillRectangle(br, rect);
+                    gx.FillRectangle(br, bounds);
                 }
                 KeyTouchApplication.Log("Erreur dans AlphaImage.Draw [NOT WindowsCE]", ex);
             }
