@@ -183,8 +183,7 @@ namespace Braroren.KeyTouch
 				}
 				else if (KeyTouchApplication.Desktop.DevicesListWidget.IsExpanded)
 				{
-					Rectangle rbt = _btnUserSettings.AbsoluteBounds;
-					return rbt.X - _title.RelativeLeft - 5;
+					return _btnUserSettings.AbsoluteBounds.X - _title.RelativeLeft - 5;
 				}
 				else
 				{
