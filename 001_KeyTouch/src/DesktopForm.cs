@@ -1900,12 +1900,11 @@ namespace Braroren.KeyTouch
         public bool IsKeyTouchHgValid(string filePath)
         {
             bool res = false;
-            string path = filePath;
             string filename = "Setup.Files/UserSettings.xml";
 
             try
             {
-                using (ZipFile zip = new ZipFile(path))
+                using (ZipFile zip = new ZipFile(filePath))
                 {
                     int entryIndex = zip.FindEntry(filename, true);
                     if (entryIndex != -1)
