@@ -331,7 +331,6 @@ namespace Braroren.KeyTouch
             using (bmp = ResourceManager.ResizeBitmap(bmpOrigin, size))
             using (Stream stream = File.Create(KeyTouchApplication.CustomScreenSaverDirectory + "8L\\Expanded\\" + imageGeneratedName)) bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
 
-            bmp.Dispose();
             }
             finally
             {
