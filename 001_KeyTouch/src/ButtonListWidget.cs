@@ -18,13 +18,13 @@ namespace Braroren.KeyTouch
         {
             public event EventHandler<DeviceListButtonEventArgs> OnButtonClick;
 
-            private static string _selectedBackground;
-            private static string _deselectedBackground;
+            private string _selectedBackground;
+            private string _deselectedBackground;
             private bool _isSelected;
 
             public static Size ButtonSize
             {
-                get { return ResourceManager.GetImageSize(_selectedBackground); }
+                get { return ResourceManager.GetImageSize(KeyTouchApplication.SkinsDirectory + "ButtonListSelectedItem.png"); }
             }
 
             #region Properties
@@ -52,12 +52,17 @@ namespace Braroren.KeyTouch
             }
 
             public BLButton(string text, string value)
-                : base(ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + "ButtonListItem.png"), 
+                : this(text, value, KeyTouchApplication.SkinsDirectory + "ButtonListSelectedItem.png", KeyTouchApplication.SkinsDirectory + "ButtonListItem.png")
+            {
+            }
+
+            public BLButton(string text, string value, string selectedBackground, string deselectedBackground)
+                : base(ResourceManager.GetAlphaImage(deselectedBackground), 
                 0, 0, text, true, LabelLayout.Clip)
             {
                 Name = value;
-                _deselectedBackground = KeyTouchApplication.SkinsDirectory + "ButtonListItem.png";
-                _selectedBackground = KeyTouchApplication.SkinsDirectory + "ButtonListSelectedItem.png";
+                _deselectedBackground = deselectedBackground;
+                _selectedBackground = selectedBackground;
             }
 
             #endregion
@@ -168,7 +173,7 @@ namespace Braroren.KeyTouch
 
         public void Add(string text, string value, bool isSelected)
         {
-            BLButton button = new BLButton(text, value);
+            BLButton button = _selectedBackground == null ? new BLButton(text, value) : new BLButton(text, value, _selectedBackground, _deselectedBackground);
             button.OnButtonClick += new EventHandler<DeviceListButtonEventArgs>(OnAnyButtonClick);
             button.IsSelected = isSelected;
             AddItem(button);

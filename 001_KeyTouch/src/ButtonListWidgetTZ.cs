@@ -79,7 +79,7 @@ namespace Braroren.KeyTouch
 
         public void Add(string text, string value, bool isSelected)
         {
-            BLButton newButton = new BLButton(text, value);
+            BLButton newButton = _selectedBackground == null ? new BLButton(text, value) : new BLButton(text, value, _selectedBackground, _deselectedBackground);
             newButton.OnButtonClick += OnAnyButtonClick;
             newButton.IsSelected = isSelected;
             AddItem(newButton);
@@ -148,15 +148,15 @@ namespace Braroren.KeyTouch
         public class BLButton : ButtonWidget
         {
             public event EventHandler<DeviceListButtonEventArgs> OnButtonClick;
-            private static string _selectedBackground;
-            private static string _deselectedBackground;
+            private string _selectedBackground;
+            private string _deselectedBackground;
 
             private bool _isSelected;
             public static Size ButtonSize
             {
                 get
                 {
-                    return ResourceManager.GetImageSize(_selectedBackground); 
+                    return ResourceManager.GetImageSize(KeyTouchApplication.SkinsDirectory + "TZlistSelected.png"); 
                 }
             }
 
@@ -188,11 +188,15 @@ namespace Braroren.KeyTouch
                    
             }
 
-            public BLButton(string text, string value): base(ResourceManager.GetAlphaImage(KeyTouchApplication.SkinsDirectory + "TZlistUnselected.png") , 0, 0, text, true, LabelLayout.Clip)
+            public BLButton(string text, string value): this(text, value, KeyTouchApplication.SkinsDirectory + "TZlistSelected.png", KeyTouchApplication.SkinsDirectory + "TZlistUnselected.png")
+            {
+            }
+
+            public BLButton(string text, string value, string selectedBackground, string deselectedBackground): base(ResourceManager.GetAlphaImage(deselectedBackground) , 0, 0, text, true, LabelLayout.Clip)
             {
                 Name = value;
-                _deselectedBackground = KeyTouchApplication.SkinsDirectory + "TZlistUnselected.png" ;
-                _selectedBackground = KeyTouchApplication.SkinsDirectory + "TZlistSelected.png";
+                _deselectedBackground = deselectedBackground;
+                _selectedBackground = selectedBackground;
 
                 int xOffset = 6;
                 // Modify the texte zone within the button

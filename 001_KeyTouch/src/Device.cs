@@ -61,8 +61,8 @@ namespace Braroren.KeyTouch
         /// <param name="newDevicePosition"></param>
         public void SaveDevicePosition(int newDevicePosition)
         {
-            _devicePosition = newDevicePosition;
             KeyTouchApplication.UserSettings.SaveDisplayConfiguration(_devicePosition, "deviceposition", newDevicePosition.ToString());
+            _devicePosition = newDevicePosition;
         }
 
         /// <summary>
@@ -375,17 +375,17 @@ namespace Braroren.KeyTouch
         public void OnStateChanged(string indicatorName, string currentValue)
         {
             var handler = StateChanged;
+            StateChangedEventArgs e = new StateChangedEventArgs(indicatorName, currentValue);
             if (handler != null)
             {
-                StateChangedEventArgs e = new StateChangedEventArgs(indicatorName, currentValue);
                 handler(this, e);
-                _stateChangedAtLeastOnce = true;
+            }
+            _stateChangedAtLeastOnce = true;
 
-                // Ne pas gérer les autres indicateurs pour les heating
-                if ((_descriptor.CategoryName.ToLower() == "heating") && (e.IndicatorName == "DP_TEMP_ROOM") || ((_descriptor.CategoryName.ToLower() != "heating") && _descriptor.TypeName.ToLower() != "weather") || ((_descriptor.TypeName.ToLower() == "weather") && e.IndicatorName == "DP_TEMP_X")) 
-                {
-                    fireStateListeners(e);
-                }
+            // Ne pas gérer les autres indicateurs pour les heating
+            if ((_descriptor.CategoryName.ToLower() == "heating") && (e.IndicatorName == "DP_TEMP_ROOM") || ((_descriptor.CategoryName.ToLower() != "heating") && _descriptor.TypeName.ToLower() != "weather") || ((_descriptor.TypeName.ToLower() == "weather") && e.IndicatorName == "DP_TEMP_X")) 
+            {
+                fireStateListeners(e);
             }
         }
 

@@ -6,6 +6,10 @@ namespace Braroren.KeyTouch
 {
     public static class MD5Cryptage
     {
+        private const int SALT_SIZE = 16;
+        private const int HASH_SIZE = 32;
+        private const int ITERATIONS = 10000;
+
         /// <summary>
         /// Compute MD5 Hash from input string.
         /// </summary>
@@ -53,6 +57,33 @@ namespace Braroren.KeyTouch
                 return true;
             }
             return false;
+        }
+
+        /// <summary>
+        /// Compute a salted PBKDF2 (SHA-256) hash from input string, as "salt:hash" in base 64.
+        /// </summary>
+        public static string GetSaltedHash(string input)
+        {
+            using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(input, SALT_SIZE, ITERATIONS, HashAlgorithmName.SHA256))
+            {
+                return Convert.ToBase64String(pbkdf2.Salt) + ":" + Convert.ToBase64String(pbkdf2.GetBytes(HASH_SIZE));
+            }
+        }
+
+        /// <summary>
+        /// Verify a terms against a hash given by GetSaltedHash, or against an md5 hash saved before.
+        /// </summary>
+        public static bool VerifySaltedHash(string input, string hash)
+        {
+            string[] parts = hash.Split(':');
+            if (parts.Length != 2)
+            {
+                return VerifyMd5Hash(input, hash);
+            }
+            using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(input, Convert.FromBase64String(parts[0]), ITERATIONS, HashAlgorithmName.SHA256))
+            {
+                return Convert.ToBase64String(pbkdf2.GetBytes(HASH_SIZE)) == parts[1];
+            }
         }
     }
 }

@@ -1,7 +1,7 @@
 namespace Braroren.KeyTouch
 {
     /// <summary>
-    /// Checks the user password (stored as an MD5 hash in UserSettings.UserPassword)
+    /// Checks the user password (stored as a salted hash in UserSettings.UserPassword)
     /// and the menus protected by it.
     /// </summary>
     public static class SecurityService
@@ -24,7 +24,7 @@ namespace Braroren.KeyTouch
             if (!IsUserPasswordCreated())
                 return true;
 
-            return password != null && MD5Cryptage.VerifyMd5Hash(password, KeyTouchApplication.UserSettings.UserPassword);
+            return password != null && MD5Cryptage.VerifySaltedHash(password, KeyTouchApplication.UserSettings.UserPassword);
         }
 
         /// <summary>

@@ -182,7 +182,7 @@ namespace Braroren.KeyTouch
 
         private void MinimizeAppButton_MouseDown(object sender, CustomMouseEventArgs e)
         {
-           KeyTouchApplication.Dispose();
+           KeyTouchApplication.Desktop.WindowState = System.Windows.Forms.FormWindowState.Minimized;
         }
 
         private void CopyTraceButton_MouseDown(object sender, CustomMouseEventArgs e)

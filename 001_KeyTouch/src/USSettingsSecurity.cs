@@ -266,7 +266,7 @@ namespace Braroren.KeyTouch
             // Did the user just click OK?
             if (e.Result == PopupResult.Ok)
             {
-                string cryptedPassword = MD5Cryptage.GetMd5Hash(KeyTouchApplication.Desktop.Keyboard.Text);
+                string cryptedPassword = MD5Cryptage.GetSaltedHash(KeyTouchApplication.Desktop.Keyboard.Text);
 
                 // Let's try to save the new password
                 if( KeyTouchApplication.UserSettings.SaveMasterConfiguration(

@@ -312,6 +312,14 @@ namespace KeyTouch.Tests
             Assert.Equal(TempUnit.F, Reload().TemperatureUnit);
             Assert.Equal(0, Reload().Temperature);
             Assert.StartsWith("98" + KeyTouchApplication.CurrentCulture.NumberFormat.NumberDecimalSeparator + "6°F", (string)Call(Desktop.ScreenSaverWidget, "GetTemperature"));
+
+            // a heating device that no tile shows still gives its temperature to the header
+            Device heating = new Device(KeyTouchApplication.UserSettings.GetDeviceById(4)[0].Descriptor);
+            TemperatureRefreshableWidget shown = (TemperatureRefreshableWidget)Field(Desktop.Header, "_temperature");
+            shown.TemperatureDevice = heating;
+            heating.OnStateChanged("DP_TEMP_ROOM", "21,5");
+            Assert.True(heating.stateChangedAtLeastOnce);
+            Assert.Equal("21,5", Field(shown, "_lastTemperatureStateValue"));
         }
 
         [Fact]
@@ -330,6 +338,7 @@ namespace KeyTouch.Tests
             Press(security, "OkButton_MouseDown");
 
             Assert.NotEqual(string.Empty, Reload().UserPassword);
+            Assert.NotEqual(MD5Cryptage.GetMd5Hash("12345"), Reload().UserPassword);
             Assert.True(Reload().ParamSecurityValue);
             Assert.True(SecurityService.IsUserAuthorized("12345"));
             Assert.False(SecurityService.IsUserAuthorized("54321"));
